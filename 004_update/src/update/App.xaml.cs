@@ -1,0 +1,13 @@
+using System.Windows;
+
+namespace update
+{
+    /// <summary>
+    /// App.xaml 的交互逻辑
+    /// </summary>
+    public partial class App : Application
+    {
+
+
+    }
+}

@@ -1,0 +1,67 @@
+using opaccelerlib.ABFrame.Instance;
+using opaccelerlib.ABFrame.Model;
+using opaccelerlib.DBService;
+using opaccelerlib.Extension;
+
+using Serilog;
+using System.Runtime;
+using opaccelerlib.Event;
+using opaccelerlib.ABFrame.LocalListener;
+using opaccelerlib.DBModel;
+
+namespace opaccelerlib.ABFrame.LocalAB
+{
+  /// <summary>
+  /// A three-branch experiment keyed by the ABType.RomDownload description.
+  /// </summary>
+  public class ABRomDownload : IABConfig
+  {
+    /// 是否可以在ABFile.db中查到了对应的本地key（是否保存了该实验结果）
+    /// true转换为1， false转换为0，存储在ABFile.db中
+    /// 做何用途？
+    /// 答：是否是第一次计算该实验的标记
+    /// 场景：该实验如果是从104迁移到105，那么要保证在105客户端不再重新计算该实验
+    public bool LocalCache { get; set; }
+
+    /// 当前ABKey对应的value（决定走A、B、还是C分支）
+    public string CurrentABValue { get; set; }
+
+    /// 用于实现是否禁用平台实验：被禁用的情况下，永远获取默认ABType
+    public bool Disabled { get; set; }
+
+    //仅仅使用本地计算结果
+    public bool OnlyUseLoaclCache { get; set; }
+
+    //构造函数
+    public ABRomDownload() { }
+
+    /// 返回对应实验的Key
+    public string GetABKey()
+    {
+      return ABType.RomDownload.GetDescription();
+    }
+
+    /// 返回对应实验的类型
+    public ABType GetABType()
+    {
+      return ABType.RomDownload;
+    }
+
+    /// 返回分支（A、B、C）
+    public object GetBranch(string abValue)
+    {
+      // "AC-0", "AC-1" and "AC-2" map to A, B and C in order. Unlisted values, including null,
+      // return None.
+      switch (abValue)
+      {
+        case "AC-0":
+          return ABBranch.A;
+        case "AC-1":
+          return ABBranch.B;
+        case "AC-2":
+          return ABBranch.C;
+      }
+      return ABBranch.None;
+    }
+  }
+}

@@ -1,0 +1,62 @@
+using opaccelerlib.ABFrame.Instance;
+using opaccelerlib.ABFrame.Model;
+using opaccelerlib.Extension;
+
+using Serilog;
+using System.Runtime;
+using opaccelerlib.Event;
+using opaccelerlib.ABFrame.LocalListener;
+using opaccelerlib.DBModel;
+
+namespace opaccelerlib.ABFrame.LocalAB
+{
+  /// <summary>
+  /// The experiment type here is ABType.DisabledSimulator, not a value named after the class.
+  /// </summary>
+  public class ABSimulator : IABConfig
+  {
+    /// 用于实现是否禁用平台实验：被禁用的情况下，永远获取默认ABType
+    public bool Disabled { get; set; }
+
+    /// 是否可以在ABFile.db中查到了对应的本地key（是否保存了该实验结果）
+    /// true转换为1， false转换为0，存储在ABFile.db中
+    /// 做何用途？
+    /// 答：是否是第一次计算该实验的标记
+    /// 场景：该实验如果是从104迁移到105，那么要保证在105客户端不再重新计算该实验
+    public bool LocalCache { get; set; }
+
+    /// 当前ABKey对应的value（决定走A、B、还是C分支）
+    public string CurrentABValue { get; set; }
+
+    //仅仅使用本地计算结果
+    public bool OnlyUseLoaclCache { get; set; }
+
+    /// 返回对应实验的Key
+    public string GetABKey()
+    {
+      // The key is taken through GetABType, so it always follows whatever type that method
+      // returns.
+      return GetABType().GetDescription();
+    }
+
+    /// 返回对应实验的类型
+    public ABType GetABType()
+    {
+      return ABType.DisabledSimulator;
+    }
+
+    /// 返回分支（A、B）
+    public object GetBranch(string abValue)
+    {
+      // Only the exact "AB-0" and "AB-1" pick A or B; anything else, null included, returns None.
+      switch (abValue)
+      {
+        case "AB-0":
+          return ABBranch.A;
+        case "AB-1":
+          return ABBranch.B;
+      }
+      return ABBranch.None;
+    }
+  }
+}
