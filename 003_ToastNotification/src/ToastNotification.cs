@@ -197,12 +197,14 @@ namespace ToastNotification
         public string? image_url;
         public string? click_type;
         public string? click_url;
-        public Extra extra;
+        public Extra extra = new();
         public string? small_picture;
         public string? big_picture;
         public string? origin_picture;
         public string? action;
         public string? action_desc;
+        [JsonConstructor]
+        public GmpRes() { }
     }
 
     struct Extra
@@ -216,6 +218,7 @@ namespace ToastNotification
         /// Starts with empty button texts and show type "0", which selects the button layout in
         /// ShowNotification.
         /// </summary>
+        [JsonConstructor]
         public Extra()
         {
             pc_left_button_text = "";
