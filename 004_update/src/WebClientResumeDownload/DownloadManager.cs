@@ -131,7 +131,7 @@ namespace WebClientResumeDownload
                 try
                 {
                     HttpWebRequest webReq = (HttpWebRequest)HttpWebRequest.Create(sourceUrl);
-                    webReq.AddRange((int)startPos);
+                    webReq.AddRange(startPos);
                     webReq.Timeout = 5000;
                     webReq.KeepAlive = false;
 

@@ -44,6 +44,8 @@ namespace update
             }
             // Every log call here passes 1024 * 1024 * 5 = 5,242,880 bytes as the size limit.
             Tools.LogHelper.WriteLog("start upload", localLogPath, Tools.LogLevel.Info, 1024 * 1024 * 5, true, "nk", true);
+            // Queued entries are written by a timer; every return below still waits for them.
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => Tools.LogHelper.WatiLogWriteEnd();
 
             var errLogRootPath = rootPath + "\\updater_error\\";
 
@@ -122,7 +124,7 @@ namespace update
                 // relative strings.
                 if (string.IsNullOrEmpty(ViewModelLocator.Main.InstallerURL) || !Uri.IsWellFormedUriString(ViewModelLocator.Main.InstallerURL, UriKind.RelativeOrAbsolute))
                 {
-                    Tools.LogHelper.WriteErrorLog(new Exception("not found download path"), Tools.LogLevel.Error, 1024 * 1024 * 5, true, "nk");
+                    Tools.LogHelper.WriteErrorLog(new Exception("not found download path"), Tools.LogLevel.Error, 1024 * 1024 * 5, true, "nk", errLogRootPath);
                     return;
                 }
 
@@ -153,7 +155,7 @@ namespace update
 
                 if (string.IsNullOrEmpty(ViewModelLocator.Main.InstallPath))
                 {
-                    Tools.LogHelper.WriteErrorLog(new Exception("not found install path"), Tools.LogLevel.Error, 1024 * 1024 * 5, true, "nk");
+                    Tools.LogHelper.WriteErrorLog(new Exception("not found install path"), Tools.LogLevel.Error, 1024 * 1024 * 5, true, "nk", errLogRootPath);
                     return;
                 }
 
@@ -167,7 +169,7 @@ namespace update
                     if (pDir.Parent == null)
                     {
                         MessageBox.Show("安装目录不能正常使用.");
-                        Tools.LogHelper.WriteErrorLog(new Exception("install path err"), Tools.LogLevel.Error, 1024 * 1024 * 5, true, "nk");
+                        Tools.LogHelper.WriteErrorLog(new Exception("install path err"), Tools.LogLevel.Error, 1024 * 1024 * 5, true, "nk", errLogRootPath);
                         return;
                     }
 

@@ -40,7 +40,7 @@ namespace update
 
         private void Label_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.vendor-site.example"));
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.vendor-site.example") { UseShellExecute = true });
         }
 
         private void Move_Click(object sender, MouseButtonEventArgs e)
@@ -67,7 +67,7 @@ namespace update
         {
             // CloseUpdate runs before the window is closed.
             ViewModel.ViewModelLocator.Main.CloseUpdate();
-            Microsoft.Windows.Shell.SystemCommands.CloseWindow(this);
+            SystemCommands.CloseWindow(this);
         }
 
         private void Grid_PreviewMouseMove(object sender, MouseEventArgs e)

@@ -126,8 +126,8 @@ namespace update.Tools
             {
                 if (IsWriteLog)
                     ErrorLog.WriteError(item, LogLevel.Error, LogMax, IsExtension, Extension, ErrorLog.Path, false);
-                _eventDllErrorInform?.Invoke(e.Exception, MethodBase.GetCurrentMethod().Name, GlobalErrorType.error);
-                _eventErrorInform?.Invoke(this, new ErrorArgs { Error = e.Exception.InnerException == null ? e.Exception : e.Exception.InnerException, MethodName = MethodBase.GetCurrentMethod().Name, ErrorType = GlobalErrorType.error });
+                _eventDllErrorInform?.Invoke(item, MethodBase.GetCurrentMethod().Name, GlobalErrorType.error);
+                _eventErrorInform?.Invoke(this, new ErrorArgs { Error = item.InnerException == null ? item : item.InnerException, MethodName = MethodBase.GetCurrentMethod().Name, ErrorType = GlobalErrorType.error });
             }
         }
 

@@ -353,7 +353,7 @@ namespace update.ViewModel
                 //结束主程序
                 UpdateProgress(52, "检测文件占用中...");
                 int times = 0; int totaltimes = 5;
-                while (!KillMianProcess() && times < totaltimes)
+                while (times < totaltimes && !KillMianProcess())
                 {
                     Thread.Sleep(1000);
                     times++;
@@ -517,7 +517,7 @@ namespace update.ViewModel
             //结束主程序
             UpdateProgress(52,"检测文件占用中...");
             int times = 0; int totaltimes = 5;
-            while (!KillMianProcess() && times < totaltimes)
+            while (times < totaltimes && !KillMianProcess())
             {
                 Thread.Sleep(1000);
                 times++;

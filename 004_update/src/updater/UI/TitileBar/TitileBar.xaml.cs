@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using update.ViewModel;
-using SystemCommands = Microsoft.Windows.Shell.SystemCommands;
+using SystemCommands = System.Windows.SystemCommands;
 
 namespace updater.UI.TitileBar
 {
@@ -130,7 +130,7 @@ namespace updater.UI.TitileBar
 		void OnCloseWindow(object target, ExecutedRoutedEventArgs e)
 		{
 			
-            ViewModelLocator.Main.CloseUpdate(isIndirectClose:false, isKill: true);
+            ViewModelLocator.Main.CloseUpdate(closewin: false, del_temp_file: true);
 			SystemCommands.CloseWindow(MainWin);
 		}
 

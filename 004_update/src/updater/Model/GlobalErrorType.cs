@@ -1,0 +1,8 @@
+namespace updater.Model
+{
+    public enum GlobalErrorType
+    {
+        warning,
+        error
+    }
+}
