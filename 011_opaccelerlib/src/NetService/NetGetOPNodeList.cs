@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 using Serilog;
 using System.Runtime;
-using opaccelerlib.OpRequest.Model;
 using opaccelerlib.OPRespose.Model;
 using opaccelerlib.NetService.OPRespose;
 using RestSharp;

@@ -8,7 +8,6 @@ using System.Linq;
 using Serilog;
 using System.Runtime;
 using System.Reflection;
-using opaccelerlib.OpRequest.Model;
 using opaccelerlib.OPRespose.Model;
 using opaccelerlib.NetService.OPRespose.OPLocalGameListRs;
 using RestSharp;

@@ -1,4 +1,3 @@
-using opaccelerlib.Event;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Versioning;

@@ -1,16 +1,12 @@
 using opaccelerlib.ABFrame;
 using opaccelerlib.ABFrame.Instance;
 using opaccelerlib.ABFrame.Model;
-using opaccelerlib.DBService;
 using opaccelerlib.Extension;
 using opaccelerlib.NetService;
 using opaccelerlib.NetService.OPRespose;
 
 using Serilog;
 using System.Runtime;
-using opaccelerlib.Event;
-using opaccelerlib.ABFrame.LocalListener;
-using opaccelerlib.DBModel;
 
 namespace opaccelerlib.ABFrame.LocalAB
 {

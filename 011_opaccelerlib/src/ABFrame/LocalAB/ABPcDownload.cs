@@ -1,13 +1,9 @@
 using opaccelerlib.ABFrame.Instance;
 using opaccelerlib.ABFrame.Model;
-using opaccelerlib.DBService;
 using opaccelerlib.Extension;
 
 using Serilog;
 using System.Runtime;
-using opaccelerlib.Event;
-using opaccelerlib.ABFrame.LocalListener;
-using opaccelerlib.DBModel;
 
 namespace opaccelerlib.ABFrame.LocalAB
 {

@@ -4,9 +4,6 @@ using opaccelerlib.Extension;
 
 using Serilog;
 using System.Runtime;
-using opaccelerlib.Event;
-using opaccelerlib.ABFrame.LocalListener;
-using opaccelerlib.DBModel;
 
 namespace opaccelerlib.ABFrame.LocalAB
 {

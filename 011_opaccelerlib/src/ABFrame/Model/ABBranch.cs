@@ -1,0 +1,10 @@
+namespace opaccelerlib.ABFrame.Model
+{
+  public enum ABBranch
+  {
+    None,
+    A,
+    B,
+    C,
+  }
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace opaccelerlib.NetService.OPRespose.OPLocalGameListRs
+{
+  /// <summary>
+  /// The catalogue games matched by the local shortcuts.
+  /// </summary>
+  public class BIGaemListRs
+  {
+    [JsonProperty(PropertyName = "list")]
+    public List<JObject> GameList { get; set; }
+  }
+}
