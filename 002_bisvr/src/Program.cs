@@ -35,7 +35,7 @@ namespace bisvr
             // Storage must be initialised before any network call, because the shared settings are
             // handed to the net layer right after.
             Mmkv.Init(AppHelper.GetConfigPath());            
-            OPNetGlobalSetting.SetMmkv(  Mmkv.Default(MmkvMode.MmkvModeMultiProcess, "app")  );
+            OPNetGlobalSetting.SetMmkv(  Mmkv.Default(MmkvMode.MultiProcess, "app")  );
             
             if (!o.Content.IsNullOrWhiteSpace())
             {
@@ -105,7 +105,7 @@ namespace bisvr
             // the effective level.
             Log.Logger = new LoggerConfiguration()
                 .MinimumLevel.Verbose()
-                .WriteTo.Async(config => config.File($@"logs\log-.log", LogEventLevel.Verbose, "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level:u3}] {Message:lj}{NewLine}{Exception}", null, 10485760L, null, false, true, null, Serilog.RollingInterval.Day, true, 31, Encoding.UTF8, null), 500, false, null)
+                .WriteTo.Async(config => config.File(System.IO.Path.Combine("logs", "log-.log"), LogEventLevel.Verbose, "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level:u3}] {Message:lj}{NewLine}{Exception}", null, 10485760L, null, false, true, null, Serilog.RollingInterval.Day, true, 31, Encoding.UTF8, null), 500, false, null)
                                 .MinimumLevel.ControlledBy(new Serilog.Core.LoggingLevelSwitch(logEventLevel))
                                 .CreateLogger();
         }
@@ -124,6 +124,8 @@ namespace bisvr
                  (Options options) => RunAndReturnExitCode(options).GetAwaiter().GetResult(),
                  errs => -1);
             Console.WriteLine($"exit code->{ret}");
+            // The async file sink writes on a background thread: flush it before the process ends.
+            Log.CloseAndFlush();
 
             return ret;
         }

@@ -13,7 +13,7 @@ namespace opaccelerlib
     /// The folder of the settings store and the local config files.
     public static string GetConfigPath()
     {
-      return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "dradevo");
+      return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "dradevo");
     }
 
     public static string GetOriginalChannel() => GetChannelValue("channel");

@@ -1,0 +1,43 @@
+// Stand-in for the product's API server: its paths. A later part adds its own with one more Map call here.
+using System.Text.Json.Nodes;
+
+namespace ApiServer
+{
+    public static class Routes
+    {
+        /// The envelope every answer has: code 1 is success.
+        public static JsonObject Answer(int code, string msg, JsonNode data = null)
+            => new() { ["code"] = code, ["msg"] = msg, ["data"] = data };
+
+        public static void Map(WebApplication app, DataStore store)
+        {
+            // Node areas of one package, {"packagename":[pkg]}: the "areas" entry for that package.
+            app.MapPost("/pcapi/dradevo_pc/game/op/limited/area", async (HttpRequest req) =>
+            {
+                var pkg = (string)(await JsonNode.ParseAsync(req.Body))?["packagename"]?[0];
+                var areas = pkg == null ? null : store.Read()["areas"]?[pkg];
+                return areas == null ? Answer(0, $"no nodes for {pkg}") : Answer(1, "ok", areas.DeepClone());
+            });
+
+            // Local games, form fields shortcut ("a,b") and platforms: the "games" whose shortcut was sent.
+            app.MapPost("/pcapi/game/game/list/local", async (HttpRequest req) =>
+            {
+                var form = await req.ReadFormAsync();
+                var shortcuts = form["shortcut"].ToString().Split(',', StringSplitOptions.RemoveEmptyEntries);
+                var games = store.Read()["games"]?.AsArray() ?? new JsonArray();
+                var list = new JsonArray(games.Where(g => shortcuts.Contains((string)g["shortcut"])).Select(g => g.DeepClone()).ToArray());
+                return Answer(1, "ok", new JsonObject { ["list"] = list });
+            });
+
+            // BI events, {"events":[...]}: each kept in the "bilog" list.
+            app.MapPost("/pcapi/bi/log", async (HttpRequest req) =>
+            {
+                var body = await JsonNode.ParseAsync(req.Body);
+                if (body?["events"] is not JsonArray)
+                    return Results.BadRequest(Answer(0, "events missing"));
+                store.Append("bilog", body);
+                return Results.Ok(Answer(1, "ok"));
+            });
+        }
+    }
+}
