@@ -25,7 +25,7 @@ namespace Valteno.SKLottie.Animatable
             {
                 // Pairs each keyframe with the previous one; the first keyframe has none and gets
                 // null as its predecessor.
-                SklKeyFramesList = animatable.KeyFrames.WindowRight(2).Select(v => v.Count != 1 ? new SklKeyFrame<T>(v[0], v[1]) : new SklKeyFrame<T>(null, v[0])).ToList();
+                SklKeyFramesList = animatable.KeyFrames.WindowRight(2).Select(v => v.Count != 1 ? new SklKeyFrame<T>(v[1], v[0]) : new SklKeyFrame<T>(v[0])).ToList();
                 // With no keyframes the start frame stays 0.
                 AnimationStartFrame = SklKeyFramesList.First().Frame;
             }

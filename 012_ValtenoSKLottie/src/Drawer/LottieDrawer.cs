@@ -1,6 +1,6 @@
 using CommunityToolkit.WinUI.Lottie.Animatables;
 using CommunityToolkit.WinUI.Lottie.LottieData;
-using CommunityToolkit.WinUI.Lottie.LottieData.Layer;
+using static CommunityToolkit.WinUI.Lottie.LottieData.Layer;
 using MoreLinq;
 using SkiaSharp;
 using System;
@@ -476,10 +476,8 @@ namespace Valteno.SKLottie.Drawer
         private static void DrawSklPolystar(SKCanvas canvas, SklPolystar sklPolystar, ISklShapeGroup sklShapeGroup, SklTrimPath sklTrimPath, double transformOpacity)
         {
             var points = (int)sklPolystar.Points.CurrentValue;
-            // This is integer division. For example, 5 points gives 72°, and 7 points gives 51°
-            // (not 51.43), which leaves a small gap before the last edge closes. Zero points
-            // throws DivideByZeroException.
-            var angle = 360 / points;
+            // For example, 5 points give 72° and 7 points give 51.43°.
+            var angle = 360.0 / points;
 
             var position = sklPolystar.Position.CurrentValue;
             var outerRadius = sklPolystar.OuterRadius.CurrentValue;
@@ -981,7 +979,7 @@ namespace Valteno.SKLottie.Drawer
         {
             using SKImage skImage = SKImage.FromBitmap(skBitmap);
             using SKData skData = skImage.Encode(SKEncodedImageFormat.Png, 100);
-            using FileStream skFileStream = File.OpenWrite(Path.Join(AppDomain.CurrentDomain.BaseDirectory, "DebugImages", $"{name}.Png"));
+            using FileStream skFileStream = File.OpenWrite(System.IO.Path.Join(AppDomain.CurrentDomain.BaseDirectory, "DebugImages", $"{name}.Png"));
             skData.SaveTo(skFileStream);
         }
     }
