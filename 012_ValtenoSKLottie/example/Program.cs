@@ -17,7 +17,7 @@ var shapeLayer = new ShapeLayer
         [
             new KeyFrame<Vector3>(0, new Vector3(0, 0, 0), null, null),
             new KeyFrame<Vector3>(30, new Vector3(60, 0, 0), null,
-                new Easing(In: new CubicBezier(new Vector2(0.42, 0), new Vector2(0.58, 1)))),
+                new KeyFrameEasing(In: new CubicBezier(new Vector2(0.42, 0), new Vector2(0.58, 1)))),
         ]),
     },
     Contents =

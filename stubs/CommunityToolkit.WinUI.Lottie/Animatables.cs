@@ -89,9 +89,9 @@ public sealed record CubicBezier(Vector2 ControlPoint1, Vector2 ControlPoint2);
 /// How a key frame is reached and left: Lottie's "i"/"o" easing curves and the "ti"/"to" spatial tangents. Null
 /// members mean linear.
 /// </summary>
-public sealed record Easing(CubicBezier In = null, CubicBezier Out = null, CubicBezier SpatialIn = null, CubicBezier SpatialOut = null);
+public sealed record KeyFrameEasing(CubicBezier In = null, CubicBezier Out = null, CubicBezier SpatialIn = null, CubicBezier SpatialOut = null);
 
-public sealed class KeyFrame<T>(double frame, T value, CubicBezier spatialBezier, Easing easing)
+public sealed class KeyFrame<T>(double frame, T value, CubicBezier spatialBezier, KeyFrameEasing easing)
 {
     public double Frame { get; } = frame;
 
@@ -99,7 +99,7 @@ public sealed class KeyFrame<T>(double frame, T value, CubicBezier spatialBezier
 
     public CubicBezier SpatialBezier { get; } = spatialBezier;
 
-    public Easing Easing { get; } = easing;
+    public KeyFrameEasing Easing { get; } = easing;
 
     public CubicBezier EasingIn => Easing?.In;
 
