@@ -30,9 +30,7 @@ namespace DradeVo
 					Directory.CreateDirectory(AppDomain.CurrentDomain.BaseDirectory + "log");
 				}
 				// 获取当前用户权限
-				WindowsIdentity identity = WindowsIdentity.GetCurrent();
-				WindowsPrincipal principal = new WindowsPrincipal(identity);
-				if (principal.IsInRole(WindowsBuiltInRole.Administrator))
+				if (OperatingSystem.IsWindows() && new WindowsPrincipal(WindowsIdentity.GetCurrent()).IsInRole(WindowsBuiltInRole.Administrator))
 				{
 					File.AppendAllText(AppDomain.CurrentDomain.BaseDirectory + "log\\" + DateTime.Now.ToString("yyyy-MM-dd") + "-log.txt", "当前用户是管理员\n");
 				}

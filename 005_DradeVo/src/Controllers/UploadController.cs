@@ -121,7 +121,7 @@ namespace DradeVo.Controllers
                     filesize = 0;
                 }
                 var mess = "{\"code\":1" + $",\"message\":\"{DateTime.Now}与客户端[{Request.HttpContext.Connection.RemoteIpAddress}]获取{packageName}/{version}/{fileName}进度为{filesize}成功\"}}";
-                System.IO.File.AppendAllText(AppDomain.CurrentDomain.BaseDirectory + "log\\" + DateTime.Now.ToString("yyyy-MM-dd") + "-log.txt", JsonConvert.DeserializeObject(mess) + "\n");
+                System.IO.File.AppendAllText(AppDomain.CurrentDomain.BaseDirectory + "log\\" + DateTime.Now.ToString("yyyy-MM-dd") + "-log.txt", mess + "\n");
                 return filesize;
             }
             catch(Exception ex)
