@@ -87,15 +87,16 @@ namespace DradeVo
                     form[cd.Name.Value] = await section.ReadAsStringAsync();
                     continue;
                 }
+                string packageName = form.GetValueOrDefault("packageName"), version = form.GetValueOrDefault("version");
                 string fileName = form.GetValueOrDefault("fileName"), md5 = form.GetValueOrDefault("fileMD5");
-                string outputPath = CommonHelper.uploadDir + "\\" + form.GetValueOrDefault("packageName") + "\\" + form.GetValueOrDefault("version") + "\\" + fileName;
+                string outputPath = CommonHelper.uploadDir + "\\" + packageName + "\\" + version + "\\" + fileName;
                 if (!Path.GetFullPath(outputPath).StartsWith(Path.GetFullPath(CommonHelper.uploadDir + "\\"), StringComparison.OrdinalIgnoreCase))
                 {
                     ChangeBytes = 0;
                     CommonHelper.mess = "{\"code\":0" + $",\"message\":\"{fileName}不在上传目录内\"}}";
                     return;
                 }
-                pi = CommonHelper.PackagePro?.FirstOrDefault(p => p.PackageName == form.GetValueOrDefault("packageName") && p.Version == form.GetValueOrDefault("version")) ?? pi;
+                pi = CommonHelper.PackagePro?.FirstOrDefault(p => p.PackageName == packageName && p.Version == version) ?? pi;
                 pi.UpFileInfo = fileName;
                 pi.IsUploading = 1;
                 pi.ExpStatus = 0;
