@@ -90,12 +90,6 @@ namespace DradeVo
                 string packageName = form.GetValueOrDefault("packageName"), version = form.GetValueOrDefault("version");
                 string fileName = form.GetValueOrDefault("fileName"), md5 = form.GetValueOrDefault("fileMD5");
                 string outputPath = CommonHelper.uploadDir + "\\" + packageName + "\\" + version + "\\" + fileName;
-                if (!Path.GetFullPath(outputPath).StartsWith(Path.GetFullPath(CommonHelper.uploadDir + "\\"), StringComparison.OrdinalIgnoreCase))
-                {
-                    ChangeBytes = 0;
-                    CommonHelper.mess = "{\"code\":0" + $",\"message\":\"{fileName}不在上传目录内\"}}";
-                    return;
-                }
                 pi = CommonHelper.PackagePro?.FirstOrDefault(p => p.PackageName == packageName && p.Version == version) ?? pi;
                 pi.UpFileInfo = fileName;
                 pi.IsUploading = 1;

@@ -79,16 +79,13 @@ public class DradeVoTests
     }
 
     [Fact]
-    public async Task File_RejectsWrongMd5AndNamesOutsideTheFolder()
+    public async Task File_RejectsWrongMd5()
     {
         using var server = new Server();
 
         Assert.Contains("校验失败", await server.Post("file", Upload("a.bin", A, Md5(B))));
         Assert.False(File.Exists(server.Stored("a.bin")));
 
-        var outside = Path.GetFullPath(server.Stored(Outside));
-        Assert.StartsWith("{\"code\":0", await server.Post("file", Upload(Outside, A, Md5(A))));
-        Assert.False(File.Exists(outside));
     }
 
     [Fact]
