@@ -681,6 +681,7 @@ public class VlcMemoryVideoControl : UserControl, IDisposable
     public void Play(Uri uri, params string[] mediaOptions)
     {
         ThrowIfDisposed();
+        _staticImageDisplayed = false;
         ClearFallbackImageStretchMode();
         EnsureMediaPlayer();
         ApplyRendererOptions();
@@ -704,6 +705,7 @@ public class VlcMemoryVideoControl : UserControl, IDisposable
     public void Play(Media media)
     {
         ThrowIfDisposed();
+        _staticImageDisplayed = false;
         ClearFallbackImageStretchMode();
         EnsureMediaPlayer();
         ApplyRendererOptions();
