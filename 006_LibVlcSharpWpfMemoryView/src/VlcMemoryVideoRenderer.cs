@@ -140,7 +140,7 @@ internal partial class VlcMemoryVideoRenderer : IDisposable
             _target.Source = null;
     }
 
-    /// <summary>释放首帧 JPEG；它在普通 <see cref="Dispose"/> 后仍可能作为定格画面显示，故只在控件释放时调用。</summary>
+    /// <summary>释放首帧 JPEG；它在普通 <see cref="Dispose"/> 后仍可能作为定格画面显示，故除新一次播放复位外只在控件释放时调用。</summary>
     public void ReleaseFirstFrameCachesForControlDispose()
     {
         _firstFrameJpeg?.Dispose();
