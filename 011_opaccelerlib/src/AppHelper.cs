@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using opaccelerlib.NetService;
 
 namespace opaccelerlib
@@ -14,6 +15,48 @@ namespace opaccelerlib
     public static string GetConfigPath()
     {
       return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "dradevo");
+    }
+
+    /// The running program's version, e.g. "1.2.3.0".
+    public static string GetVersion()
+    {
+      return Assembly.GetEntryAssembly()?.GetName().Version?.ToString() ?? "";
+    }
+
+    /// The version without its revision, e.g. "1.2.3".
+    public static string GetShortVersionNumber()
+    {
+      var v = Assembly.GetEntryAssembly()?.GetName().Version;
+      return v == null ? "" : $"{v.Major}.{v.Minor}.{v.Build}";
+    }
+
+    /// The product the running program belongs to, from its assembly's Product.
+    public static string GetProductName()
+    {
+      return Assembly.GetEntryAssembly()?.GetCustomAttribute<AssemblyProductAttribute>()?.Product ?? "";
+    }
+
+    /// The channel of the latest install (after ChannelMapUtil's mapping).
+    public static string GetLastChannel() => GetChannel();
+
+    /// The channel number the installer recorded.
+    public static string GetLastChannelNumber() => GetOriginalChannel();
+
+    public static string GetLastSubChannel() => GetSecondChannel();
+
+    /// The channel the program was first installed from.
+    public static string GetFirstChannel() => GetOriginalChannel();
+
+    /// The game last accelerated or run, as the main client stored it (JSON of its game info).
+    public static string GetLastAccInfo()
+    {
+      return OPNetGlobalSetting.MK?.GetStringOrDefault("last_run_game", "") ?? "";
+    }
+
+    /// Deletes the user's local config folder (settings store, images, logs); files in use are left.
+    public static void ClearLocalConfig()
+    {
+      DirectoryHelper.DeleteFolder(GetConfigPath());
     }
 
     public static string GetOriginalChannel() => GetChannelValue("channel");

@@ -161,10 +161,11 @@ namespace custom_uninstall.MVVM
                      }
 
                      // Every LocalSettingEnum member is removed from the store except those in
-                     // exclude_list. The install path, agreement flags, skin, updater state and
+                     // exclude_list. The install path, download path, agreement flags, skin, updater state and
                      // boot log path survive because later steps still read them.
                      var needClearalue = Enum.GetValues(typeof(LocalSettingEnum)).Cast<LocalSettingEnum>().ToList();
                      var exclude_list = new List<LocalSettingEnum>() {
+                        LocalSettingEnum.ALDownLoadPath,
                         LocalSettingEnum.AgencyState,
                         LocalSettingEnum.KeepLogBootLogPath,
                         LocalSettingEnum.Terms_,

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using opaccelerlib.NetService.Enum;
 using Alampy.ManagedMmkv;
 using RestSharp;
 
@@ -19,13 +21,39 @@ namespace opaccelerlib.NetService
       MK = mmkv;
     }
 
+    /// What the server is told of the client with every request (OPSettingIni), as headers.
+    private static readonly Dictionary<string, string> commonHeaders = new Dictionary<string, string>();
+
+    /// Sets who is asking: the client's version, channels and how it was started.
+    public static void OPSettingIni(string version, string channel, string channelNumber, string shortVersion, InstallerSource source, string lastChannel, string lastSubChannel, string firstChannel)
+    {
+      lock (commonHeaders)
+      {
+        commonHeaders["version"] = version;
+        commonHeaders["channel"] = channel;
+        commonHeaders["channel_number"] = channelNumber;
+        commonHeaders["short_version"] = shortVersion;
+        commonHeaders["installer_source"] = source.ToString();
+        commonHeaders["last_channel"] = lastChannel;
+        commonHeaders["last_sub_channel"] = lastSubChannel;
+        commonHeaders["first_channel"] = firstChannel;
+      }
+    }
+
     /// A client for the API server; throws when OP_API_URL is not set.
     public static RestClient CreateClient()
     {
       var url = Environment.GetEnvironmentVariable(ApiUrlVariable);
       if (string.IsNullOrWhiteSpace(url))
         throw new InvalidOperationException($"{ApiUrlVariable} is not set");
-      return new RestClient(url);
+      var client = new RestClient(url);
+      lock (commonHeaders)
+      {
+        foreach (var h in commonHeaders)
+          if (h.Value != null)
+            client.AddDefaultHeader(h.Key, h.Value);
+      }
+      return client;
     }
   }
 }

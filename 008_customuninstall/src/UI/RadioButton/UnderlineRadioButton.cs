@@ -73,7 +73,7 @@ DependencyPropertyChangedEventArgs e)
             base.OnApplyTemplate();
             // The template part named "handle" is optional; without it HandleEvent is never
             // raised.
-            Button btn = Template.FindName("handle", this) as Button;
+            System.Windows.Controls.Button btn = Template.FindName("handle", this) as System.Windows.Controls.Button;
             if (btn != null)
             {
                 btn.Click += (s, e) => { OnHandleEvent(s, e); };

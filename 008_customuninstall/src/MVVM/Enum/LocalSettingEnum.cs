@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace custom_uninstall.MVVM.Enum
+namespace custom_uninstall.MVVM
 {
     /// <summary>
     /// Local setting keys. Code stores and looks up each value under its Description string, which
@@ -307,11 +307,42 @@ namespace custom_uninstall.MVVM.Enum
         [Description("rom_weigui_md52")]
         rom_weigui_md52,
         /// <summary>
-        /// Last member. On uninstall every key not in the exclude list is removed, so new members
+        /// On uninstall every key not in the exclude list is removed, so new members
         /// are cleared unless they are added to that list.
         /// </summary>
         [Description("rom_check_failed_count")]
-        rom_check_failed_count
+        rom_check_failed_count,
+        // Keys of the later release (the full uninstaller's exclude list and log paths).
+        [Description("agency_state")]
+        AgencyState,
+        [Description("terms_")]
+        Terms_,
+        [Description("privacy_")]
+        Privacy_,
+        [Description("one_click_net")]
+        OneClickNet,
+        [Description("last_selected_skin")]
+        LastSelectedSkin,
+        [Description("al_update_process_pid")]
+        ALUpdateProcess_PID,
+        [Description("al_update_path")]
+        ALUpdatePath,
+        [Description("upload_rt")]
+        UploadRT,
 
+        // The names below are the later release's names for keys listed above: same value, same stored key.
+        // They stand last, so that no member after them is numbered from them.
+        [Description("vm_home_path")]
+        VMROMInstalledPath = vm_home_path,
+        [Description("download_save_path")]
+        ALDownLoadPath = vm_dowonload_path,
+        [Description("vm_boot_log_last_path")]
+        KeepLogBootLogPath = vm_boot_log_last_path,
+        [Description("vm_log_last_path")]
+        KeepLogVMLogPath = vm_log_last_path,
+        [Description("vm_userlog_last_path")]
+        KeepLogVMVBOXLogPath = vm_userlog_last_path,
+        [Description("vm_logs_last_path")]
+        KeepLogVMVBOXLogPADPath = vm_logs_last_path
     }
 }

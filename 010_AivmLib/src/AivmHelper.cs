@@ -1,0 +1,123 @@
+using System;
+using System.Diagnostics;
+using Serilog;
+
+namespace AivmLib
+{
+    /// <summary>
+    /// The Android virtual machine's engine (VirtualBox-based: the headless VM process, its service process and
+    /// its kernel driver) as the client programs see it. The VM facts below come from the session that the main
+    /// client opens when it starts the engine; a program without one (the uninstaller) gets them empty and
+    /// falls back to what it stored before.
+    /// </summary>
+    public class AivmHelper : IDisposable
+    {
+        public static AivmHelper Instance { get; } = new AivmHelper();
+
+        public const string HeadlessProcessName = "AivmVboxHeadless";
+        public const string ServiceProcessName = "AivmVboxSVC";
+        public const string DriverServiceName = "AivmVboxDrv";
+
+        /// <summary>True while a VM session is open, that is while the facts below are known.</summary>
+        public bool Initialize { get; set; }
+
+        public string VMPath { get; set; } = "";
+        public string VMLogPath { get; set; } = "";
+        public string BootLogPath { get; set; } = "";
+        public int VirtualVersion { get; set; }
+        public int VirtualReVersion { get; set; }
+        public string VMRomVersion { get; set; } = "";
+        public int MemorySize { get; set; }
+        public int CPUCount { get; set; }
+        public int GuestWidth { get; set; }
+        public int GuestHeight { get; set; }
+        public int GuestDpi { get; set; }
+
+        /// <summary>Stops every headless VM; <paramref name="running"/> tells whether one was running.</summary>
+        public void KillHeadless(out bool running)
+        {
+            running = Kill(HeadlessProcessName) > 0;
+        }
+
+        /// <summary>Stops the engine's service process, which holds the VM files open.</summary>
+        public void KillAivmSvc()
+        {
+            Kill(ServiceProcessName);
+        }
+
+        /// <summary>Stops and removes the engine's kernel driver (needs administrator rights, as the uninstaller has).</summary>
+        public void UnInstallDrive()
+        {
+            foreach (var args in new[] { $"stop {DriverServiceName}", $"delete {DriverServiceName}" })
+            {
+                try
+                {
+                    using var sc = Process.Start(new ProcessStartInfo("sc.exe", args) { CreateNoWindow = true, UseShellExecute = false });
+                    sc.WaitForExit(30000);
+                    Log.Information($"sc {args} -> {sc.ExitCode}");
+                }
+                catch (Exception ex)
+                {
+                    Log.Error(ex, $"sc {args}");
+                }
+            }
+        }
+
+        public string GetCurrentVMLogPath() => VMLogPath;
+
+        public string GetBootLogPath() => BootLogPath;
+
+        public void GetCurrentVMPath(out string path)
+        {
+            path = VMPath;
+        }
+
+        public int GetVirtualVersion() => VirtualVersion;
+
+        public int GetVirtualReVersion() => VirtualReVersion;
+
+        public string GetVMRomVersion() => VMRomVersion;
+
+        public int GetMemorySize() => MemorySize;
+
+        public int GetCPUCount() => CPUCount;
+
+        public void GetGuestDisplayMode(out int cx, out int cy, out int dpi)
+        {
+            cx = GuestWidth;
+            cy = GuestHeight;
+            dpi = GuestDpi;
+        }
+
+        /// <summary>Closes the VM session: the facts are forgotten.</summary>
+        public void Dispose()
+        {
+            Initialize = false;
+            VMPath = VMLogPath = BootLogPath = VMRomVersion = "";
+            VirtualVersion = VirtualReVersion = MemorySize = CPUCount = GuestWidth = GuestHeight = GuestDpi = 0;
+        }
+
+        /// <summary>Kills the processes of that name and waits for them; returns how many there were.</summary>
+        private static int Kill(string name)
+        {
+            var processes = Process.GetProcessesByName(name);
+            foreach (var p in processes)
+            {
+                try
+                {
+                    p.Kill(true);
+                    p.WaitForExit(10000);
+                }
+                catch (Exception ex)
+                {
+                    Log.Error(ex, $"kill {name} {p.Id}");
+                }
+                finally
+                {
+                    p.Dispose();
+                }
+            }
+            return processes.Length;
+        }
+    }
+}
