@@ -38,6 +38,43 @@ namespace ApiServer
                 store.Append("bilog", body);
                 return Results.Ok(Answer(1, "ok"));
             });
+
+            // A user's feedback (the uninstaller's reasons, description, contact and log address): kept in "feedback".
+            app.MapPost("/pcapi/feedback/add", async (HttpRequest req) =>
+            {
+                var body = await JsonNode.ParseAsync(req.Body);
+                if (body?["type"] == null)
+                    return Answer(0, "type missing");
+                store.Append("feedback", body);
+                return Answer(1, "ok");
+            });
+
+            // An upload token for the file store below, kept in "upload_tokens", and the address files are read from.
+            app.MapPost("/pcapi/upload/qiniu/token", (HttpRequest req) =>
+            {
+                var token = Guid.NewGuid().ToString("N");
+                store.Append("upload_tokens", token);
+                return Answer(1, "ok", new JsonObject { ["token"] = token, ["domain"] = $"{req.Scheme}://{req.Host}/qiniu/files/" });
+            });
+
+            // The file store's form upload (fields token, key, file): the file is kept under uploads/<key> beside the
+            // data file and listed in "uploads"; an unknown token is refused with 401.
+            app.MapPost("/qiniu/upload", async (HttpRequest req) =>
+            {
+                var form = await req.ReadFormAsync();
+                string token = form["token"], key = form["key"];
+                var file = form.Files["file"];
+                if (store.Read()["upload_tokens"]?.AsArray().All(t => (string)t != token) != false)
+                    return Results.Json(new JsonObject { ["error"] = "bad token" }, statusCode: 401);
+                if (file == null || string.IsNullOrEmpty(key))
+                    return Results.Json(new JsonObject { ["error"] = "file or key missing" }, statusCode: 400);
+                var path = Path.Combine(store.Folder, "uploads", key);
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                using (var to = File.Create(path))
+                    await file.CopyToAsync(to);
+                store.Append("uploads", new JsonObject { ["key"] = key, ["size"] = file.Length });
+                return Results.Json(new JsonObject { ["key"] = key });
+            });
         }
     }
 }

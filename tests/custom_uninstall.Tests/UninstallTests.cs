@@ -1,0 +1,180 @@
+using System.Text.Json.Nodes;
+using ApiServer;
+using custom_uninstall.MVVM;
+using Microsoft.AspNetCore.Builder;
+using opaccelerlib;
+using opaccelerlib.NetService;
+using Qiniu.Storage;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// The uninstaller's jobs through its view model, with the settings store in a temporary config folder and the
+/// API server and file store on the API stand-in.
+/// </summary>
+public class UninstallTests : IAsyncLifetime
+{
+    private readonly string dir = Directory.CreateTempSubdirectory("uninstall").FullName;
+    private string data;
+    private WebApplication api;
+
+    public async Task InitializeAsync()
+    {
+        data = Path.Combine(dir, "data.json");
+        File.WriteAllText(data, "{}");
+        api = ApiStandIn.Create(["--urls", "http://127.0.0.1:0", "--data", data]);
+        await api.StartAsync();
+        var url = api.Urls.First();
+        Environment.SetEnvironmentVariable(OPNetGlobalSetting.ApiUrlVariable, url);
+        Environment.SetEnvironmentVariable(Zone.UploadUrlVariable, url + "/qiniu/upload");
+        // AppHelper.GetConfigPath() lies under the local application-data folder, here inside dir.
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(dir, "appdata"));
+        // The program's folder: the cleanup leaves alone whatever nests with it.
+        Directory.SetCurrentDirectory(Directory.CreateDirectory(Path.Combine(dir, "app")).FullName);
+        WindowManagementHelper.Closed = new();
+    }
+
+    public async Task DisposeAsync()
+    {
+        await api.DisposeAsync();
+        Directory.SetCurrentDirectory(Path.GetTempPath());
+        Directory.Delete(dir, true);
+    }
+
+    private JsonObject Server() => JsonNode.Parse(File.ReadAllText(data)).AsObject();
+
+    /// The window's Loaded, as the window hands it to the view model.
+    private static MainViewModel Loaded(MainViewModel vm)
+    {
+        vm.MainWinLoadedCommand.Execute(new System.Windows.RoutedEventArgs { Source = new custom_uninstall.MainWindow() });
+        return vm;
+    }
+
+    /// Runs Confirm as the window's button does and waits until the view model closes the window.
+    private static async Task Confirm(MainViewModel vm)
+    {
+        vm.ConfirmUnInstallCommand.Execute(null);
+        Assert.Equal("main_win", await WindowManagementHelper.Closed.Task.WaitAsync(TimeSpan.FromSeconds(60)));
+    }
+
+    /// A VM home with its ROM and APK folders (named as the code builds them), a download folder and an image cache.
+    private (string vms, string apks, string download, string images) Folders()
+    {
+        var home = Path.Combine(dir, "vmhome");
+        var paths = (home + @"\vms", home + @"\apks", Path.Combine(dir, "downloads"), AppHelper.GetConfigPath() + "\\images\\");
+        foreach (var p in new[] { paths.Item1, paths.Item2, paths.Item3, paths.Item4 })
+        {
+            Directory.CreateDirectory(p);
+            File.WriteAllText(Path.Combine(p, "f.bin"), "x");
+        }
+        var mk = OPNetGlobalSetting.MK;
+        mk.Set("vm_home_path", home);
+        mk.Set("download_save_path", paths.Item3);
+        return paths;
+    }
+
+    [Fact]
+    public async Task ConfirmWithTheVmOptionDeletesTheVmAndDownloadFoldersThenEmptiesTheStore()
+    {
+        var vm = Loaded(new MainViewModel { ClearUserConfig = false });
+        var (vms, apks, download, images) = Folders();
+        OPNetGlobalSetting.MK.Set("last_run_game", "{\"name\":\"G\",\"packagename\":\"com.g\"}");
+
+        await Confirm(vm);
+
+        Assert.True(vm.UnInstall);
+        Assert.False(vm.UnInstalling);
+        Assert.All(new[] { vms, apks, download, images }, p => Assert.False(Directory.Exists(p), p));
+        Assert.False(OPNetGlobalSetting.MK.TryGetString("vm_home_path", out _));
+        var lastAcc = Server()["bilog"].AsArray().Select(b => b["events"][0]).Single(e => (string)e["opevent"] == "last_acc_game");
+        Assert.Contains("com.g", (string)lastAcc["last_acc_info"]);
+    }
+
+    [Fact]
+    public async Task ConfirmWithoutTheVmOptionRemovesAllButTheExcludedKeysAndLeavesTheVmFolders()
+    {
+        var vm = Loaded(new MainViewModel { UnInstallAivm = false, ClearUserConfig = false });
+        var (vms, _, download, images) = Folders();
+        var mk = OPNetGlobalSetting.MK;
+        foreach (var key in new[] { "auto_login", "agency_state", "android_auto_close_runtime_ex", "vm_boot_log_last_path", "upload_rt", "op_user_user_id" })
+            mk.Set(key, "1");
+
+        await Confirm(vm);
+
+        Assert.True(vm.UnInstall);
+        Assert.False(Directory.Exists(images));
+        Assert.True(Directory.Exists(vms) && Directory.Exists(download));
+        // Every settings key goes (under its stored name), except the exclude list's; keys of no setting stay.
+        Assert.False(mk.TryGetString("auto_login", out _));
+        Assert.False(mk.TryGetString("android_auto_close_runtime_ex", out _));
+        foreach (var kept in new[] { "agency_state", "vm_boot_log_last_path", "upload_rt", "vm_home_path", "download_save_path", "op_user_user_id" })
+            Assert.True(mk.TryGetString(kept, out _), kept);
+    }
+
+    [Fact]
+    public async Task ConfirmSendsTheFeedbackWithTheReasonsAndContactThenClearsTheLocalConfig()
+    {
+        var vm = Loaded(new MainViewModel { UnInstallAivm = false, ContactWay = "qq 123", IsHopeUsContact = true });
+        vm.CheckUninstallTypeCommand.Execute("运行卡顿");
+        vm.CheckUninstallTypeCommand.Execute("其他问题");
+
+        await Confirm(vm);
+
+        var feedback = Server()["feedback"].AsArray().Single();
+        Assert.Equal(5, (int)feedback["type"]);
+        Assert.Equal("-", (string)feedback["content"]);
+        Assert.Equal("运行卡顿_其他问题", (string)feedback["tags"]);
+        Assert.Equal("qq 123", (string)feedback["contact"]);
+        Assert.Equal(1, (int)feedback["hope_contact"]);
+        Assert.Equal(2, (int)feedback["platform"]);
+        // The log upload asked for its token first.
+        Assert.Single(Server()["upload_tokens"].AsArray());
+        Assert.False(Directory.Exists(AppHelper.GetConfigPath()));
+    }
+
+    [Fact]
+    public void CancelClosesTheWindowWithoutUninstalling()
+    {
+        var vm = Loaded(new MainViewModel());
+        Assert.IsType<custom_uninstall.MainWindow>(WindowManagementHelper.Wins["main_win"]);
+        vm.CancelCommand.Execute(null);
+
+        Assert.Equal("main_win", WindowManagementHelper.Closed.Task.Result);
+        Assert.False(vm.UnInstall);
+    }
+
+    [Fact]
+    public void ReasonsAreJoinedWithUnderscoresOnceEachAndRemovedWithTheirSeparator()
+    {
+        var vm = Loaded(new MainViewModel());
+        foreach (var r in new[] { "a", "b", "c", "b" })
+            vm.CheckUninstallTypeCommand.Execute(r);
+        Assert.Equal("a_b_c", vm.UninstallType);
+
+        vm.UnCheckUninstallTypeCommand.Execute("b");
+        Assert.Equal("a_c", vm.UninstallType);
+        vm.UnCheckUninstallTypeCommand.Execute("a");
+        Assert.Equal("c", vm.UninstallType);
+    }
+
+    [Fact]
+    public async Task UploadNeedsTheServersTokenAndFeedbackIsStored()
+    {
+        var qnt = new NetGetQiNiuToken();
+        qnt.Fire();
+        var um = new FormUploader(new Config { Zone = Zone.ZoneCnEast });
+
+        var refused = await um.UploadStream(new MemoryStream([1, 2, 3]), "oppc/log/a.zip", "forged", null);
+        var stored = await um.UploadStream(new MemoryStream([1, 2, 3]), "oppc/log/a.zip", qnt.QiNiuToken.Token, null);
+
+        Assert.Equal(401, refused.Code);
+        Assert.Equal(200, stored.Code);
+        Assert.Equal(3, File.ReadAllBytes(Path.Combine(dir, "uploads", "oppc/log/a.zip")).Length);
+        Assert.EndsWith("/qiniu/files/", qnt.QiNiuToken.Domain);
+
+        var feedback = new NetFeedback(opaccelerlib.NetService.Enum.GameFeedBackType.Uninstall, "slow", "a_b", "", "", "", qnt.QiNiuToken.Domain + "oppc/log/a.zip", 2, 0, "");
+        feedback.Fire();
+        Assert.Equal(1, feedback.OPRes.Code);
+        Assert.EndsWith("oppc/log/a.zip", (string)Server()["feedback"][0]["file_url"]);
+    }
+}
