@@ -1,9 +1,11 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using opaccelerlib.NetService;
 using opaccelerlib.OpLog.Model;
 using RestSharp;
+using Serilog;
 
 namespace opaccelerlib.OpLog
 {
@@ -16,8 +18,18 @@ namespace opaccelerlib.OpLog
 
     public static async Task<RestResponse> PostJsonLogAsync(string json)
     {
-      using var client = OPNetGlobalSetting.CreateClient();
-      return await client.ExecuteAsync(new RestRequest(LogPath, Method.Post).AddStringBody(json, ContentType.Json));
+      var request = new RestRequest(LogPath, Method.Post).AddStringBody(json, ContentType.Json);
+      try
+      {
+        using var client = OPNetGlobalSetting.CreateClient();
+        return await client.ExecuteAsync(request);
+      }
+      catch (Exception ex)
+      {
+        // With no API address set the post fails as an unreachable server would, so callers retry or carry on.
+        Log.Logger.Error(ex, LogPath);
+        return new RestResponse(request) { ResponseStatus = ResponseStatus.Error, ErrorException = ex, ErrorMessage = ex.Message };
+      }
     }
 
     public static Task<RestResponse> PostOpLogWaitAsync(VoEvent evt)
