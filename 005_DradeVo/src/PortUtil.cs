@@ -1,9 +1,17 @@
 using System.Net.NetworkInformation;
 using System.Net;
 using System.Collections;
+using System.Collections.Generic;
 
 namespace DradeVo
 {
+    public enum PortType
+    {
+        None,    //0
+        Tcp,     //1
+        Udp,     //2
+    };
+
     public class PortUtil
     {
         // 端口使用情况

@@ -3,14 +3,6 @@ using System.Timers;
 
 namespace DradeVo
 {
-    public enum PortType
-    {
-        None,    //0
-        Tcp,     //1
-        Udp,     //2
-    };
-
-
 	public class Program
 	{
 		public static void Main(string[] args)

@@ -29,6 +29,18 @@ namespace ApiServer
                 return Answer(1, "ok", new JsonObject { ["list"] = list });
             });
 
+            // Node delay reports, {"packagename", "node_id", "node", "ip", "delay", "center_delay", "alternatives"}:
+            // each kept in the "delays" list; a package without "areas" is refused.
+            app.MapPost("/pcapi/dradevo_pc/game/op/allocation/delay", async (HttpRequest req) =>
+            {
+                var body = await JsonNode.ParseAsync(req.Body);
+                var pkg = (string)body?["packagename"];
+                if (pkg == null || store.Read()["areas"]?[pkg] == null)
+                    return Answer(0, $"no nodes for {pkg}");
+                store.Append("delays", body);
+                return Answer(1, "ok");
+            });
+
             // BI events, {"events":[...]}: each kept in the "bilog" list.
             app.MapPost("/pcapi/bi/log", async (HttpRequest req) =>
             {

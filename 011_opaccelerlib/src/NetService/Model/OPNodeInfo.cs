@@ -9,6 +9,20 @@ namespace opaccelerlib.NetService.Model
   /// </summary>
   public class OPNodeInfo
   {
+    public OPNodeInfo()
+    {
+    }
+
+    /// A node made of one game node, as the acceleration reports it.
+    public OPNodeInfo(GameNodeInfo node)
+    {
+      GameNode = node;
+    }
+
+    /// The game node's delay as the server measured it.
+    [JsonIgnore]
+    public long Delay => GameNode?.Delay ?? 0;
+
     [JsonProperty(PropertyName = "server")]
     public string Server { get; set; }          //节点服务器（仅在VIP分类下使用）
     [JsonProperty(PropertyName = "gameNode")]
