@@ -29,6 +29,13 @@ namespace ApiServer
                 return Answer(1, "ok", new JsonObject { ["list"] = list });
             });
 
+            // Game detail, query id: the "games" entry with that id (NetGameDetail reads it as the game's info).
+            app.MapGet("/pcapi/dradevo_pc/game/detail", (int id) =>
+            {
+                var game = store.Read()["games"]?.AsArray().FirstOrDefault(g => (int?)g?["id"] == id);
+                return game == null ? Answer(0, $"no game {id}") : Answer(1, "ok", game.DeepClone());
+            });
+
             // Node delay reports, {"packagename", "node_id", "node", "ip", "delay", "center_delay", "alternatives"}:
             // each kept in the "delays" list; a package without "areas" is refused.
             app.MapPost("/pcapi/dradevo_pc/game/op/allocation/delay", async (HttpRequest req) =>
