@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using opaccelerlib.NetService;
 
 namespace opaccelerlib
@@ -14,6 +15,12 @@ namespace opaccelerlib
     public static string GetConfigPath()
     {
       return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "dradevo");
+    }
+
+    /// The product name that the running program declares (AssemblyProduct), e.g. the client's window titles.
+    public static string GetProductName()
+    {
+      return Assembly.GetEntryAssembly()?.GetCustomAttribute<AssemblyProductAttribute>()?.Product;
     }
 
     public static string GetOriginalChannel() => GetChannelValue("channel");

@@ -10,6 +10,9 @@ namespace ApiServer
 
         public DataStore(string file) { _file = file; }
 
+        /// The folder of the data file, which also holds the "images" folder.
+        public string Folder => Path.GetDirectoryName(Path.GetFullPath(_file));
+
         /// The data file as it is now.
         public JsonObject Read()
         {

@@ -1,9 +1,12 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using opaccelerlib.Model;
 using opaccelerlib.NetService;
 using opaccelerlib.OpLog.Model;
 using RestSharp;
+using Serilog;
 
 namespace opaccelerlib.OpLog
 {
@@ -18,6 +21,27 @@ namespace opaccelerlib.OpLog
     {
       using var client = OPNetGlobalSetting.CreateClient();
       return await client.ExecuteAsync(new RestRequest(LogPath, Method.Post).AddStringBody(json, ContentType.Json));
+    }
+
+    /// Posts one event of the user (null when nobody is signed in) without waiting; a failure is only logged.
+    public static void PostOpLog(VoEvent evt, UserInfo user)
+    {
+      var body = new VoRequestBody { events = new List<VoEvent> { evt }, rid = user?.Rid };
+      _ = PostAndLogAsync(SerializationHelper.GetSerialization(body, Formatting.None));
+    }
+
+    private static async Task PostAndLogAsync(string json)
+    {
+      try
+      {
+        var res = await PostJsonLogAsync(json).ConfigureAwait(false);
+        if (!res.IsSuccessful)
+          Log.Warning($"BI post failed: {res.StatusCode} {res.ErrorMessage}");
+      }
+      catch (Exception ex)
+      {
+        Log.Warning($"BI post failed: {ex.Message}");
+      }
     }
 
     public static Task<RestResponse> PostOpLogWaitAsync(VoEvent evt)

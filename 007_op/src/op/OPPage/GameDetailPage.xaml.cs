@@ -1,6 +1,4 @@
 using op.MVVM;
-using op.UI.Button;
-using op.UI.ScrollViewer;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,6 +1,4 @@
 using op.MVVM;
-using op.Properties;
-using opCommon;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,8 +1,5 @@
 using op.MVVM;
 using op.OPMessageBox;
-using op.UI.ListBox;
-using op.UI.RadioButton;
-using opCommon;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -2,7 +2,6 @@ using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using op.Helpers;
 
 namespace op.UI.CustomControl
 {

@@ -288,13 +288,13 @@ ownerType: typeof(AutoPaging));
         }
         public Visibility PageButtonVisibility
         {
-            get { return (Visibility)base.GetValue(IsShowPageButtonProperty); }
-            set { SetValue(IsShowPageButtonProperty, value); }
+            get { return (Visibility)base.GetValue(PageButtonVisibilityProperty); }
+            set { SetValue(PageButtonVisibilityProperty, value); }
         }
 
         // Using a DependencyProperty as the backing store for PageButton.  This enables animation, styling, binding, etc...
-        public static readonly DependencyProperty IsShowPageButtonProperty =
-            DependencyProperty.Register("IsShowPageButton", typeof(Visibility), typeof(AutoPaging), new PropertyMetadata(Visibility.Collapsed));
+        public static readonly DependencyProperty PageButtonVisibilityProperty =
+            DependencyProperty.Register("PageButtonVisibility", typeof(Visibility), typeof(AutoPaging), new PropertyMetadata(Visibility.Collapsed));
 
 
 

@@ -1,6 +1,3 @@
-using op.Game.Utils;
-using op.gm.Model;
-using op.UI.NetWork;
 using opaccelerlib;
 using System;
 using System.Net.NetworkInformation;

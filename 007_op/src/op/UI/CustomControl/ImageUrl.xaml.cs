@@ -1,7 +1,3 @@
-using op.Game.Utils;
-using op.gm.Model;
-using op.UI.NetWork;
-using op.Utils;
 using opaccelerlib;
 using Serilog;
 using System;

@@ -1,0 +1,31 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using op.MVVM.Model.Enum;
+using System.Windows.Input;
+
+namespace op.MVVM
+{
+    /// <summary>
+    /// The main window's page: MainWindow shows whatever CurrentPage names.
+    /// </summary>
+    public class MainWinViewModel : ObservableObject
+    {
+        private MainPage _CurrentPage = MainPage.PCGamePage;
+
+        public MainPage CurrentPage
+        {
+            get => _CurrentPage;
+            set => SetProperty(ref _CurrentPage, value, nameof(CurrentPage));
+        }
+
+        /// <summary>
+        /// The menu's buttons, with the page as parameter.
+        /// </summary>
+        public ICommand MainPageJumpCommand { get; }
+
+        public MainWinViewModel()
+        {
+            MainPageJumpCommand = new RelayCommand<MainPage>(page => CurrentPage = page);
+        }
+    }
+}

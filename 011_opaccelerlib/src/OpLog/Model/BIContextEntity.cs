@@ -1,0 +1,12 @@
+namespace opaccelerlib.OpLog.Model
+{
+  /// How an acceleration was started (page, area, control, action), kept for the events of that acceleration.
+  public class BIContextEntity
+  {
+    public BIAreaType AreaType { get; set; }
+    public BIStartActionType StartActionType { get; set; }
+    public string ExposeString { get; set; }
+    public BIControlType ContorlType { get; set; }
+    public BIAppPage CurrentAppPage { get; set; }
+  }
+}

@@ -1,0 +1,84 @@
+using System.ComponentModel;
+
+namespace opaccelerlib.OpLog.Model
+{
+  // The BI values of the events' fields: a member's [Description], or its name without one. Where the files
+  // spell one value in several ways, each spelling is a member of the same value with the same description.
+
+  /// The client page an event happened on.
+  public enum BIAppPage
+  {
+    PC游戏库,
+    PC全部游戏,
+    安卓游戏库,
+    游戏搜索页,
+    PC游戏详情页,
+    安卓游戏详情页,
+  }
+
+  public enum BIAreaType
+  {
+    游戏列表,
+    游戏详情页,
+  }
+
+  public enum BIShowWindowType
+  {
+    无,
+    游戏节点选择弹窗,
+  }
+
+  public enum BIControlType
+  {
+    游戏卡片,
+    加速按钮,
+    选择重新加载节点按钮,
+  }
+
+  public enum BIControlFunType
+  {
+    Jump,
+    加速按钮,
+    重新加载按钮,
+  }
+
+  /// The page a click leads to.
+  public enum BIAppPageLink
+  {
+    无,
+    游戏详情页,
+    重新加载节点选择列表的按钮,
+  }
+
+  public enum BIExposeSite
+  {
+    中部,
+  }
+
+  public enum BIStartActionType
+  {
+    手动加速,
+  }
+
+  public enum BIGameTerminal
+  {
+    [Description("PC")] PC,
+    [Description("PC")] win = PC,
+    [Description("Android")] Android,
+    [Description("Android")] cloud = Android,
+  }
+
+  public enum BIArea
+  {
+    [Description("国内")] 国内,
+    [Description("国内")] domestic = 国内,
+    [Description("国内")] Domestic = 国内,
+    [Description("国内")] Inland = 国内,
+    [Description("国内")] Mainland = 国内,
+    [Description("国外")] 国外,
+    [Description("国外")] GOABROAD = 国外,
+    [Description("国外")] Abroad = 国外,
+    [Description("国外")] Overseas = 国外,
+    [Description("国外")] Oversea = 国外,
+  }
+}
