@@ -10,7 +10,7 @@ namespace ApiServer
 
         public DataStore(string file) { _file = file; }
 
-        /// The folder of the data file, where uploaded files are kept.
+        /// The folder of the data file, where uploaded files are kept and which holds the "images" folder.
         public string Folder => Path.GetDirectoryName(Path.GetFullPath(_file));
 
         /// The data file as it is now.

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using opaccelerlib.Model;
 using opaccelerlib.NetService;
 using opaccelerlib.OpLog.Model;
 using RestSharp;
@@ -29,6 +30,27 @@ namespace opaccelerlib.OpLog
         // With no API address set the post fails as an unreachable server would, so callers retry or carry on.
         Log.Logger.Error(ex, LogPath);
         return new RestResponse(request) { ResponseStatus = ResponseStatus.Error, ErrorException = ex, ErrorMessage = ex.Message };
+      }
+    }
+
+    /// Posts one event of the user (null when nobody is signed in) without waiting; a failure is only logged.
+    public static void PostOpLog(VoEvent evt, UserInfo user)
+    {
+      var body = new VoRequestBody { events = new List<VoEvent> { evt }, rid = user?.Rid };
+      _ = PostAndLogAsync(SerializationHelper.GetSerialization(body, Formatting.None));
+    }
+
+    private static async Task PostAndLogAsync(string json)
+    {
+      try
+      {
+        var res = await PostJsonLogAsync(json).ConfigureAwait(false);
+        if (!res.IsSuccessful)
+          Log.Warning($"BI post failed: {res.StatusCode} {res.ErrorMessage}");
+      }
+      catch (Exception ex)
+      {
+        Log.Warning($"BI post failed: {ex.Message}");
       }
     }
 

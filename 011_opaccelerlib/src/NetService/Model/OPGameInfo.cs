@@ -1,15 +1,15 @@
+using System.Collections.Generic;
 using Newtonsoft.Json;
 
 namespace opaccelerlib.NetService.Model
 {
-  /// <summary>
-  /// A game of the catalogue, as the client stores it (e.g. the last one run).
-  /// </summary>
-  public class OPGameInfo
+  /// A game with what its detail page shows.
+  public class OPGameInfo : OPGameBaseInfo
   {
-    [JsonProperty(PropertyName = "name")]
-    public string Name { get; set; }
-    [JsonProperty(PropertyName = "packagename")]
-    public string PackageName { get; set; }
+    [JsonProperty(PropertyName = "description")]
+    public string Description { get; set; }
+    /// Addresses of the game's screenshots.
+    [JsonProperty(PropertyName = "thumbnails")]
+    public List<string> Thumbnails { get; set; }
   }
 }
