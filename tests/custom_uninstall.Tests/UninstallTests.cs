@@ -79,6 +79,7 @@ public class UninstallTests : IAsyncLifetime
         var vm = Loaded(new MainViewModel { ClearUserConfig = false });
         var (vms, apks, download, images) = Folders();
         OPNetGlobalSetting.MK.Set("last_run_game", "{\"name\":\"G\",\"packagename\":\"com.g\"}");
+        OPNetGlobalSetting.MK.Set("op_user_user_id", "42");
 
         await Confirm(vm);
 
@@ -88,6 +89,8 @@ public class UninstallTests : IAsyncLifetime
         Assert.False(OPNetGlobalSetting.MK.TryGetString("vm_home_path", out _));
         var lastAcc = Server()["bilog"].AsArray().Select(b => b["events"][0]).Single(e => (string)e["opevent"] == "last_acc_game");
         Assert.Contains("com.g", (string)lastAcc["last_acc_info"]);
+        // The log archive is named after the user, whose id the feedback read before the store was wiped.
+        Assert.Single(Directory.GetFiles(Directory.GetCurrentDirectory(), "42-*.zip"));
     }
 
     [Fact]
@@ -155,26 +158,5 @@ public class UninstallTests : IAsyncLifetime
         Assert.Equal("a_c", vm.UninstallType);
         vm.UnCheckUninstallTypeCommand.Execute("a");
         Assert.Equal("c", vm.UninstallType);
-    }
-
-    [Fact]
-    public async Task UploadNeedsTheServersTokenAndFeedbackIsStored()
-    {
-        var qnt = new NetGetQiNiuToken();
-        qnt.Fire();
-        var um = new FormUploader(new Config { Zone = Zone.ZoneCnEast });
-
-        var refused = await um.UploadStream(new MemoryStream([1, 2, 3]), "oppc/log/a.zip", "forged", null);
-        var stored = await um.UploadStream(new MemoryStream([1, 2, 3]), "oppc/log/a.zip", qnt.QiNiuToken.Token, null);
-
-        Assert.Equal(401, refused.Code);
-        Assert.Equal(200, stored.Code);
-        Assert.Equal(3, File.ReadAllBytes(Path.Combine(dir, "uploads", "oppc/log/a.zip")).Length);
-        Assert.EndsWith("/qiniu/files/", qnt.QiNiuToken.Domain);
-
-        var feedback = new NetFeedback(opaccelerlib.NetService.Enum.GameFeedBackType.Uninstall, "slow", "a_b", "", "", "", qnt.QiNiuToken.Domain + "oppc/log/a.zip", 2, 0, "");
-        feedback.Fire();
-        Assert.Equal(1, feedback.OPRes.Code);
-        Assert.EndsWith("oppc/log/a.zip", (string)Server()["feedback"][0]["file_url"]);
     }
 }

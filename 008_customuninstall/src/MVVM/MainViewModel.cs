@@ -224,9 +224,6 @@ namespace custom_uninstall.MVVM
 
                          UnInstallMsg = "正在卸载虚拟机驱动...";
                          AivmHelper.Instance.UnInstallDrive();
-                         // This wipes the whole store, including the keys that were excluded
-                         // above. It runs only after the stored paths have been read.
-                         OPNetGlobalSetting.MK?.Clear();
                      });
                  }
                  // ADB is released and feedback is sent before AivmHelper is disposed, because
@@ -236,6 +233,11 @@ namespace custom_uninstall.MVVM
                  // Feedback catches its own exceptions, so an upload or network failure does not
                  // stop the config cleanup and window close that follow.
                  await Feedback();
+                 // This wipes the whole store, including the keys that were excluded
+                 // above. It runs only after Feedback has read the user id, the last game and the
+                 // kept log paths.
+                 if (UnInstall && UnInstallAivm)
+                     OPNetGlobalSetting.MK?.Clear();
                  AivmHelper.Instance.Dispose();
                  // 应用本地配置清理
                  if (ClearUserConfig)
@@ -301,8 +303,6 @@ namespace custom_uninstall.MVVM
                     string nextLaunchAccPkg = "";
 
                     string lastLaunchAccGame = "";
-                    // last_run_game is still readable here only if the VM branch skipped
-                    // MK.Clear(). Otherwise the name and package stay empty.
                     if (OPNetGlobalSetting.MK?.TryGetString("last_run_game", out lastLaunchAccGame) ?? false)
                     {
                         var gameInfo = SerializationHelper.ScriptDeserialize<OPGameInfo>(lastLaunchAccGame);
