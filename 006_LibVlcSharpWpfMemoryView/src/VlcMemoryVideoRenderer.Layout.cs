@@ -10,8 +10,16 @@ internal partial class VlcMemoryVideoRenderer
     /// 紧凑模式下行宽与行数恰好等于画面；否则行宽按 32 字节、行数按 32 对齐。
     /// </summary>
     internal static (uint Width, uint Height, uint Pitch, uint Lines) ComputeFrameLayout(
-        uint width, uint height, uint? maxWidth, uint? maxHeight, bool tight)
+        uint width, uint height, uint mediaWidth, uint mediaHeight, uint? maxWidth, uint? maxHeight, bool tight)
     {
+        // LibVLC 3 passes the decoder's padded size (640x386 for a 640x360 H.264 video) and stretches the
+        // picture to whatever is asked; the media's own size, turned like the given one for a rotated
+        // video, is asked for instead when it fits inside. 0 means the media's size is not known.
+        if (mediaWidth > width || mediaHeight > height)
+            (mediaWidth, mediaHeight) = (mediaHeight, mediaWidth);
+        if (mediaWidth > 0 && mediaHeight > 0 && mediaWidth <= width && mediaHeight <= height)
+            (width, height) = (mediaWidth, mediaHeight);
+
         var scale = 1.0;
         if (maxWidth is > 0 && width > maxWidth.Value)
             scale = Math.Min(scale, (double)maxWidth.Value / width);

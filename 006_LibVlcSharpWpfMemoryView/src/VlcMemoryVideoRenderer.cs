@@ -29,6 +29,7 @@ internal partial class VlcMemoryVideoRenderer : IDisposable
     private readonly Image _target;
     private readonly object _sync = new();
     private IVlcLog? _logger;
+    private MediaPlayer? _player;
 
     // Decode side, written on LibVLC threads; guarded by _sync.
     private nint _decodeAllocation;
@@ -76,9 +77,13 @@ internal partial class VlcMemoryVideoRenderer : IDisposable
     public void SetLogger(IVlcLog? logger) => _logger = logger;
 
     /// <summary>把本实例设为播放器的格式与帧回调，取代之前挂在该播放器上的渲染器。</summary>
-    public void Attach(MediaPlayer player)
+    public void Attach(MediaPlayer? player)
     {
         ActiveRenderers.AddOrUpdate(_target, this);
+        // Null when an end or error teardown pumped during Play's Stop disposed the player; Play then
+        // creates a new one, which EnsureMediaPlayer attaches.
+        if (player is null) return;
+        _player = player;
         player.SetVideoFormatCallbacks(OnVideoFormat, OnVideoCleanup);
         player.SetVideoCallbacks(OnVideoLock, null, OnVideoDisplay);
     }
@@ -171,7 +176,9 @@ internal partial class VlcMemoryVideoRenderer : IDisposable
     {
         try
         {
-            var layout = ComputeFrameLayout(width, height, MaxDecodeWidth, MaxDecodeHeight, TightVideoBufferSize);
+            uint mediaWidth = 0, mediaHeight = 0;
+            _player?.Size(0, ref mediaWidth, ref mediaHeight);
+            var layout = ComputeFrameLayout(width, height, mediaWidth, mediaHeight, MaxDecodeWidth, MaxDecodeHeight, TightVideoBufferSize);
             Marshal.Copy(ChromaRv32, 0, chroma, ChromaRv32.Length);
             width = layout.Width;
             height = layout.Height;
