@@ -832,8 +832,8 @@ public class VlcMemoryVideoControl : UserControl, IDisposable
         // PushFrame keeps the UI thread processing dispatcher work while waiting; a plain Wait
         // here could deadlock if Stop needs the UI thread to deliver a callback.
         var frame = new DispatcherFrame();
-        // 任务完成后在线程池上置 frame.Continue = false，使 PushFrame 返回。
-        task.ContinueWith(
+        // 任务完成或等待超时后在线程池上置 frame.Continue = false，使 PushFrame 返回。
+        Task.WhenAny(task, Task.Delay(maxWaitMs)).ContinueWith(
             _ => frame.Continue = false,
             CancellationToken.None,
             TaskContinuationOptions.None,
