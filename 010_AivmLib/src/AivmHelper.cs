@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using AivmLib.Model;
 using Serilog;
 
 namespace AivmLib
@@ -10,7 +12,7 @@ namespace AivmLib
     /// client opens when it starts the engine; a program without one (the uninstaller) gets them empty and
     /// falls back to what it stored before.
     /// </summary>
-    public class AivmHelper : IDisposable
+    public partial class AivmHelper : IDisposable
     {
         public static AivmHelper Instance { get; } = new AivmHelper();
 
@@ -32,6 +34,50 @@ namespace AivmLib
         public int GuestWidth { get; set; }
         public int GuestHeight { get; set; }
         public int GuestDpi { get; set; }
+
+        private string m_CurrentPackName = "";
+
+        /// <summary>The game package in the VM's foreground; LastPackName keeps the last one that was not empty.</summary>
+        public string CurrentPackName
+        {
+            get => m_CurrentPackName;
+            set
+            {
+                m_CurrentPackName = value ?? "";
+                if (m_CurrentPackName != "") LastPackName = m_CurrentPackName;
+            }
+        }
+
+        public string LastPackName { get; private set; } = "";
+
+        /// <summary>The guest resolution, which the key layouts are kept for.</summary>
+        public int Width => GuestWidth;
+
+        public int Height => GuestHeight;
+
+        /// <summary>The VM window's pixels per guest pixel; 0 until the VM window tells it.</summary>
+        public double CurrentFit { get; set; }
+
+        /// <summary>Degrees clockwise that the VM window shows the guest screen turned by.</summary>
+        public int GuestWindowRotation { get; set; }
+
+        /// <summary>The client's settings for one game package.</summary>
+        public ExternalDataInfo ExternalDataInfo { get; set; }
+
+        /// <summary>The key map the VM turns keys and mouse into touches with, and its fit (see CurrentFit).</summary>
+        public List<KeyboardMap> KeyMap { get; private set; } = new List<KeyboardMap>();
+
+        public float KeyMapFit { get; private set; }
+
+        /// <summary>Raised for the VM's input when the key map changes.</summary>
+        public event Action KeyMapChanged;
+
+        public void SetKeyMap(List<KeyboardMap> keyMap, float fit)
+        {
+            KeyMap = keyMap;
+            KeyMapFit = fit;
+            KeyMapChanged?.Invoke();
+        }
 
         /// <summary>Stops every headless VM; <paramref name="running"/> tells whether one was running.</summary>
         public void KillHeadless(out bool running)

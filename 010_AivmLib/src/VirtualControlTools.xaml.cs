@@ -15,6 +15,8 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
+using DpiAwareWindow = opaccelerlib.DpiAwareWindow;
+using EnumHelper = opaccelerlib.Extension.EnumExtension;
 
 namespace AivmLib
 {
@@ -82,6 +84,9 @@ namespace AivmLib
             this.Loaded += VirtualControlTools_Loaded;
             AddClickCommand = new RelayCommand(AddClick);
             ChangeNameClickCommand = new RelayCommand<object>(ChangeNameClick);
+            DeleteClickCommand = new RelayCommand<object>(sender => DeleteClick(sender, null));
+            // The buttons bind the commands through the window; set after they exist, so the bindings find them.
+            DataContext = this;
         }
 
         public DragControlsAnimate dragControlsAnimate { get; private set; }
@@ -166,6 +171,10 @@ namespace AivmLib
         }
         private void ChangeNameClick(object sender)
         {
+            // sender is the name typed beside the list; it becomes the current layout's name.
+            if (m_CurrentConfigInfo == null || sender is not string name || string.IsNullOrWhiteSpace(name)) return;
+            m_CurrentConfigInfo.Name = name.Trim();
+            VirtualBtnManagementHelper.Instance.Save(false);
         }
 
         private void SystemParameters_StaticPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Media;
 
-namespace custom_uninstall.UI.Button
+namespace AivmLib.Control.Button
 {
     /// <summary>
     /// Icon button built on DefaultButton, so all shadow, corner and disabled-state options are

@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
-namespace custom_uninstall.UI.Button
+namespace AivmLib.Control.Button
 {
     /// <summary>
     /// Button base whose appearance options are dependency properties so styles, templates and
