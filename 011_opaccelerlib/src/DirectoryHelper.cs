@@ -82,6 +82,31 @@ namespace opaccelerlib
       }
     }
 
+    /// <summary>
+    /// Deletes the file, trying again for up to <paramref name="timeout"/> ms while it is in use; true once it is gone.
+    /// </summary>
+    public static bool FileDel(string file, int timeout)
+    {
+      var end = DateTime.Now.AddMilliseconds(timeout);
+      while (File.Exists(file))
+      {
+        try
+        {
+          File.Delete(file);
+        }
+        catch (Exception) when (DateTime.Now < end)
+        {
+          System.Threading.Thread.Sleep(100);
+        }
+        catch (Exception ex)
+        {
+          Log.Warning($"delete {file} failed: {ex.Message}");
+          return false;
+        }
+      }
+      return true;
+    }
+
     private static string Trim(string path) => path.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
   }
 }

@@ -10,8 +10,8 @@ namespace ApiServer
         public static JsonObject Answer(int code, string msg, JsonNode data = null)
             => new() { ["code"] = code, ["msg"] = msg, ["data"] = data };
 
-        /// A game as served: its "icon" and "thumbnails", kept in the data as paths under "images", become
-        /// addresses on this server.
+        /// A game as served: its "icon" and "thumbnails", kept in the data as paths under "images", and its
+        /// "downloadAddress", a path under "downloads", become addresses on this server.
         private static JsonNode WithImageUrls(HttpRequest req, JsonNode game)
         {
             var copy = game.DeepClone();
@@ -20,6 +20,8 @@ namespace ApiServer
                 copy["icon"] = Url(copy["icon"]);
             if (copy["thumbnails"] is JsonArray shots)
                 copy["thumbnails"] = new JsonArray(shots.Select(s => (JsonNode)Url(s)).ToArray());
+            if (copy["downloadAddress"] != null)
+                copy["downloadAddress"] = $"{req.Scheme}://{req.Host}/downloads/{(string)copy["downloadAddress"]}";
             return copy;
         }
 
@@ -72,14 +74,18 @@ namespace ApiServer
                 return game == null ? Answer(0, $"no game {id}") : Answer(1, "ok", WithImageUrls(req, game));
             });
 
-            // The image server: files of the "images" folder beside the data file.
-            app.MapGet("/images/{**path}", (string path) =>
+            // The image server and the download server: files of the "images" and "downloads" folders beside the data
+            // file, in ranges when asked (a resumed download); HEAD gives a download's size.
+            IResult ServeFile(string folder, string path)
             {
-                var file = Path.Combine(store.Folder, "images", path);
+                var file = Path.Combine(store.Folder, folder, path);
                 if (!File.Exists(file))
                     return Results.NotFound();
-                return Results.File(file, new FileExtensionContentTypeProvider().TryGetContentType(file, out var type) ? type : "application/octet-stream");
-            });
+                return Results.File(file, new FileExtensionContentTypeProvider().TryGetContentType(file, out var type) ? type : "application/octet-stream",
+                    enableRangeProcessing: true);
+            }
+            app.MapGet("/images/{**path}", (string path) => ServeFile("images", path));
+            app.MapMethods("/downloads/{**path}", ["GET", "HEAD"], (string path) => ServeFile("downloads", path));
 
             // BI events, {"events":[...]}: each kept in the "bilog" list.
             app.MapPost("/pcapi/bi/log", async (HttpRequest req) =>

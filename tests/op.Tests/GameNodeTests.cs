@@ -5,6 +5,8 @@ using op.MVVM;
 using opaccelerlib.NetService;
 using opaccelerlib.NetService.Model;
 
+// The classes that set OP_API_URL run one after the other.
+[Collection("OP_API_URL")]
 public class GameNodeTests : IAsyncLifetime
 {
     private WebApplication _api;

@@ -34,6 +34,7 @@ namespace op
         {
             InitializeComponent();
             Application.Current.MainWindow = this;
+            WindowManagementHelper.AddWin(this, WindowsResources.AccelerMain);
             Title = AppHelper.GetProductName();
             DataContext = ViewModelLocator.MainWinVM;
             ViewModelLocator.MainWinVM.PropertyChanged += (s, e) =>

@@ -1,10 +1,14 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using op.MVVM.Model.Enum;
+using op.OPWIN;
+using opaccelerlib;
 using opaccelerlib.NetService;
 using opaccelerlib.NetService.Model;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Windows;
 using System.Windows.Input;
 
 namespace op.MVVM
@@ -49,13 +53,43 @@ namespace op.MVVM
             set => SetProperty(ref _CurrentThumbnail, value, nameof(CurrentThumbnail));
         }
 
+        private string _StartGameText;
+
+        /// <summary>
+        /// The PC game's start button: 启动游戏 once the game has a path or launcher, else 获取游戏.
+        /// </summary>
+        public string StartGameText
+        {
+            get => _StartGameText;
+            set => SetProperty(ref _StartGameText, value, nameof(StartGameText));
+        }
+
         public ICommand ThumbnailPageDwnCommand { get; }
         public ICommand ThumbnailPageUpCommand { get; }
+        public ICommand PCGameDownloadChoiceCommand { get; }
 
         public GameDetailViewModel()
         {
             ThumbnailPageDwnCommand = new RelayCommand(() => MoveThumbnailPage(ThumbnailPageSize));
             ThumbnailPageUpCommand = new RelayCommand(() => MoveThumbnailPage(-ThumbnailPageSize));
+            PCGameDownloadChoiceCommand = new RelayCommand(PCGameDownloadChoice);
+        }
+
+        /// <summary>
+        /// Tells what shows the named property that it changed (the dialog's choices change the game's state).
+        /// </summary>
+        public void LastGameInfoChanged(string propertyName) => OnPropertyChanged(propertyName);
+
+        /// <summary>
+        /// Opens the dialog that gets the current PC game (download, launcher or the game's own path), over the
+        /// main window, with the game's launchers to choose from.
+        /// </summary>
+        private void PCGameDownloadChoice()
+        {
+            ViewModelLocator.PCGameDownloadChoiceVM.PlatformLists = CurrentGameInfo?.PlatformList ?? new List<OPGamePlatformInfo>();
+            var win = new PCGameDownloadChoiceWindow { Owner = Application.Current.MainWindow };
+            WindowManagementHelper.AddWin(win, WindowsResources.PCGameDownloadChoiceWin);
+            win.ShowDialog();
         }
 
         /// <summary>
@@ -80,6 +114,8 @@ namespace op.MVVM
         {
             ViewModelLocator.GameNodeVM.CurrentGameInfo = game;
             CurrentGameInfo = game;
+            var local = ViewModelLocator.LocalGameVM.GetLocalGameInfo(game.ID.ToString());
+            StartGameText = !string.IsNullOrWhiteSpace(local.Path) || local.RunPlat != PlatTypeEnum.None ? "启动游戏" : "获取游戏";
             m_ThumbnailIndex = 0;
             UpdateThumbnailPage();
             CurrentThumbnail = game.Thumbnails?.FirstOrDefault();

@@ -1,6 +1,7 @@
 using opaccelerlib;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
+using op.MVVM;
 using op.OPWIN;
 using op.UI;
 using op.UI.CustomControl;
@@ -42,6 +43,7 @@ namespace op.OPWIN
         public PCGameDownloadChoiceWindow()
         {
             InitializeComponent();
+            Loaded += (s, e) => ViewModelLocator.PCGameDownloadChoiceVM.WinLoadedCommand.Execute(this);
         }
     }
 

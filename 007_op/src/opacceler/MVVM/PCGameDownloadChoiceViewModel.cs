@@ -748,16 +748,10 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
 
                     if (result)
                     {
-                        string installConfigFile = UnZipPath + ifile + "\\op_install.json";
-                        if (File.Exists(installConfigFile))
+                        var shortcut = CommonHelper.Instance.GetInstallShortcut(UnZipPath + ifile);
+                        if (shortcut != null)
                         {
-                            JObject installConfig = JObject.Parse(File.ReadAllText(installConfigFile).Replace(".\\", "").Replace("\\", "\\\\"));
-                            string shortcutsName = installConfig["launcher"]["shortcuts_name"].ToString();
-                            string launcherPath = installConfig["launcher"]["path"].ToString();
-                            if (!string.IsNullOrWhiteSpace(shortcutsName) && !string.IsNullOrWhiteSpace(launcherPath))
-                            {
-                                CommonHelper.Instance.CreateDesktopShortcut(Path.GetFileNameWithoutExtension(shortcutsName), launcherPath, UnZipPath + ifile);
-                            }
+                            CommonHelper.Instance.CreateDesktopShortcut(Path.GetFileNameWithoutExtension(shortcut.Value.Name), shortcut.Value.Path, UnZipPath + ifile);
                         }
                         UnZipMess = "安装成功！关闭本窗口后自动打开安装目录。";
                         Log.Warning("[" + ViewModelLocator.GameDetailVM.CurrentGameInfo.Name + "]安装成功！关闭本窗口后自动打开安装目录。", MethodBase.GetCurrentMethod().Name);

@@ -14,18 +14,22 @@ namespace opaccelerlib.OpLog.Model
     游戏搜索页,
     PC游戏详情页,
     安卓游戏详情页,
+    GameList,
   }
 
   public enum BIAreaType
   {
     游戏列表,
     游戏详情页,
+    All,
   }
 
   public enum BIShowWindowType
   {
     无,
     游戏节点选择弹窗,
+    FastGameWin,
+    noCache,
   }
 
   public enum BIControlType
@@ -33,6 +37,23 @@ namespace opaccelerlib.OpLog.Model
     游戏卡片,
     加速按钮,
     选择重新加载节点按钮,
+    ManualSetting,
+    OneClickDownload,
+    AllOptions,
+    IndependentGame,
+    TrialGameself,
+    EpicGames,
+    Origin,
+    Steam,
+    TrialSteam,
+    GOG,
+    UbisoftConnect,
+    PlayCover,
+    SelfPurchase,
+    NetEase,
+    Confirm,
+    OtherlauncherPath,
+    PlatformDownloadPath,
   }
 
   public enum BIControlFunType
@@ -40,6 +61,8 @@ namespace opaccelerlib.OpLog.Model
     Jump,
     加速按钮,
     重新加载按钮,
+    Download,
+    Copywriting,
   }
 
   /// The page a click leads to.
@@ -48,11 +71,13 @@ namespace opaccelerlib.OpLog.Model
     无,
     游戏详情页,
     重新加载节点选择列表的按钮,
+    GameOptWin,
   }
 
   public enum BIExposeSite
   {
     中部,
+    No,
   }
 
   public enum BIStartActionType
@@ -80,5 +105,30 @@ namespace opaccelerlib.OpLog.Model
     [Description("国外")] Abroad = 国外,
     [Description("国外")] Overseas = 国外,
     [Description("国外")] Oversea = 国外,
+  }
+
+  /// How a PC game was got: the publisher's own file or an imported one.
+  public enum BIGameAcquisition
+  {
+    官方直投,
+    ImportProject,
+  }
+
+  public enum BIInstallStatus
+  {
+    InstallStart,
+    InstallFail,
+    InstallSuccess,
+  }
+
+  public enum BIGameRunStatus
+  {
+    NotStart,
+    Error,
+  }
+
+  /// The settings a click changes (none of the clicks here names one).
+  public enum BIAppSettingConfigType
+  {
   }
 }

@@ -36,10 +36,13 @@ namespace opaccelerlib.OpLog.Model
     public string area { get; set; }
     public string remark { get; set; }
     public int game_id { get; set; }
+    /// The settings the click concerns, comma-separated.
+    public string setting_config { get; set; }
 
     public ClickButtonEvent(BIButtonExposeInfo exposeInfo, string link_page, string area_type, string expose_site, string expose_sort,
-      string game_name, string package_name, string terminal, string area, string remark, int game_id)
+      string game_name, string package_name, string terminal, string area, string remark, int game_id, params BIAppSettingConfigType[] settings)
     {
+      setting_config = string.Join(",", System.Linq.Enumerable.Select(settings, s => s.GetDescription()));
       opevent = "click_button";
       page = exposeInfo.Page.GetDescription();
       window_type = exposeInfo.WindowType.GetDescription();

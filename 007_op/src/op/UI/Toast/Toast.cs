@@ -1,3 +1,4 @@
+using opaccelerlib;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -9,12 +10,17 @@ namespace op.UI.Toast
 {
     /// <summary>
     /// A short notice shown over the middle of a window (the main window when none is given) that goes away
-    /// by itself. Call on the UI thread.
+    /// by itself. May be called from any thread: it shows on the UI thread.
     /// </summary>
     public static class Toast
     {
         public static void Show(string msg, Window owner, int ms = 2000)
         {
+            if (!DispatcherHelper.UIDispatcher.CheckAccess())
+            {
+                DispatcherHelper.UIDispatcher.BeginInvoke(() => Show(msg, owner, ms));
+                return;
+            }
             var popup = new Popup
             {
                 PlacementTarget = owner ?? Application.Current?.MainWindow,

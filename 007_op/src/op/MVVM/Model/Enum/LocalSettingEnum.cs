@@ -384,11 +384,21 @@ namespace op.MVVM.Model.Enum
         [Description("aivm_print_log")]
         aivm_print_log,
 
+        [Description("today_already_alert_count")]
+        today_already_alert_count,
+
+        /// <summary>
+        /// PC游戏与平台的下载目录；本地游戏设置（加游戏ID）
+        /// </summary>
+        [Description("pc_game_download_path")]
+        pc_game_download_path,
+        [Description("pc_plat_download_path")]
+        pc_plat_download_path,
         /// <summary>
         /// Last member has no trailing comma; add one before appending new keys.
         /// </summary>
-        [Description("today_already_alert_count")]
-        today_already_alert_count
+        [Description("local_game_config_")]
+        local_game_config
 
     }
 }

@@ -1,0 +1,18 @@
+using RestSharp;
+
+namespace opaccelerlib.NetService
+{
+  /// <summary>
+  /// The size of a file to download, asked with HEAD at its own address; 0 when unknown or unreachable.
+  /// </summary>
+  public class NetHeadRequst : OPNetBase
+  {
+    public long ContentLength => CurrentRespose?.ContentLength ?? 0;
+
+    public NetHeadRequst(string url)
+    {
+      Path = url;
+      Method = Method.Head;
+    }
+  }
+}
