@@ -1,7 +1,7 @@
 // Stand-in for Alampy.ManagedMmkv (the package wraps a native memory-mapped store and is not served here).
 // Each store is one JSON file under the folder given to Init; every call re-reads the file under an
-// exclusive lock, so processes that open the same store see each other's writes. The crypt key is accepted
-// and not applied.
+// exclusive lock, so processes that open the same store see each other's writes. The crypt key and the log
+// level are accepted and not applied.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,9 +10,9 @@ using Newtonsoft.Json;
 
 namespace Alampy.ManagedMmkv
 {
-    public enum MmkvMode { SingleProcess = 1, MultiProcess = 2 }
+    public enum MmkvMode { MultiProcess }
 
-    public enum MmkvLogLevel { Debug, Info, Warning, Error, None }
+    public enum MmkvLogLevel { Debug }
 
     public class Mmkv
     {
@@ -21,13 +21,13 @@ namespace Alampy.ManagedMmkv
 
         private Mmkv(string file) { _file = file; }
 
-        public static void Init(string rootPath, MmkvLogLevel logLevel = MmkvLogLevel.Info)
+        public static void Init(string rootPath, MmkvLogLevel logLevel = MmkvLogLevel.Debug)
         {
             Directory.CreateDirectory(rootPath);
             _root = rootPath;
         }
 
-        public static Mmkv Default(MmkvMode mode = MmkvMode.SingleProcess, string cryptKey = null)
+        public static Mmkv Default(MmkvMode mode, string cryptKey)
         {
             if (_root == null) throw new InvalidOperationException("Mmkv.Init must be called first");
             return new Mmkv(Path.Combine(_root, "mmkv.default.json"));

@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Text;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using ApiServer;
 using Microsoft.AspNetCore.Builder;
 
@@ -55,8 +56,7 @@ public class BisvrTests : IAsyncLifetime
         await _api.StopAsync();
 
         Assert.Equal(-1, Run("-c", Content).code);
-        Assert.Contains("bisvr send failed 1", Log());
-        Assert.Contains("bisvr  send failed", Log());
+        Assert.Equal(2, Regex.Count(Log(), "send failed"));
     }
 
     [Fact]
