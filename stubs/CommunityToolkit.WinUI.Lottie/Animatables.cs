@@ -45,13 +45,9 @@ public readonly record struct Rotation(double Degrees)
 public readonly record struct Enum<T>(T Value) where T : struct, IComparable;
 
 /// <summary>An immutable list compared item by item.</summary>
-public sealed class Sequence<T>(IEnumerable<T> items) : IEquatable<Sequence<T>>, IReadOnlyList<T>
+public sealed class Sequence<T>(IEnumerable<T> items) : IEquatable<Sequence<T>>, IEnumerable<T>
 {
     private readonly T[] _items = items.ToArray();
-
-    public T this[int index] => _items[index];
-
-    public int Count => _items.Length;
 
     public bool Equals(Sequence<T> other) => other is not null && _items.SequenceEqual(other._items);
 

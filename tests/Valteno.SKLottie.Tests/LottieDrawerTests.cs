@@ -147,6 +147,58 @@ public class LottieDrawerTests
     }
 
     [Fact]
+    public void Opacity_AppliesOnceToFillsStrokesAndSolidsInPreComps()
+    {
+        var half = new Animatable<Opacity>(new Opacity(0.5));
+        var shapes = new ShapeLayer
+        {
+            OutPoint = 60,
+            Transform = new Transform { Opacity = half },
+            Contents =
+            [
+                new Rectangle { Position = Point(30, 50), Size = Point(30, 30) }, Fill(Red),
+                new SolidColorStroke { Color = new(Blue), StrokeWidth = new(4) },
+            ],
+        };
+        var asset = new LayerCollectionAsset("comp", new LayerCollection(Solid(Blue, 20)));
+        var preComp = new PreCompLayer { RefId = "comp", OutPoint = 60, Transform = new Transform { Position = Point(60, 40), Opacity = half } };
+
+        var bitmap = Draw(Composition([asset], shapes, preComp));
+
+        Assert.InRange(bitmap.GetPixel(30, 50).Alpha, 126, 128);
+        Assert.InRange(bitmap.GetPixel(14, 50).Alpha, 126, 128);
+        Assert.InRange(bitmap.GetPixel(70, 50).Alpha, 126, 128);
+    }
+
+    [Fact]
+    public void AnimatedPath_KeepsItsOutlineWhenKeyFramesDifferInSegments()
+    {
+        var square = Polyline(true, new(20, 20), new(80, 20), new(80, 80), new(20, 80));
+        var triangle = Polyline(true, new(20, 20), new(80, 20), new(80, 80));
+        var path = new CommunityToolkit.WinUI.Lottie.LottieData.Path
+        {
+            Data = new(square, [new KeyFrame<PathGeometry>(0, square, null, null), new(10, triangle, null, null)]),
+        };
+
+        var bitmap = Draw(Composition(Shapes(path, new SolidColorStroke { Color = new(Blue), StrokeWidth = new(4) })), 10);
+
+        // The triangle's closing edge runs from (80, 80) back to (20, 20).
+        Assert.Equal(SKColors.Blue, bitmap.GetPixel(50, 50));
+    }
+
+    [Fact]
+    public void Polystar_SpreadsItsPointsRoundTheWholeCircle()
+    {
+        var polygon = new Polystar
+            { StarType = Polystar.PolyStarType.Polygon, Points = new(100), Position = Point(50, 50), OuterRadius = new(40) };
+
+        var bitmap = Draw(Composition(Shapes(polygon, Fill(Red))));
+
+        Assert.Equal(SKColors.Red, bitmap.GetPixel(31, 19));
+        Assert.Equal(0, bitmap.GetPixel(5, 5).Alpha);
+    }
+
+    [Fact]
     public void LinearGradient_BlendsAnimatedStops()
     {
         Sequence<GradientStop> Stops(Color color) => new([new ColorGradientStop(0, color), new ColorGradientStop(1, color)]);

@@ -23,13 +23,13 @@ public class SklAnimatablePathGeometry : SklAnimatable<SklPathGeometry>
             animatable.KeyFrames.Where(v => v.Value.BezierSegments.Count < maxCountOfSegments).ForEach(
                 v =>
                 {
-                    // Padding repeats the last segment's ControlPoint1 as a zero-length segment,
-                    // so the visible outline is unchanged. Last() throws on a frame with no
+                    // Padding repeats the last segment's end point (ControlPoint3) as a zero-length
+                    // segment, so the visible outline is unchanged. Last() throws on a frame with no
                     // segments.
                     var lastSegment = v.Value.BezierSegments.Last();
                     while (v.Value.BezierSegments.Count < maxCountOfSegments)
-                        v.Value.BezierSegments.Add(new BezierSegment(lastSegment.ControlPoint1,
-                            lastSegment.ControlPoint1, lastSegment.ControlPoint1, lastSegment.ControlPoint1));
+                        v.Value.BezierSegments.Add(new BezierSegment(lastSegment.ControlPoint3,
+                            lastSegment.ControlPoint3, lastSegment.ControlPoint3, lastSegment.ControlPoint3));
                 });
         }
     }

@@ -344,9 +344,10 @@ namespace Valteno.SKLottie.Drawer
             using (var paint = sklSolidLayer.SKPaint.Clone())
             {
                 var opacity = sklSolidLayer.SklTransform.Opacity.CurrentValue.Value;
-                // Alpha is rewritten only when the layer's own opacity differs from 1. For
-                // example, opacity 0.5, inherited 0.8 and color alpha 255 give (byte)102.
-                if (Math.Abs(opacity - 1d) > 0.0001d)
+                // Alpha is rewritten only when the layer's own opacity times the inherited one
+                // differs from 1. For example, opacity 0.5, inherited 0.8 and color alpha 255 give
+                // (byte)102.
+                if (Math.Abs(transformOpacity * opacity - 1d) > 0.0001d)
                 {
                     paint.Color = paint.Color.WithAlpha((byte)(transformOpacity * opacity * paint.Color.Alpha));
                 }
@@ -672,9 +673,6 @@ namespace Valteno.SKLottie.Drawer
                 return;
             }
 
-            // The group opacity is multiplied in again here. A group at 0.5 therefore fills at 0.5
-            // but strokes at 0.25.
-            transformOpacity *= sklShapeGroup.SklTransform.Opacity.CurrentValue.Value;
             if (transformOpacity == 0)
             {
                 return;
