@@ -16,6 +16,27 @@ namespace AivmLib
         public static string AdbPath => Path.Combine(AppContext.BaseDirectory, "adb.exe");
 
         /// <summary>
+        /// Runs adb with the arguments against the VM and gives what it printed: "" when the client's adb is not there
+        /// or fails.
+        /// </summary>
+        public string Run(string args)
+        {
+            if (!File.Exists(AdbPath)) return "";
+            try
+            {
+                using var adb = Process.Start(new ProcessStartInfo(AdbPath, args) { CreateNoWindow = true, UseShellExecute = false, RedirectStandardOutput = true });
+                var output = adb.StandardOutput.ReadToEnd();
+                adb.WaitForExit(10000);
+                return output;
+            }
+            catch (Exception ex)
+            {
+                Log.Error(ex, "adb " + args);
+                return "";
+            }
+        }
+
+        /// <summary>
         /// Stops the debug bridge's server ("adb kill-server"), so that it holds no file of the VM or the install
         /// folder open; nothing to do when the client's adb is not there.
         /// </summary>

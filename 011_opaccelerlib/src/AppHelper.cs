@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Threading.Tasks;
 using opaccelerlib.NetService;
 
 namespace opaccelerlib
@@ -34,6 +35,28 @@ namespace opaccelerlib
     public static string GetProductName()
     {
       return Assembly.GetEntryAssembly()?.GetCustomAttribute<AssemblyProductAttribute>()?.Product ?? "";
+    }
+
+    /// The developers' mode (more logging, the flow figures on the acceleration panel): environment OP_SUPER_MODE=1.
+    public static bool IsSuperMode => Environment.GetEnvironmentVariable("OP_SUPER_MODE") == "1";
+
+    private static string deviceId;
+
+    /// This installation's ID, made once and kept in the settings store; cache false reads the store again.
+    public static Task<string> GetDeviceIdAsync(bool cache = true)
+    {
+      return Task.Run(() =>
+      {
+        if (cache && deviceId != null)
+          return deviceId;
+        var id = OPNetGlobalSetting.MK?.GetStringOrDefault("device_id", null);
+        if (string.IsNullOrEmpty(id))
+        {
+          id = Guid.NewGuid().ToString("N");
+          OPNetGlobalSetting.MK?.Set("device_id", id);
+        }
+        return deviceId = id;
+      });
     }
 
     /// The channel of the latest install (after ChannelMapUtil's mapping).

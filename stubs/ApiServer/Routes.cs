@@ -33,6 +33,15 @@ namespace ApiServer
                 return areas == null ? Answer(0, $"no nodes for {pkg}") : Answer(1, "ok", areas.DeepClone());
             });
 
+            // Nodes of one area of a PC game, {"id", "area"}: the "pcnodes" entry of that game id and area
+            // ({"dlNode", "cfNode", "siNode", "nodes"}).
+            app.MapPost("/pcapi/dradevo_pc/game/pc/area/node", async (HttpRequest req) =>
+            {
+                var body = await JsonNode.ParseAsync(req.Body);
+                var nodes = store.Read()["pcnodes"]?[$"{(int?)body?["id"]}"]?[(string)body?["area"] ?? ""];
+                return nodes == null ? Answer(0, $"no nodes for game {body?["id"]} in {body?["area"]}") : Answer(1, "ok", nodes.DeepClone());
+            });
+
             // Local games, form fields shortcut ("a,b") and platforms: the "games" whose shortcut was sent.
             app.MapPost("/pcapi/game/game/list/local", async (HttpRequest req) =>
             {

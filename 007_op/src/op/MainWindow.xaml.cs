@@ -30,9 +30,12 @@ namespace op
             [MainPage.PCGameDetailPage] = "GameDetailPage",
         };
 
+        public static MainWindow Instance { get; private set; }
+
         public MainWindow()
         {
             InitializeComponent();
+            Instance = this;
             Application.Current.MainWindow = this;
             Title = AppHelper.GetProductName();
             DataContext = ViewModelLocator.MainWinVM;

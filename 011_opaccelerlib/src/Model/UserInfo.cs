@@ -7,5 +7,11 @@ namespace opaccelerlib.Model
   {
     [JsonProperty(PropertyName = "rid")]
     public int Rid { get; set; }
+    /// 4 for a VIP user.
+    [JsonProperty(PropertyName = "flag")]
+    public int Flag { get; set; }
+    /// 1 once the user's real name is verified (as an adult).
+    [JsonProperty(PropertyName = "isAdult")]
+    public int IsAdult { get; set; }
   }
 }

@@ -33,11 +33,22 @@ namespace opaccelerlib.OpLog
       }
     }
 
-    /// Posts one event of the user (null when nobody is signed in) without waiting; a failure is only logged.
-    public static void PostOpLog(VoEvent evt, UserInfo user)
+    /// Posts one event of the user (null when nobody is signed in); a failure is only logged. With wait the call
+    /// returns once the post is answered; with logLocal the body also goes to the client's log.
+    public static void PostOpLog(VoEvent evt, UserInfo user, bool wait = false, bool logLocal = false)
     {
-      var body = new VoRequestBody { events = new List<VoEvent> { evt }, rid = user?.Rid };
-      _ = PostAndLogAsync(SerializationHelper.GetSerialization(body, Formatting.None));
+      PostOpLogs(new List<VoEvent> { evt }, user, wait, logLocal);
+    }
+
+    /// Posts the events in one body, as PostOpLog does one.
+    public static void PostOpLogs(List<VoEvent> events, UserInfo user, bool wait = false, bool logLocal = false)
+    {
+      var json = SerializationHelper.GetSerialization(new VoRequestBody { events = events, rid = user?.Rid }, Formatting.None);
+      if (logLocal)
+        Log.Information("BI " + json);
+      var post = PostAndLogAsync(json);
+      if (wait)
+        post.GetAwaiter().GetResult();
     }
 
     private static async Task PostAndLogAsync(string json)

@@ -1,7 +1,13 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using op.MVVM.Model;
+using op.MVVM.Model.Enum;
+using op.OPWIN;
+using op.UI.Converter;
+using opaccelerlib;
 using opaccelerlib.NetService;
 using opaccelerlib.NetService.Model;
+using opaccelerlib.OpLog.Model;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -52,10 +58,97 @@ namespace op.MVVM
         public ICommand ThumbnailPageDwnCommand { get; }
         public ICommand ThumbnailPageUpCommand { get; }
 
+        /// <summary>
+        /// The accelerate button: a PC game starts at once, an Android game gets its node picked first.
+        /// </summary>
+        public ICommand GameAccCommand { get; }
+
+        /// <summary>
+        /// Opens the node window of the page's game ("android"); a PC game's node is chosen at each start instead.
+        /// </summary>
+        public ICommand SelectGameAreaNodeCommand { get; }
+
+        /// <summary>
+        /// How the acceleration about to start was asked for, for its BI events.
+        /// </summary>
+        public BIContextEntity CurrentAccBIContext { get; set; }
+
+        /// <summary>
+        /// The game the detail page shows.
+        /// </summary>
+        public OPGameInfo LastGameInfo => CurrentGameInfo;
+
+        public LocalGameInfo LocalGameInfo => ViewModelLocator.LocalGameVM.GetLocalGameInfo(CurrentGameInfo?.ID.ToString());
+
+        /// <summary>
+        /// Whether the page's Android game is installed in the VM.
+        /// </summary>
+        public bool AndroidGameExist => ViewModelLocator.AivmVM.AppExists(CurrentGameInfo?.PackageName);
+
         public GameDetailViewModel()
         {
             ThumbnailPageDwnCommand = new RelayCommand(() => MoveThumbnailPage(ThumbnailPageSize));
             ThumbnailPageUpCommand = new RelayCommand(() => MoveThumbnailPage(-ThumbnailPageSize));
+            GameAccCommand = new RelayCommand(GameAcc);
+            SelectGameAreaNodeCommand = new RelayCommand<string>(SelectGameAreaNode);
+        }
+
+        private async void GameAcc()
+        {
+            CurrentAccBIContext = new BIContextEntity
+            {
+                AreaType = BIAreaType.游戏详情页,
+                StartActionType = BIStartActionType.手动加速,
+                ExposeString = ExposeSite,
+                ContorlType = BIControlType.加速按钮,
+                CurrentAppPage = new BIPageTypeConverter().CurrentClientPageConverter(ViewModelLocator.MainWinVM.CurrentPage)
+            };
+            if (CurrentGameInfo?.GameDevice != 0)
+            {
+                SelectGameAreaNode("android");
+                return;
+            }
+            if (ViewModelLocator.AccServiceVM.GameAccStatus == AccStatus.RUNNING)
+            {
+                if (await ViewModelLocator.MsgVM.ShowMsgWinAsync("游戏加速中切换游戏加速可能导致当前游戏断线") == MessageBoxResult.Cancel) return;
+                ViewModelLocator.AccServiceVM.Stop(false);
+            }
+            ViewModelLocator.AccServiceVM.Start(CurrentGameInfo, AccDeviceType.pc);
+        }
+
+        private void SelectGameAreaNode(string device)
+        {
+            if (device != "android" || CurrentGameInfo == null)
+                return;
+            var vm = new OPGameNodeSelectViewModel { ExposeSite = ExposeSite };
+            var win = new OPGameNodeSelectWindow { DataContext = vm, Owner = MainWindow.Instance };
+            win.Loaded += (s, e) => vm.WinLoadedCommand.Execute(null);
+            WindowManagementHelper.AddWin(win, WindowsResources.OPGameNodeSelectWin);
+            win.ShowDialog();
+        }
+
+        /// <summary>
+        /// Accelerates the Android game through the node (with its download and login nodes) and starts the game in
+        /// the VM once accelerated; a re-acceleration leaves the running game as it is.
+        /// </summary>
+        public Task AndroidGameRun(OPGameInfo game, bool isReAcc, GameNodeInfo node = null, GameNodeInfo dlNode = null, GameNodeInfo siNode = null)
+        {
+            ViewModelLocator.AccServiceVM.OPStart(game, !isReAcc, node, dlNode, siNode, ok =>
+            {
+                if (ok) _ = ViewModelLocator.AivmVM.StartApp(game.PackageName);
+            });
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Starts the page's Android game in the VM without acceleration; a re-acceleration starts it anew.
+        /// </summary>
+        public async Task OnlyRunGame(bool isReAcc)
+        {
+            var pkg = CurrentGameInfo?.PackageName;
+            if (isReAcc)
+                ViewModelLocator.AivmVM.StopApp(pkg);
+            await ViewModelLocator.AivmVM.StartApp(pkg);
         }
 
         /// <summary>

@@ -1,6 +1,10 @@
 using op.MVVM.Model;
+using opaccelerlib;
+using opaccelerlib.Extension;
 using opaccelerlib.NetService;
 using opaccelerlib.NetService.Model;
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace op.MVVM
@@ -31,6 +35,56 @@ namespace op.MVVM
                     return new GameOPNodeTaskInfo { IsSuccess = false, Msg = req.OPRes.Msg };
                 return new GameOPNodeTaskInfo { IsSuccess = true, VipNodes = req.NodesRes?.VipNodes, CommonNodes = req.NodesRes?.CommonNodes };
             });
+        }
+
+        /// <summary>
+        /// The nodes of one area of a PC game from the API server, as GetOPGameNodes does for Android games.
+        /// </summary>
+        public Task<PCGameNodeTaskInfo> GetPcGameNodes(OPGameInfo game, string area)
+        {
+            return Task.Run(() =>
+            {
+                var req = new NetGetPcGameNodes(game.ID, area);
+                req.Fire();
+                if (req.OPRes == null)
+                    return new PCGameNodeTaskInfo { Msg = "网络连接失败，请稍后重试" };
+                var res = req.NodesRes;
+                if (req.OPRes.Code != 1 || res == null)
+                    return new PCGameNodeTaskInfo { Msg = req.OPRes.Msg };
+                return new PCGameNodeTaskInfo { IsSuccess = true, DLNode = res.DLNode, CFNode = res.CFNode, SINode = res.SINode, Nodes = res.Nodes ?? new List<GameNodeInfo>() };
+            });
+        }
+
+        /// <summary>
+        /// Measures the nodes from here, all at once (a TCP connect to each node's port): with reachableOnly the
+        /// unreachable ones are left out. Every node serves both acceleration modes.
+        /// </summary>
+        public List<LocalGameNode> GetLocalNode(List<GameNodeInfo> nodes, int accModeType, bool reachableOnly)
+        {
+            var ping = new PingHelper();
+            var measured = nodes.AsParallel().AsOrdered().Select(n =>
+            {
+                var delay = ping.GetPing(n.IP, "443", n.Port.ToString(), 2, 1000, PingProtocol.Tcp).Average;
+                return new LocalGameNode { GameNodeInfo = n, Delay = delay, TotalDelay = delay < 0 ? long.MaxValue : delay + n.Delay, Server = n.RegionReal };
+            }).ToList();
+            return reachableOnly ? measured.FindAll(x => x.Delay >= 0) : measured;
+        }
+
+        public void SetPcGameLastNode(OPGameInfo game, string ip, string area, string nodeId)
+        {
+            OPNetGlobalSetting.MK?.Set($"pc_last_node_{game.ID}", new PCHistoryNodeInfo { IP = ip, Area = area, GameNodeID = nodeId }.GetSerialization());
+        }
+
+        /// The node the PC game was last accelerated through, null when none was kept.
+        public PCHistoryNodeInfo GetPcGameLastNode(OPGameInfo game) => Read<PCHistoryNodeInfo>($"pc_last_node_{game?.ID}");
+
+        /// The node the Android game was last accelerated through, null when none was kept.
+        public OPHistoryNodeInfo GetOPGameLastNode(OPGameInfo game) => Read<OPHistoryNodeInfo>($"op_last_node_{game?.ID}");
+
+        private static T Read<T>(string key)
+        {
+            var json = OPNetGlobalSetting.MK?.GetStringOrDefault(key, null);
+            return string.IsNullOrEmpty(json) ? default : SerializationHelper.ScriptDeserialize<T>(json);
         }
     }
 }

@@ -8,16 +8,68 @@ using opaccelerlib.OpLog;
 using opaccelerlib.OpLog.Model;
 using Serilog;
 using System;
+using System.Collections.Generic;
 using System.Windows.Input;
+using opaccelerlib;
+using opaccelerlib.NetService;
 
 namespace op.MVVM
 {
     /// <summary>
-    /// The user's side of the game cards: a card click opens the game's detail page.
+    /// The user's side of the games: a card click opens the game's detail page; the games played here, most recent
+    /// first, and the user's setting of each game, kept in the settings store.
     /// </summary>
     public class LocalGameViewModel
     {
+        private const string InfosKey = "local_game_info", GamesKey = "local_games";
+        private Dictionary<string, LocalGameInfo> m_Infos;
+        private List<OPGameBaseInfo> m_Games;
+
         public ICommand HomePageGameCardJumpGameInfoCommand { get; }
+
+        public List<OPGameBaseInfo> LocalGameInfoSource => m_Games ??= Read<List<OPGameBaseInfo>>(GamesKey);
+
+        private Dictionary<string, LocalGameInfo> Infos => m_Infos ??= Read<Dictionary<string, LocalGameInfo>>(InfosKey);
+
+        /// The setting of the game with that ID; a game not set yet gets defaults, kept from then on.
+        public LocalGameInfo GetLocalGameInfo(string id)
+        {
+            lock (this)
+            {
+                if (!Infos.TryGetValue(id ?? "", out var info))
+                    Infos[id ?? ""] = info = new LocalGameInfo { ID = id };
+                return info;
+            }
+        }
+
+        /// Stores the setting (with those of every other game).
+        public void SetLocalGameConfig(LocalGameInfo info)
+        {
+            lock (this)
+            {
+                Infos[info.ID ?? ""] = info;
+                OPNetGlobalSetting.MK?.Set(InfosKey, Infos.GetSerialization());
+            }
+        }
+
+        /// Puts the game at that place of the played games (moving it there if it was listed) and stores the list,
+        /// with the games' settings.
+        public void InsertLocalGameInfo(OPGameInfo game, int index)
+        {
+            lock (this)
+            {
+                LocalGameInfoSource.RemoveAll(g => g.ID == game.ID);
+                LocalGameInfoSource.Insert(Math.Min(index, LocalGameInfoSource.Count), game);
+                OPNetGlobalSetting.MK?.Set(GamesKey, LocalGameInfoSource.GetSerialization());
+                SetLocalGameConfig(GetLocalGameInfo(game.ID.ToString()));
+            }
+        }
+
+        private static T Read<T>(string key) where T : new()
+        {
+            var json = OPNetGlobalSetting.MK?.GetStringOrDefault(key, null);
+            return string.IsNullOrEmpty(json) ? new T() : SerializationHelper.ScriptDeserialize<T>(json);
+        }
 
         public LocalGameViewModel()
         {

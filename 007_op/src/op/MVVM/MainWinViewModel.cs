@@ -27,5 +27,13 @@ namespace op.MVVM
         {
             MainPageJumpCommand = new RelayCommand<MainPage>(page => CurrentPage = page);
         }
+
+        /// <summary>
+        /// Shows the page; with detail, the game detail page of that page's kind of game (Android or PC).
+        /// </summary>
+        public void MainPageJump(MainPage page, bool detail = false)
+        {
+            CurrentPage = !detail ? page : page == MainPage.AndroidGamePage ? MainPage.GameDetailPage : MainPage.PCGameDetailPage;
+        }
     }
 }

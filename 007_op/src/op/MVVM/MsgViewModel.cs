@@ -1,3 +1,4 @@
+using op.MVVM.Model.Enum;
 using op.OPMessageBox;
 using opaccelerlib;
 using System;
@@ -21,7 +22,8 @@ namespace op.MVVM
         /// answer once it closes, after running that answer's action; closing the window counts as Cancel.
         /// </summary>
         public Task<MessageBoxResult> ShowMsgWinAsync(string msg, string subMsg = "", string title = "提示", bool showCancel = true,
-            string okText = "确定", string cancelText = "取消", Action okAction = null, Action cancelAction = null)
+            string okText = "确定", string cancelText = "取消", Action okAction = null, Action cancelAction = null,
+            MsgBoxMsgType type = MsgBoxMsgType.normal)
         {
             var answer = new TaskCompletionSource<MessageBoxResult>();
             DispatcherHelper.CheckBeginInvokeOnUI(() =>

@@ -206,8 +206,8 @@ namespace op.MVVM
                     ContorlType = BIControlType.加速按钮,
                     CurrentAppPage = new op.UI.Converter.BIPageTypeConverter().CurrentClientPageConverter(ViewModelLocator.MainWinVM.CurrentPage)
                 };
-                // Calls SetCurrentGameInfo with the game and exposure site before launch.
-                if (ViewModelLocator.MainWinVM.CurrentPage != MainPage.PCGameDetailPage || ViewModelLocator.MainWinVM.CurrentPage != MainPage.GameDetailPage)
+                // Off the detail pages, SetCurrentGameInfo is called with the game and exposure site before launch.
+                if (ViewModelLocator.MainWinVM.CurrentPage != MainPage.PCGameDetailPage && ViewModelLocator.MainWinVM.CurrentPage != MainPage.GameDetailPage)
                 {
                     ViewModelLocator.GameDetailVM.SetCurrentGameInfo(CurrentOPGameInfo, ExposeSite);
                 }

@@ -1,4 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
+using op.MVVM.Model.Enum;
 using opaccelerlib.Model;
 
 namespace op.MVVM
@@ -15,6 +16,17 @@ namespace op.MVVM
         {
             get => _UserInfo;
             set => SetProperty(ref _UserInfo, value, nameof(UserInfo));
+        }
+
+        public AccountState LoginState => UserInfo == null ? AccountState.NotLogged : AccountState.Logged;
+
+        /// <summary>
+        /// Whether a user is signed in and has a verified real name; if not, msg says which is missing.
+        /// </summary>
+        public bool CheckUserRealAuth(out string msg)
+        {
+            msg = UserInfo == null ? "用户未登录" : UserInfo.IsAdult != 1 ? "用户未实名" : "";
+            return msg == "";
         }
     }
 }

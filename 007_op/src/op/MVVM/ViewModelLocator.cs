@@ -1,3 +1,5 @@
+using opacceler.MVVM;
+
 namespace op.MVVM
 {
     /// <summary>
@@ -12,5 +14,8 @@ namespace op.MVVM
         public static GameNodeViewModel GameNodeVM { get; } = new GameNodeViewModel();
         public static MsgViewModel MsgVM { get; } = new MsgViewModel();
         public static UserInfoViewModel UserInfoVM { get; } = new UserInfoViewModel();
+        public static OPAccServiceViewModel AccServiceVM { get; } = new OPAccServiceViewModel();
+        public static AivmViewModel AivmVM { get; } = new AivmViewModel();
+        public static AppSettingViewModel AppSettingVM { get; } = new AppSettingViewModel();
     }
 }

@@ -17,13 +17,11 @@ using System.Diagnostics;
 using op.Extension;
 using System.Threading;
 using System.Threading.Tasks;
-using opaccelerlib.FileSystem.Model;
 using op.AcceleService.Model;
 using System.Linq;
 using opaccelerlib.HostFileEditor;
 using opaccelerlib.NetService;
 using opaccelerlib.Extension;
-using opaccelerlib.OpLog.Message;
 using Serilog;
 using System.Runtime.Versioning;
 using System.Diagnostics.CodeAnalysis;
@@ -194,9 +192,8 @@ namespace opacceler.MVVM
                             await ViewModelLocator.MsgVM.ShowMsgWinAsync(e.Message, "", "提示", true, "打开日志目录", "取消",
                                 () =>
                                 {
-                                    // The logs path is relative to the current working directory,
-                                    // not to the executable location.
-                                    var current_log_path = System.IO.Directory.GetCurrentDirectory() + "\\logs\\";
+                                    // The folder the client logs to (App.Main).
+                                    var current_log_path = System.IO.Path.Combine(AppHelper.GetConfigPath(), "logs");
                                     Process.Start(new ProcessStartInfo($"\"{current_log_path}\"") { UseShellExecute = true });
                                 })
                                 .ConfigureAwait(false);

@@ -18,7 +18,7 @@ namespace opacceler.MVVM
         /// CurrentNodeInfo. Returns false when the fetch fails, no nodes come back, or anything
         /// throws.
         /// </summary>
-        private async Task<bool> StartAcceleratorGetNode(bool random_select_node = false)
+        private async Task<bool> RefreshGameNode(bool random_select_node = false)
         {
             try
             {

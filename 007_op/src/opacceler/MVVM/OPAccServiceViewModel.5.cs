@@ -1,10 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using op.Extensions;
 using op.MVVM;
-using op.MVVM.Extensions;
 using op.MVVM.Model;
-using opacceler.Properties;
 using opaccelerlib;
 using opaccelerlib.NetService;
 using opaccelerlib.NetService.Model;
@@ -14,9 +11,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
-using WindowsFirewallHelper;
 using static opacceler.MVVM.OPAccServiceViewModel;
-using op.OPWindows.Dialogs;
 using System.Runtime.Versioning;
 
 namespace opacceler.MVVM
@@ -29,6 +24,8 @@ namespace opacceler.MVVM
         /// </summary>
         /// <param name="accSuccess">加速是否成功</param>
         public delegate void AccEndDelegate(bool accSuccess);
+
+        private void WebHookChecked(object check) => OpenSiteAcc();
 
         /// <summary>
         /// 开启站点加速

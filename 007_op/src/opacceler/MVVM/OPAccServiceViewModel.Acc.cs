@@ -15,12 +15,10 @@ using op.AcceleService;
 using op.AcceleService.Event;
 using op.AcceleService.Model;
 using op.Extension;
-using op.GameBox;
-using op.GameBox.Controls;
+using op;
 using op.MVVM;
 using op.MVVM.Model;
 using op.MVVM.Model.Enum;
-using op.MVVM.Tool;
 using opaccelerlib;
 using opaccelerlib.DnsProxy.Model;
 using opaccelerlib.Extension;
@@ -37,6 +35,11 @@ namespace opacceler.MVVM;
 
 public partial class OPAccServiceViewModel
 {
+    /// <summary>
+    /// Runs the start sequence to its end on the calling thread (a worker: Start and Breaker call it).
+    /// </summary>
+    private void StartAccService() => AccStartV2().GetAwaiter().GetResult();
+
     /// <summary>
     /// Runs the whole start sequence for CurrentAccGame and reports progress through SendMsg at 15,
     /// 20, 30, 40, 50, 60, 70 and 100. Every early exit stops acceleration with an AppErrInfo and
@@ -681,14 +684,14 @@ public partial class OPAccServiceViewModel
                     }
                     else
                     {
-                        // When the first common major node has a proxy list, the lowest TotalDelay
+                        // When the chosen major node has a proxy list, the lowest TotalDelay
                         // candidate is used instead of the node's own address. For example, delays
                         // of 80, 35 and 120 select the candidate with 35.
-                        if (op_node_task.CommonNodes.MajorNodes.First()?.ProxyList?.Any() == true)
+                        if (node.ProxyList?.Any() == true)
                         {
                             Log.Debug("find proxy list node");
                             localGameNodeList = ViewModelLocator.GameNodeVM.GetLocalNode(
-                                op_node_task.CommonNodes.MajorNodes.First().ProxyList,
+                                node.ProxyList,
                                 (int)CurrentAccMode.Type, false);
                             fastest_node = localGameNodeList.OrderBy(x => x.TotalDelay).First();
                             CurrentNodeInfo = fastest_node.GameNodeInfo;
@@ -1376,7 +1379,7 @@ public partial class OPAccServiceViewModel
                                         new NetAlllocationdelay(CurrentAccGame.PackageName,
                                             opnode?.GameNode.ID,
                                             $"{opnode?.GameNode.IP}:{opnode?.GameNode.Port}", opnode.GameNode.IP,
-                                            opnode.Delay, 0).Fire();
+                                            0, opnode.Delay).Fire();
                                     }
 
                                     PingNodeTimer.Start();
@@ -1389,7 +1392,7 @@ public partial class OPAccServiceViewModel
                                     new NetAlllocationdelay(CurrentAccGame.PackageName,
                                         opnode?.GameNode.ID,
                                         $"{opnode?.GameNode.IP}:{opnode?.GameNode.Port}", opnode.GameNode.IP,
-                                        opnode.Delay, ip).Fire();
+                                        ip, opnode.Delay).Fire();
                                 }
 
                                 PingNodeTimer.Start();
@@ -1418,14 +1421,16 @@ public partial class OPAccServiceViewModel
                         var endWT = DateTime.Now;
                         // On a failed ping, the wall-clock time the call took is reported as the
                         // delay, so a timeout shows up as a large value rather than 0.
+                        long delay;
                         if (reply.Status == IPStatus.Success)
                         {
-                            CurrentDelay = reply.RoundtripTime;
+                            delay = reply.RoundtripTime;
                         }
                         else
                         {
-                            CurrentDelay = (int)(endWT - sartWT).TotalMilliseconds;
+                            delay = (int)(endWT - sartWT).TotalMilliseconds;
                         }
+                        CurrentDelay = $"{delay}ms";
 
                         Log.Logger.Information($"ping {ping_str} -> {CurrentDelay} ");
                         if (CurrentAccGame != null)
@@ -1434,7 +1439,7 @@ public partial class OPAccServiceViewModel
                             new NetAlllocationdelay(CurrentAccGame.PackageName,
                                 opnode?.GameNode.ID,
                                 $"{opnode?.GameNode.IP}:{opnode?.GameNode.Port}", opnode.GameNode.IP,
-                                opnode.Delay, CurrentDelay).Fire();
+                                delay, opnode.Delay).Fire();
                         }
 
                         PingNodeTimer.Start();
@@ -1516,8 +1521,9 @@ public partial class OPAccServiceViewModel
                         }
 
                         checkGameTimes++;
-                        if ((VisualTreeHelper.GetChild(MainWindow.Instance, 0) as ContentPresenter)!.Content is
-                            Meet)
+                        // The window's tree is read on its own thread; this timer runs on a worker.
+                        if (MainWindow.Instance.Dispatcher.Invoke(() =>
+                                (VisualTreeHelper.GetChild(MainWindow.Instance, 0) as ContentPresenter)?.Content is Meet))
                         {
                             // The status is set to 2 first and raised to 1 only if a fresh detail
                             // fetch returns code 1.
@@ -1534,6 +1540,8 @@ public partial class OPAccServiceViewModel
                     };
                     GameStartTimer.Start();
                     Log.Debug("current game check flow start");
+                    // Heartbeat, flow and game-start reports on the timers built above.
+                    PingNodeRstfulAPI(currentAccBIContext, biExposeSite, biAppPage, biAreaType);
                 }
 
                 IsSuperModel = AppHelper.IsSuperMode;

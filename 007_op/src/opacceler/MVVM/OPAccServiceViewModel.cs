@@ -10,10 +10,7 @@ using op.MVVM;
 using op.MVVM.Model;
 using op.MVVM.Model.Enum;
 using opaccelerlib;
-using opaccelerlib.accproto;
-using opaccelerlib.Converters;
 using opaccelerlib.Extension;
-using opaccelerlib.NetService.Api;
 using opaccelerlib.NetService.Enum;
 using opaccelerlib.NetService.Model;
 using opaccelerlib.OpLog;
@@ -32,8 +29,6 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Wpf.Ui.Extensions;
-using static opaccelerlib.NetConfigEntityModel;
 
 namespace opacceler.MVVM
 {
@@ -209,7 +204,6 @@ namespace opacceler.MVVM
             set { SetProperty(ref _OpenWebHook, value); }
         }
 
-        public delegate void AccEndDelegate(GameAccEndEventArgs e);
         public AccEndDelegate AccEndEvent;
         private bool _PriorityHistoryNode;
         public bool PriorityHistoryNode

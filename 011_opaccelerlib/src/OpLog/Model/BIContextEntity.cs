@@ -6,6 +6,8 @@ namespace opaccelerlib.OpLog.Model
     public BIAreaType AreaType { get; set; }
     public BIStartActionType StartActionType { get; set; }
     public string ExposeString { get; set; }
+    /// Where the start was exposed, when ExposeString is blank.
+    public BIExposeSite ExposeSite { get; set; }
     public BIControlType ContorlType { get; set; }
     public BIAppPage CurrentAppPage { get; set; }
   }

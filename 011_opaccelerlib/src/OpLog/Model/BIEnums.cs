@@ -14,18 +14,22 @@ namespace opaccelerlib.OpLog.Model
     游戏搜索页,
     PC游戏详情页,
     安卓游戏详情页,
+    GameGfx,
   }
 
   public enum BIAreaType
   {
     游戏列表,
     游戏详情页,
+    cloud,
   }
 
   public enum BIShowWindowType
   {
     无,
     游戏节点选择弹窗,
+    [Description("登录弹窗")] Login,
+    [Description("确定弹窗")] OKS,
   }
 
   public enum BIControlType
@@ -40,6 +44,7 @@ namespace opaccelerlib.OpLog.Model
     Jump,
     加速按钮,
     重新加载按钮,
+    ShowWindow,
   }
 
   /// The page a click leads to.
@@ -48,11 +53,13 @@ namespace opaccelerlib.OpLog.Model
     无,
     游戏详情页,
     重新加载节点选择列表的按钮,
+    [Description("游戏启动插件")] GameStartPlugin,
   }
 
   public enum BIExposeSite
   {
     中部,
+    游戏加速面板,
   }
 
   public enum BIStartActionType
@@ -80,5 +87,39 @@ namespace opaccelerlib.OpLog.Model
     [Description("国外")] Abroad = 国外,
     [Description("国外")] Overseas = 国外,
     [Description("国外")] Oversea = 国外,
+  }
+
+  public enum BIStartStatus
+  {
+    [Description("成功")] Success,
+    [Description("失败")] Fail,
+    [Description("加速成功")] AccSuccess,
+    [Description("加速失败")] AccFailed,
+    加速器参数缺失,
+  }
+
+  /// Whether a lookup came back empty: "否" when the game was found, "是" when not.
+  public enum BIIsResultNull
+  {
+    [Description("否")] No,
+    [Description("否")] Exist = No,
+    [Description("是")] Yes,
+    [Description("是")] NotExist = Yes,
+  }
+
+  /// When a started game was seen running: in which minute of the check, or not at all.
+  public enum BIGameStartSatusType
+  {
+    [Description("失败")] Fail = -1,
+    第1分钟,
+    第2分钟,
+    第3分钟,
+    第4分钟,
+    第5分钟,
+  }
+
+  /// App settings an event reports with a click.
+  public enum BIAppSettingConfigType
+  {
   }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using opaccelerlib.Extension;
 
 namespace opaccelerlib.OpLog.Model
@@ -36,9 +37,12 @@ namespace opaccelerlib.OpLog.Model
     public string area { get; set; }
     public string remark { get; set; }
     public int game_id { get; set; }
+    /// The app settings reported with the click, by their descriptions, comma-separated.
+    public string app_setting { get; set; }
 
     public ClickButtonEvent(BIButtonExposeInfo exposeInfo, string link_page, string area_type, string expose_site, string expose_sort,
-      string game_name, string package_name, string terminal, string area, string remark, int game_id)
+      string game_name, string package_name, string terminal, string area, string remark, int game_id,
+      BIAppSettingConfigType[] settings = null)
     {
       opevent = "click_button";
       page = exposeInfo.Page.GetDescription();
@@ -55,6 +59,7 @@ namespace opaccelerlib.OpLog.Model
       this.area = area;
       this.remark = remark;
       this.game_id = game_id;
+      app_setting = string.Join(",", (settings ?? []).Select(x => x.GetDescription()));
     }
   }
 }

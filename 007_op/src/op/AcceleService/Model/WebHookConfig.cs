@@ -1,4 +1,3 @@
-using op.VPNHelper;
 using Shadowsocks.Model;
 using shadowsocks_cssharp;
 using System;

@@ -7,6 +7,8 @@ namespace op.MVVM.Model.Enum;
 public enum MainPage
 {
     PCGamePage,
+    /// The start page.
+    HomePage = PCGamePage,
     PCGameAllPage,
     AndroidGamePage,
     GameSearchPage,
