@@ -4,6 +4,7 @@ using opaccelerlib;
 using opaccelerlib.Extension;
 using opaccelerlib.Model;
 using opaccelerlib.NetService;
+using opaccelerlib.NetService.Model;
 using opaccelerlib.OpLog;
 using opaccelerlib.OpLog.Model;
 using System.Text.Json.Nodes;
@@ -20,7 +21,9 @@ public class NetRequestTests : IAsyncLifetime
         File.WriteAllText(data, """
             {"areas": {"com.a": {"common": {"name": "Common", "s1": [{"server": "s-1", "proxys": {"id": "n1", "ip": "10.0.0.1", "port": 9001}}]},
                                  "vip": {"name": "VIP", "s2": [{"gameNode": "v-1", "proxyList": [{"id": "v1", "port": 9101}]}]}}},
-             "games": [{"name": "A", "shortcut": "A.lnk", "id": 1, "gameDevice": 0, "icon": "a.png", "thumbnails": ["a.png"]},
+             "games": [{"name": "A", "shortcut": "A.lnk", "id": 1, "gameDevice": 0, "icon": "a.png", "thumbnails": ["a.png"],
+                        "pcSpeedInfo": {"defSetting": "{\"pingType\":1,\"hosts\":[{\"domain\":\"a.com\",\"ip\":\"1.2.3.4\"}]}",
+                                        "accModes": [{"type": 1, "modeName": "web", "priorityLevel": 2}]}, "opSpeedInfo": {"accModes": []}},
                        {"name": "B", "shortcut": "B.lnk", "id": 2, "gameDevice": 1, "gameType": "RPG", "icon": "b.png"}]}
             """);
         Directory.CreateDirectory(Path.Combine(dir, "images"));
@@ -126,6 +129,31 @@ public class NetRequestTests : IAsyncLifetime
         var evt = posted["events"][0];
         Assert.Equal(("click_button", "PC游戏库", "1-2", "PC", "国外", 1),
             ((string)evt["opevent"], (string)evt["page"], (string)evt["expose_sort"], (string)evt["terminal"], (string)evt["area"], (int)evt["game_id"]));
+    }
+
+    [Fact]
+    public void AGameDetailOffersTheModesOfADeviceAndTheCustomSetting()
+    {
+        var req = new NetGameDetail(1);
+        req.Fire();
+        var game = req.GameInfo;
+
+        Assert.Equal(AccModeType.WEB, game.GetAccModes(AccDeviceType.PC).Single().Type);
+        Assert.Null(game.GetAccModes(AccDeviceType.android));
+        var setting = game.PCSpeedInfo.GetDefSetting();
+        Assert.Equal((1, "a.com", "1.2.3.4"), (setting.PingType, setting.Hosts.Single().Domain, setting.Hosts.Single().IP));
+        Assert.Null(new PCSpeedInfo().GetDefSetting());
+    }
+
+    [Fact]
+    public void EventsPostedWithWaitAreKeptWhenTheCallReturns()
+    {
+        OPLogHelper.PostOpLogs([new GameBeat(new BIGameAcc(null, null, "running", "Asia", true, "", 10, 60, 0), 120000),
+            new EndGameEvent("5", "1.2.3.4", "A", "com.a", "PC", "国内", "", 1)], new UserInfo { Rid = 3 }, true);
+
+        var posted = JsonNode.Parse(File.ReadAllText(_data))["bilog"][0];
+        Assert.Equal(("game_beat", "end_game", 3), ((string)posted["events"][0]["opevent"], (string)posted["events"][1]["opevent"], (int)posted["rid"]));
+        Assert.Equal("Asia", (string)posted["events"][0]["acc"]["area"]);
     }
 
     [Fact]
