@@ -1341,8 +1341,8 @@ public partial class OPAccServiceViewModel
                 TimeInfoTimer.Start();
                 var ping = new PingHelper();
                 PingNodeTimer = new System.Timers.Timer();
-                // The 1 ms interval makes ping rounds run back to back. The pace comes from the
-                // ping calls themselves, not from the timer.
+                // The 1 ms interval makes the first round run at once; for a PC game the
+                // heartbeat (PingNodeRstfulAPI) then sets the interval to two minutes.
                 PingNodeTimer.Interval = 1;
                 PingNodeTimer.AutoReset = false;
                 {
