@@ -18,9 +18,17 @@ namespace op.MVVM
         {
             get
             {
-                var path = OPNetGlobalSetting.MK?.GetStringOrDefault(LocalSettingEnum.vm_dowonload_path.GetDescription(), "");
+                var path = Get(LocalSettingEnum.vm_dowonload_path);
                 return string.IsNullOrWhiteSpace(path) ? Path.Combine(AppHelper.GetConfigPath(), "download") : path;
             }
         }
+
+        /// 1: a game starts on its last node while that is still offered.
+        public int AccNodeMode => int.TryParse(Get(LocalSettingEnum.acc_node_mode), out var mode) ? mode : 0;
+
+        /// Whether games' DNS lookups go to their own DNS servers through the node.
+        public bool RemoteDns => bool.TryParse(Get(LocalSettingEnum.remote_dns), out var on) && on;
+
+        private static string Get(LocalSettingEnum key) => OPNetGlobalSetting.MK?.GetStringOrDefault(key.GetDescription(), null);
     }
 }

@@ -18,12 +18,60 @@ using System.Windows.Input;
 namespace op.MVVM
 {
     /// <summary>
-    /// The user's side of the game cards: a card click opens the game's detail page. Also the user's games (those
-    /// given a way to start), each game's choice and the PC download folders, the last two in the settings store.
+    /// The user's side of the games: a card click opens the game's detail page; the games played here, most recent
+    /// first, the user's setting of each game and the PC download folders, kept in the settings store.
     /// </summary>
     public class LocalGameViewModel : ObservableObject
     {
+        private const string InfosKey = "local_game_info", GamesKey = "local_games";
+        private Dictionary<string, LocalGameInfo> m_Infos;
+        private List<OPGameBaseInfo> m_Games;
+
         public ICommand HomePageGameCardJumpGameInfoCommand { get; }
+
+        public List<OPGameBaseInfo> LocalGameInfoSource => m_Games ??= Read<List<OPGameBaseInfo>>(GamesKey);
+
+        private Dictionary<string, LocalGameInfo> Infos => m_Infos ??= Read<Dictionary<string, LocalGameInfo>>(InfosKey);
+
+        /// The setting of the game with that ID; a game not set yet gets defaults, kept from then on.
+        public LocalGameInfo GetLocalGameInfo(string id)
+        {
+            lock (this)
+            {
+                if (!Infos.TryGetValue(id ?? "", out var info))
+                    Infos[id ?? ""] = info = new LocalGameInfo { ID = id };
+                return info;
+            }
+        }
+
+        /// Stores the setting (with those of every other game).
+        public void SetLocalGameConfig(LocalGameInfo info)
+        {
+            lock (this)
+            {
+                Infos[info.ID ?? ""] = info;
+                OPNetGlobalSetting.MK?.Set(InfosKey, Infos.GetSerialization());
+            }
+        }
+
+        /// Puts the game at that place of the played games (moving it there if it was listed) and stores the list,
+        /// with the games' settings.
+        public void InsertLocalGameInfo(OPGameInfo game, int index)
+        {
+            lock (this)
+            {
+                LocalGameInfoSource.RemoveAll(g => g.ID == game.ID);
+                LocalGameInfoSource.Insert(Math.Min(index, LocalGameInfoSource.Count), game);
+                OPNetGlobalSetting.MK?.Set(GamesKey, LocalGameInfoSource.GetSerialization());
+                SetLocalGameConfig(GetLocalGameInfo(game.ID.ToString()));
+            }
+        }
+
+        private static T Read<T>(string key) where T : new()
+        {
+            var json = OPNetGlobalSetting.MK?.GetStringOrDefault(key, null);
+            return string.IsNullOrEmpty(json) ? new T() : SerializationHelper.ScriptDeserialize<T>(json);
+        }
 
         public LocalGameViewModel()
         {
@@ -65,34 +113,7 @@ namespace op.MVVM
             }
         }
 
-        public List<OPGameBaseInfo> LocalGameInfoSource { get; } = new List<OPGameBaseInfo>();
-
-        /// <summary>
-        /// Puts the game at index in the user's games (moving it when it is there); call GameInfoChanged after.
-        /// </summary>
-        public void InsertLocalGameInfo(OPGameInfo game, int index)
-        {
-            if (game == null)
-                return;
-            LocalGameInfoSource.RemoveAll(g => g.ID == game.ID);
-            LocalGameInfoSource.Insert(index, game);
-        }
-
         public void GameInfoChanged(string propertyName) => OnPropertyChanged(propertyName);
-
-        /// <summary>
-        /// The saved choice of the game with this ID, or an empty one.
-        /// </summary>
-        public LocalGameInfo GetLocalGameInfo(string id)
-        {
-            var json = OPNetGlobalSetting.MK?.GetStringOrDefault(LocalSettingEnum.local_game_config.GetDescription() + id, null);
-            return json == null ? new LocalGameInfo { ID = id } : SerializationHelper.ScriptDeserialize<LocalGameInfo>(json);
-        }
-
-        public void SetLocalGameConfig(LocalGameInfo info)
-        {
-            OPNetGlobalSetting.MK?.Set(LocalSettingEnum.local_game_config.GetDescription() + info.ID, SerializationHelper.GetSerialization(info, Formatting.None));
-        }
 
         public string GetPcGameDownloadPathConfig() => OPNetGlobalSetting.MK?.GetStringOrDefault(LocalSettingEnum.pc_game_download_path.GetDescription(), "");
 

@@ -16,6 +16,7 @@ namespace op.MVVM
         public static MsgViewModel MsgVM { get; } = new MsgViewModel();
         public static UserInfoViewModel UserInfoVM { get; } = new UserInfoViewModel();
         public static AppSettingViewModel AppSettingVM { get; } = new AppSettingViewModel();
+        public static AivmViewModel AivmVM { get; } = new AivmViewModel();
         public static OPAccServiceViewModel AccServiceVM { get; } = new OPAccServiceViewModel();
         public static InstallQueueViewModel InstallQueueVM { get; } = new InstallQueueViewModel();
         public static PcDownloadManagerViewModel PcDMVM { get; } = new PcDownloadManagerViewModel();

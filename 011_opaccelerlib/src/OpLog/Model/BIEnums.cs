@@ -15,6 +15,7 @@ namespace opaccelerlib.OpLog.Model
     PC游戏详情页,
     安卓游戏详情页,
     GameList,
+    GameGfx,
   }
 
   public enum BIAreaType
@@ -22,6 +23,7 @@ namespace opaccelerlib.OpLog.Model
     游戏列表,
     游戏详情页,
     All,
+    cloud,
   }
 
   public enum BIShowWindowType
@@ -30,6 +32,8 @@ namespace opaccelerlib.OpLog.Model
     游戏节点选择弹窗,
     FastGameWin,
     noCache,
+    [Description("登录弹窗")] Login,
+    [Description("确定弹窗")] OKS,
   }
 
   public enum BIControlType
@@ -63,6 +67,7 @@ namespace opaccelerlib.OpLog.Model
     重新加载按钮,
     Download,
     Copywriting,
+    ShowWindow,
   }
 
   /// The page a click leads to.
@@ -72,12 +77,14 @@ namespace opaccelerlib.OpLog.Model
     游戏详情页,
     重新加载节点选择列表的按钮,
     GameOptWin,
+    [Description("游戏启动插件")] GameStartPlugin,
   }
 
   public enum BIExposeSite
   {
     中部,
     No,
+    游戏加速面板,
   }
 
   public enum BIStartActionType
@@ -128,6 +135,36 @@ namespace opaccelerlib.OpLog.Model
   }
 
   /// The settings a click changes (none of the clicks here names one).
+  public enum BIStartStatus
+  {
+    [Description("成功")] Success,
+    [Description("失败")] Fail,
+    [Description("加速成功")] AccSuccess,
+    [Description("加速失败")] AccFailed,
+    加速器参数缺失,
+  }
+
+  /// Whether a lookup came back empty: "否" when the game was found, "是" when not.
+  public enum BIIsResultNull
+  {
+    [Description("否")] No,
+    [Description("否")] Exist = No,
+    [Description("是")] Yes,
+    [Description("是")] NotExist = Yes,
+  }
+
+  /// When a started game was seen running: in which minute of the check, or not at all.
+  public enum BIGameStartSatusType
+  {
+    [Description("失败")] Fail = -1,
+    第1分钟,
+    第2分钟,
+    第3分钟,
+    第4分钟,
+    第5分钟,
+  }
+
+  /// App settings an event reports with a click.
   public enum BIAppSettingConfigType
   {
   }

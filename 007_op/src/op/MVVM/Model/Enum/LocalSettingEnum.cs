@@ -384,11 +384,8 @@ namespace op.MVVM.Model.Enum
         [Description("aivm_print_log")]
         aivm_print_log,
 
-        [Description("today_already_alert_count")]
-        today_already_alert_count,
-
         /// <summary>
-        /// PC游戏与平台的下载目录；本地游戏设置（加游戏ID）
+        /// PC游戏与平台的下载目录
         /// </summary>
         [Description("pc_game_download_path")]
         pc_game_download_path,
@@ -397,8 +394,8 @@ namespace op.MVVM.Model.Enum
         /// <summary>
         /// Last member has no trailing comma; add one before appending new keys.
         /// </summary>
-        [Description("local_game_config_")]
-        local_game_config
+        [Description("today_already_alert_count")]
+        today_already_alert_count
 
     }
 }
