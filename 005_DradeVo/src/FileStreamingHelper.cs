@@ -95,7 +95,7 @@ namespace DradeVo
                 pi.IsUploading = 1;
                 pi.ExpStatus = 0;
                 Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(outputPath)));
-                var file = fs = new FileStream(outputPath, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
+                var file = fs = new FileStream(outputPath, FileMode.Append);
                 try
                 {
                     var watch = Stopwatch.StartNew();
