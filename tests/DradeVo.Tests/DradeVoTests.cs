@@ -39,8 +39,8 @@ public class DradeVoTests
     [Fact]
     public async Task Init_AnswersAndNotifiesTheClient()
     {
-        using var listener = new Listener();
         using var server = new Server();
+        using var listener = new Listener(server);
 
         var answer = await server.Post("init", null);
 
@@ -104,8 +104,8 @@ public class DradeVoTests
     [Fact]
     public async Task Watchdog_ReportsInterruptedUpload_NotFinishedOne()
     {
-        using var listener = new Listener();
         using var server = new Server();
+        using var listener = new Listener(server);
         await server.Post("json", List("Game1", B.Length));
 
         await server.Post("file", Upload("a.bin", A, Md5(A)));
