@@ -1,0 +1,132 @@
+// Stand-in for TraceEvent's kernel trace session (ETW), used off Windows: instead of the kernel's process
+// start/stop events it watches the process list and raises ProcessStart/ProcessStop for what came and went.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Microsoft.Diagnostics.Tracing.Parsers;
+using Microsoft.Diagnostics.Tracing.Parsers.Kernel;
+
+namespace Microsoft.Diagnostics.Tracing.Session
+{
+    public enum TraceEventSessionOptions
+    {
+        Create = 1,
+    }
+
+    public class TraceEventSession : IDisposable
+    {
+        public string SessionName { get; }
+        public ETWTraceEventSource Source { get; } = new ETWTraceEventSource();
+
+        public TraceEventSession(string sessionName, TraceEventSessionOptions options = TraceEventSessionOptions.Create)
+        {
+            SessionName = sessionName;
+        }
+
+        public bool EnableKernelProvider(KernelTraceEventParser.Keywords flags)
+        {
+            Source.Keywords |= flags;
+            return true;
+        }
+
+        public void Dispose() => Source.Dispose();
+    }
+}
+
+namespace Microsoft.Diagnostics.Tracing
+{
+    public class ETWTraceEventSource : IDisposable
+    {
+        private const int PollMilliseconds = 200;
+        private volatile bool stopped;
+
+        internal KernelTraceEventParser.Keywords Keywords;
+        public KernelTraceEventParser Kernel { get; } = new KernelTraceEventParser();
+
+        /// <summary>
+        /// Blocks until disposed. Processes running at the start are the baseline, as a kernel session reports
+        /// only what starts or stops after it began.
+        /// </summary>
+        public bool Process()
+        {
+            var known = Snapshot().ToDictionary(id => id, id => (string)null);
+            while (!stopped)
+            {
+                Thread.Sleep(PollMilliseconds);
+                if ((Keywords & KernelTraceEventParser.Keywords.Process) == 0)
+                {
+                    continue;
+                }
+                var now = new HashSet<int>(Snapshot());
+                foreach (var id in now.Where(id => !known.ContainsKey(id)).ToList())
+                {
+                    known[id] = ImageFileName(id);
+                    Kernel.OnProcessStart(new ProcessTraceData(id, known[id]));
+                }
+                foreach (var id in known.Keys.Where(id => !now.Contains(id)).ToList())
+                {
+                    Kernel.OnProcessStop(new ProcessTraceData(id, known[id]));
+                    known.Remove(id);
+                }
+            }
+            return true;
+        }
+
+        private static IEnumerable<int> Snapshot() => System.Diagnostics.Process.GetProcesses().Select(p => p.Id);
+
+        /// <summary>
+        /// The file name the process was started from, e.g. "game.exe" for /opt/game/game.exe.
+        /// </summary>
+        private static string ImageFileName(int id)
+        {
+            try
+            {
+                var argv0 = File.ReadAllText($"/proc/{id}/cmdline").Split('\0')[0];
+                return Path.GetFileName(argv0);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        public void Dispose() => stopped = true;
+    }
+}
+
+namespace Microsoft.Diagnostics.Tracing.Parsers
+{
+    public class KernelTraceEventParser
+    {
+        [Flags]
+        public enum Keywords : long
+        {
+            None = 0,
+            Process = 1,
+        }
+
+        public event Action<ProcessTraceData> ProcessStart;
+        public event Action<ProcessTraceData> ProcessStop;
+
+        internal void OnProcessStart(ProcessTraceData data) => ProcessStart?.Invoke(data);
+        internal void OnProcessStop(ProcessTraceData data) => ProcessStop?.Invoke(data);
+    }
+}
+
+namespace Microsoft.Diagnostics.Tracing.Parsers.Kernel
+{
+    public class ProcessTraceData
+    {
+        public int ProcessID { get; }
+        public string ImageFileName { get; }
+
+        public ProcessTraceData(int processID, string imageFileName)
+        {
+            ProcessID = processID;
+            ImageFileName = imageFileName;
+        }
+    }
+}
