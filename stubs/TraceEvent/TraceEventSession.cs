@@ -48,11 +48,12 @@ namespace Microsoft.Diagnostics.Tracing
 
         /// <summary>
         /// Blocks until disposed. Processes running at the start are the baseline, as a kernel session reports
-        /// only what starts or stops after it began.
+        /// only what starts or stops after it began. A process that loads a new image (exec) counts as started
+        /// anew, since a new process here is first a copy of its parent.
         /// </summary>
         public bool Process()
         {
-            var known = Snapshot().ToDictionary(id => id, id => (string)null);
+            var known = Snapshot().ToDictionary(id => id, ImageFileName);
             while (!stopped)
             {
                 Thread.Sleep(PollMilliseconds);
@@ -60,17 +61,16 @@ namespace Microsoft.Diagnostics.Tracing
                 {
                     continue;
                 }
-                var now = new HashSet<int>(Snapshot());
-                foreach (var id in now.Where(id => !known.ContainsKey(id)).ToList())
+                var now = Snapshot().ToDictionary(id => id, ImageFileName);
+                foreach (var process in now.Where(p => !known.TryGetValue(p.Key, out var image) || image != p.Value))
                 {
-                    known[id] = ImageFileName(id);
-                    Kernel.OnProcessStart(new ProcessTraceData(id, known[id]));
+                    Kernel.OnProcessStart(new ProcessTraceData(process.Key, process.Value));
                 }
-                foreach (var id in known.Keys.Where(id => !now.Contains(id)).ToList())
+                foreach (var process in known.Where(p => !now.ContainsKey(p.Key)))
                 {
-                    Kernel.OnProcessStop(new ProcessTraceData(id, known[id]));
-                    known.Remove(id);
+                    Kernel.OnProcessStop(new ProcessTraceData(process.Key, process.Value));
                 }
+                known = now;
             }
             return true;
         }

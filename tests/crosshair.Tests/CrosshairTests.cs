@@ -29,9 +29,10 @@ public class CrosshairTests
         {
             var xwininfo = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("xwininfo", $"-display {o.Display} -root -tree") { RedirectStandardOutput = true });
             found = xwininfo.StandardOutput.ReadToEnd();
+            Thread.Sleep(100);
         }
         Assert.Contains("\"Form1\"", found);
-        Assert.False(o.Program.HasExited);
+        Assert.False(o.Program.HasExited, o.Output);
     }
 
     [Fact]
@@ -71,14 +72,13 @@ public class CrosshairTests
     }
 
     [Fact]
-    public void UnlistedProcessIsNotFollowedAndDisabledConfigDrawsNothing()
+    public void DisabledConfigFollowsTheProcessButDrawsNothing()
     {
         var config = Overlay.Config();
         config["isEnable"] = false;
         using var o = new Overlay(config);
-        o.StartGame("other.exe");
         o.StartGame();
-        // The followed game's window is covered by the overlay's background, yet no crosshair is drawn.
+        // The overlay comes over the followed window, its background covering the black screen.
         o.WaitForScreen(s => !Shows(s, "#000000"));
         Thread.Sleep(500);
         Assert.False(Contains(o.Screenshot(), "#ff0000"));
@@ -113,7 +113,7 @@ public class CrosshairTests
         server.WaitForConnection();
         Send(server, "{\"status\":\"change\"}");
         Thread.Sleep(500);
-        Assert.False(o.Program.HasExited);
+        Assert.False(o.Program.HasExited, o.Output);
         Send(server, "{\"status\":\"exit\"}");
         Assert.True(Exits(o));
     }

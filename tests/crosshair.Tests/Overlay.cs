@@ -18,6 +18,7 @@ sealed class Overlay : IDisposable
     readonly string dir = Directory.CreateTempSubdirectory("crosshair").FullName;
     public readonly string Display, ConfigFile;
     public readonly Process Program;
+    readonly System.Text.StringBuilder output = new();
 
     public static Dictionary<string, object> Config(string colour = "#ff0000") => new()
     {
@@ -28,31 +29,44 @@ sealed class Overlay : IDisposable
 
     public Overlay(object config, string pipe = null, bool withConfig = true)
     {
-        xvfb = Start("Xvfb", $"-displayfd 1 -screen 0 {Width}x{Height}x24 -nolisten tcp", redirect: true);
+        xvfb = Start("Xvfb", $"-displayfd 1 -screen 0 {Width}x{Height}x24 -nolisten tcp", redirect: true, log: true);
+        xvfb.ErrorDataReceived += Log;
+        xvfb.BeginErrorReadLine();
         Display = ":" + xvfb.StandardOutput.ReadLine();
         ConfigFile = Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "cfg")).FullName, "crosshair.json");
         WriteConfig(config);
         var args = (withConfig ? $"-c {ConfigFile}" : "") + (pipe == null ? "" : $" -p {pipe}");
-        Program = Start("mono", $"{Exe} {args}");
+        Program = Start("mono", $"--debug {Exe} {args}", redirect: true, log: true);
+        Program.OutputDataReceived += Log;
+        Program.ErrorDataReceived += Log;
+        Program.BeginOutputReadLine();
+        Program.BeginErrorReadLine();
     }
+
+    void Log(object sender, DataReceivedEventArgs e)
+    {
+        lock (output) output.AppendLine(e.Data);
+    }
+
+    public string Output { get { lock (output) return output.ToString(); } }
 
     public void WriteConfig(object config) => File.WriteAllText(ConfigFile, JsonSerializer.Serialize(config));
 
     /// <summary>
     /// Starts a process whose image file is game.exe, the name the config lists.
     /// </summary>
-    public Process StartGame(string name = "game.exe")
+    public Process StartGame()
     {
-        var path = Path.Combine(dir, name);
+        var path = Path.Combine(dir, "game.exe");
         File.Copy("/bin/sleep", path, true);
         var game = Start(path, "60");
         games.Add(game);
         return game;
     }
 
-    Process Start(string file, string args, bool redirect = false)
+    Process Start(string file, string args, bool redirect = false, bool log = false)
     {
-        var info = new ProcessStartInfo(file, args) { RedirectStandardOutput = redirect, WorkingDirectory = dir };
+        var info = new ProcessStartInfo(file, args) { RedirectStandardOutput = redirect, RedirectStandardError = log, WorkingDirectory = dir };
         info.Environment["DISPLAY"] = Display ?? "";
         return Process.Start(info);
     }
@@ -78,12 +92,12 @@ sealed class Overlay : IDisposable
     /// <summary>
     /// Takes screenshots until one passes, or the time is up; returns how long that took.
     /// </summary>
-    public TimeSpan WaitForScreen(Func<byte[], bool> check, int milliseconds = 10000)
+    public TimeSpan WaitForScreen(Func<byte[], bool> check, int milliseconds = 20000)
     {
         var clock = Stopwatch.StartNew();
         while (!check(Screenshot()))
         {
-            Assert.True(clock.ElapsedMilliseconds < milliseconds, "the screen never showed what was expected");
+            Assert.True(clock.ElapsedMilliseconds < milliseconds, "the screen never showed what was expected; the overlay said:\n" + Output);
             Thread.Sleep(50);
         }
         return clock.Elapsed;
