@@ -56,12 +56,14 @@ namespace op
                 mainFrame.Navigate(new Uri($"/src/op/OPPage/{page}.xaml", UriKind.Relative));
         }
 
-        // A page's back button goes back in the frame; the current page follows.
+        // A page's back button goes back in the frame; the current page follows (the detail page of the kind of
+        // game it shows).
         private void MainFrame_Navigated(object sender, NavigationEventArgs e)
         {
             var name = e.Content?.GetType().Name;
             if (name != Pages[ViewModelLocator.MainWinVM.CurrentPage])
-                ViewModelLocator.MainWinVM.CurrentPage = Pages.First(p => p.Value == name).Key;
+                ViewModelLocator.MainWinVM.CurrentPage = name == Pages[MainPage.PCGameDetailPage] && ViewModelLocator.GameDetailVM.CurrentGameInfo?.GameDevice == 0
+                    ? MainPage.PCGameDetailPage : Pages.First(p => p.Value == name).Key;
         }
 
         protected override void OnSourceInitialized(EventArgs e)

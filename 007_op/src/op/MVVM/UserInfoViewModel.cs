@@ -1,12 +1,16 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using op.MVVM.Model.Enum;
+using opaccelerlib;
+using opaccelerlib.Extension;
 using opaccelerlib.Model;
+using opaccelerlib.NetService;
 
 namespace op.MVVM
 {
     /// <summary>
-    /// The signed-in user, whom the BI events name; null while nobody is signed in (sign-in is not part of
-    /// this client's code).
+    /// The signed-in user, whom the BI events name. Sign-in is not part of this client's code: it keeps the user in
+    /// the settings store (op_user_info, a LocalUserInfo's JSON), read here while no user is set; null while nobody
+    /// is signed in.
     /// </summary>
     public class UserInfoViewModel : ObservableObject
     {
@@ -14,7 +18,7 @@ namespace op.MVVM
 
         public UserInfo UserInfo
         {
-            get => _UserInfo;
+            get => _UserInfo ??= ReadSignedInUser();
             set => SetProperty(ref _UserInfo, value, nameof(UserInfo));
         }
 
@@ -27,6 +31,12 @@ namespace op.MVVM
         {
             msg = UserInfo == null ? "用户未登录" : UserInfo.IsAdult != 1 ? "用户未实名" : "";
             return msg == "";
+        }
+
+        private static UserInfo ReadSignedInUser()
+        {
+            var json = OPNetGlobalSetting.MK?.GetStringOrDefault(LocalSettingEnum.op_user_info.GetDescription(), null);
+            return string.IsNullOrEmpty(json) ? null : SerializationHelper.ScriptDeserialize<UserInfo>(json);
         }
     }
 }

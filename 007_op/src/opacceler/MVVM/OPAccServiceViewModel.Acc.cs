@@ -1341,13 +1341,14 @@ public partial class OPAccServiceViewModel
                 TimeInfoTimer.Start();
                 var ping = new PingHelper();
                 PingNodeTimer = new System.Timers.Timer();
-                // The 1 ms interval makes the first round run at once; for a PC game the
-                // heartbeat (PingNodeRstfulAPI) then sets the interval to two minutes.
+                // The 1 ms interval makes the first round run at once; the rounds after it run every
+                // two minutes, the heartbeat's pace (PingNodeRstfulAPI, PC games only).
                 PingNodeTimer.Interval = 1;
                 PingNodeTimer.AutoReset = false;
                 {
                     PingNodeTimer.Elapsed += (o, s) =>
                     {
+                        PingNodeTimer.Interval = 120000;
                         string ping_str = "";
                         // IsProxyIP fills ping_str with a host:port pair. Only the host part
                         // before the first colon is pinged. Otherwise the node IP is pinged

@@ -392,6 +392,11 @@ namespace op.MVVM.Model.Enum
         [Description("pc_plat_download_path")]
         pc_plat_download_path,
         /// <summary>
+        /// 登录的用户（LocalUserInfo 的 JSON：rid、isAdult），由登录写入
+        /// </summary>
+        [Description("op_user_info")]
+        op_user_info,
+        /// <summary>
         /// Last member has no trailing comma; add one before appending new keys.
         /// </summary>
         [Description("today_already_alert_count")]
