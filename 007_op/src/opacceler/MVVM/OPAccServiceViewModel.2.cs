@@ -168,6 +168,8 @@ namespace opacceler.MVVM
                                 // The game is recorded in the local game list once acceleration
                                 // reaches RUNNING, for both PC and phone games.
                                 ViewModelLocator.LocalGameVM.InsertLocalGameInfo(CurrentAccGame, 0);
+                                // The game last accelerated, which the uninstaller's feedback names.
+                                OPNetGlobalSetting.MK?.Set("last_run_game", CurrentAccGame.GetSerialization());
                             }
                             break;
                         }
