@@ -69,14 +69,10 @@ namespace AivmLib
 
         public float KeyMapFit { get; private set; }
 
-        /// <summary>Raised for the VM's input when the key map changes.</summary>
-        public event Action KeyMapChanged;
-
         public void SetKeyMap(List<KeyboardMap> keyMap, float fit)
         {
             KeyMap = keyMap;
             KeyMapFit = fit;
-            KeyMapChanged?.Invoke();
         }
 
         /// <summary>Stops every headless VM; <paramref name="running"/> tells whether one was running.</summary>

@@ -172,8 +172,8 @@ namespace AivmLib
         private void ChangeNameClick(object sender)
         {
             // sender is the name typed beside the list; it becomes the current layout's name.
-            if (m_CurrentConfigInfo == null || sender is not string name || string.IsNullOrWhiteSpace(name)) return;
-            m_CurrentConfigInfo.Name = name.Trim();
+            if (m_CurrentConfigInfo == null) return;
+            m_CurrentConfigInfo.Name = (string)sender;
             VirtualBtnManagementHelper.Instance.Save(false);
         }
 
@@ -648,6 +648,9 @@ namespace AivmLib
             InitControl();
             m_CurrentConfigInfo = data;
             if (data == null) return;
+            // The layout shown is the one Save and Quit hand to the VM, so the next load starts from it.
+            VirtualBtnManagementHelper.Instance.CurrentUnSelectAll(AivmHelper.Instance.LastPackName);
+            data.IsSelected = true;
             cbx_virtualItems.SelectedItem = m_CurrentConfigInfo;
             List<KeyboardMap> keysConfig = VirtualBtnManagementHelper.Instance.GetVirtualBtnData(m_CurrentConfigInfo);
             SetVirtualMapToControl(keysConfig);

@@ -79,7 +79,6 @@ namespace AivmLib.Control
 
         public void RemoveChildren(FrameworkElement element)
         {
-            if (element == null) return;
             element.MouseLeftButtonDown -= Child_MouseLeftButtonDown;
             element.MouseMove -= Child_MouseMove;
             element.MouseLeftButtonUp -= Child_MouseLeftButtonUp;
