@@ -77,7 +77,8 @@ namespace op.MVVM
         public ICommand GameAccCommand { get; }
 
         /// <summary>
-        /// Opens the node window of the page's game ("android"); a PC game's node is chosen at each start instead.
+        /// Opens the node window of the page's game: "android" lists its node groups, "pc" its areas and their nodes
+        /// (the accelerate button starts a PC game on the node chosen for it; this picks one by hand).
         /// </summary>
         public ICommand SelectGameAreaNodeCommand { get; }
 
@@ -132,9 +133,9 @@ namespace op.MVVM
 
         private void SelectGameAreaNode(string device)
         {
-            if (device != "android" || CurrentGameInfo == null)
+            if (CurrentGameInfo == null)
                 return;
-            var vm = new OPGameNodeSelectViewModel { ExposeSite = ExposeSite };
+            var vm = new OPGameNodeSelectViewModel { ExposeSite = ExposeSite, Device = device };
             var win = new OPGameNodeSelectWindow { DataContext = vm, Owner = MainWindow.Instance };
             win.Loaded += (s, e) => vm.WinLoadedCommand.Execute(null);
             WindowManagementHelper.AddWin(win, WindowsResources.OPGameNodeSelectWin);

@@ -92,6 +92,12 @@ namespace op.MVVM
 
         public string ExposeSite { get;  set; }
 
+        /// <summary>
+        /// "android" lists the game's node groups and starts it in the VM; "pc" lists each area of the PC game
+        /// with its nodes and starts the PC acceleration on the picked area and node.
+        /// </summary>
+        public string Device { get; set; } = "android";
+
         #endregion
 
         #region 方法
@@ -151,7 +157,7 @@ namespace op.MVVM
 
                 // An uninstalled game cannot be started, so the user is told and nothing is
                 // stopped or closed.
-                if (ViewModelLocator.GameDetailVM.AndroidGameExist == false)
+                if (Device != "pc" && ViewModelLocator.GameDetailVM.AndroidGameExist == false)
                 {
                     ShowMsg("当前游戏未安装无法加速");
 
@@ -167,7 +173,8 @@ namespace op.MVVM
                     // switching.
                     if (result == MessageBoxResult.Cancel) return;
 
-                    ViewModelLocator.AccServiceVM.Stop(true);
+                    // A PC game stays on its page, as the detail page's own start does.
+                    ViewModelLocator.AccServiceVM.Stop(Device != "pc");
                 }
 
                 // The window is closed before launching, and WinClose also saves the only-run
@@ -212,9 +219,15 @@ namespace op.MVVM
                     ViewModelLocator.GameDetailVM.SetCurrentGameInfo(CurrentOPGameInfo, ExposeSite);
                 }
 
-                // Only-run starts the game without the node; otherwise the main, download and SI
-                // nodes are all passed on.
-                if (IsOnlyRunGame)
+                // A PC game starts its acceleration on the picked node and that node's area, which the
+                // node choice keeps. Only-run starts the game without the node; otherwise the main,
+                // download and SI nodes are all passed on.
+                if (Device == "pc")
+                {
+                    var area = GameNodeSource.First(x => x.LocalOPGameInfos.Contains(CurrentGameNode)).Name;
+                    ViewModelLocator.AccServiceVM.Start(CurrentOPGameInfo, AccDeviceType.pc, node, CurrentGameNode.DLNodeInfo, CurrentGameNode.SINodeInfo, area: area);
+                }
+                else if (IsOnlyRunGame)
                 {
                     //仅运行游戏
                     await ViewModelLocator.GameDetailVM.OnlyRunGame(isReAcc: false);
@@ -246,7 +259,7 @@ namespace op.MVVM
                          CurrentOPGameInfo.ExposeSort,
                          CurrentOPGameInfo.Name,
                          CurrentOPGameInfo.PackageName,
-                         BIGameTerminal.Android.GetDescription(),
+                         (Device == "pc" ? BIGameTerminal.PC : BIGameTerminal.Android).GetDescription(),
                          _Inland,
                          "",
                         CurrentOPGameInfo.ID
@@ -275,7 +288,7 @@ namespace op.MVVM
                 // Unlike the launch log, values other than 0 and 1 give an empty area.
                 var _Inland = ((OPGameBaseInfo)CurrentOPGameInfo)?.Inland == 0 ? BIArea.国外.GetDescription() : ((OPGameBaseInfo)CurrentOPGameInfo)?.Inland == 1 ? BIArea.国内.GetDescription() : "";
 
-                var _gameTerminal = BIGameTerminal.Android;
+                var _gameTerminal = Device == "pc" ? BIGameTerminal.PC : BIGameTerminal.Android;
 
                 OPLogHelper.PostOpLog(new ClickButtonEvent(
 
@@ -337,9 +350,9 @@ namespace op.MVVM
                 // window responsive.
                 await Task.Run(() =>
                 {
-                    var _gameNodeInfo = ViewModelLocator.GameNodeVM.GetOPGameNodes(CurrentOPGameInfo);
+                    var _gameNodeInfo = Device == "pc" ? null : ViewModelLocator.GameNodeVM.GetOPGameNodes(CurrentOPGameInfo);
 
-                    if (_gameNodeInfo.Result.IsSuccess == false)
+                    if (_gameNodeInfo?.Result.IsSuccess == false)
                     {
                         ShowMsg(_gameNodeInfo.Result.Msg);
                     }
@@ -348,11 +361,11 @@ namespace op.MVVM
                         #region 将节点包装成列表方式 （这里做成这样层级，以便后期加区域）
 
                         // Only the common group is built; VIP nodes in the result are not listed.
-                        List<LocalOPGameSource> _localOPGameInfos = new List<LocalOPGameSource>();//列表分组
+                        List<LocalOPGameSource> _localOPGameInfos = Device == "pc" ? GetPcNodeSource() : new List<LocalOPGameSource>();//列表分组
 
                         #region 正常节点
 
-                        if (_gameNodeInfo.Result.CommonNodes != null)
+                        if (_gameNodeInfo?.Result.CommonNodes != null)
                         {
                             var commonNodes = _gameNodeInfo.Result.CommonNodes;
                             //普通节点区域
@@ -411,6 +424,29 @@ namespace op.MVVM
             {
                 Log.Error(ex, MethodBase.GetCurrentMethod().Name);
             }
+        }
+
+        /// <summary>
+        /// One group per area of the PC game, with the area's nodes; an area whose nodes cannot be had is told and left out.
+        /// </summary>
+        private List<LocalOPGameSource> GetPcNodeSource()
+        {
+            var sources = new List<LocalOPGameSource>();
+            foreach (var area in CurrentOPGameInfo.GetAreasInfo() ?? new List<OPGameAreaInfo>())
+            {
+                var ret = ViewModelLocator.GameNodeVM.GetPcGameNodes(CurrentOPGameInfo, area.Area).Result;
+                if (!ret.IsSuccess)
+                {
+                    ShowMsg(ret.Msg);
+                    continue;
+                }
+                sources.Add(new LocalOPGameSource
+                {
+                    Name = area.Area,
+                    LocalOPGameInfos = ret.Nodes.Select(x => new LocalOPGameInfo { NodeInfo = x, DLNodeInfo = ret.DLNode, SINodeInfo = ret.SINode, Name = x.Name, ID = x.ID }).ToList()
+                });
+            }
+            return sources;
         }
 
         /// <summary>

@@ -399,6 +399,8 @@ namespace opacceler.MVVM
                 AccStatusStopCommand = new RelayCommand(MinimizeTaskbarStopAcc);
                 WebHookCheckedCommand = new RelayCommand<object>(WebHookChecked);
                 WebHookUnCheckedCommand = new RelayCommand<object>(WebHookUnchecked);
+                OpenPriorityHistoryNodeCommand = new RelayCommand(() => SetPriorityHistoryNode(true));
+                ClosedPriorityHistoryNodeCommand = new RelayCommand(() => SetPriorityHistoryNode(false));
                 JumpGameSiteCommand = new RelayCommand(JumpGameSite);
                 AccPanelShowCommand = new RelayCommand(AccPanelShow);
                 SelectAccNodeCommand = new RelayCommand(SelectAccNode);
@@ -570,6 +572,18 @@ namespace opacceler.MVVM
         }
 
         /// <summary>
+        /// The panel's history-node box: kept in the accelerated game's setting, which the node choice of the game's
+        /// next start reads.
+        /// </summary>
+        private void SetPriorityHistoryNode(bool priority)
+        {
+            PriorityHistoryNode = priority;
+            var local_game = ViewModelLocator.LocalGameVM.GetLocalGameInfo(CurrentAccGame?.ID.ToString());
+            local_game.PriorityHistoryNode = priority;
+            ViewModelLocator.LocalGameVM.SetLocalGameConfig(local_game);
+        }
+
+        /// <summary>
         /// Resets all per-session state to its idle values. The panel is shown again and the local
         /// proxy flag is cleared.
         /// </summary>
@@ -738,6 +752,7 @@ namespace opacceler.MVVM
                         CurrentAccMode = accModeEntity;
 
                     GameDependentInfo = dependentInfo;
+                    PriorityHistoryNode = ViewModelLocator.LocalGameVM.GetLocalGameInfo(gameInfo.ID.ToString()).PriorityHistoryNode;
 
                     CurrentAccArea = area;
 
