@@ -65,10 +65,19 @@ public class CrosshairTests
     {
         using var o = new Overlay(Overlay.Config());
         var game = o.StartGame();
-        o.WaitForScreen(s => Shows(s, "#ff0000"));
-        game.Kill();
-        game.WaitForExit();
-        o.WaitForScreen(s => !Contains(s, "#ff0000"));
+        // Other processes come and go meanwhile, as on a busy machine.
+        var others = System.Diagnostics.Process.Start("sh", "-c \"while :; do /bin/true; done\"");
+        try
+        {
+            o.WaitForScreen(s => Shows(s, "#ff0000"));
+            game.Kill();
+            game.WaitForExit();
+            o.WaitForScreen(s => !Contains(s, "#ff0000"));
+        }
+        finally
+        {
+            others.Kill();
+        }
     }
 
     [Fact]

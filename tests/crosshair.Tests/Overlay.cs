@@ -11,6 +11,8 @@ namespace crosshair.Tests;
 sealed class Overlay : IDisposable
 {
     public const int Width = 320, Height = 240;
+    /// <summary>The listed process's image name, one per test run, so that another run's game is not followed.</summary>
+    static readonly string Game = $"game{Environment.ProcessId}.exe";
     static readonly string Exe = typeof(Overlay).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "CrosshairExe").Value;
 
     readonly Process xvfb;
@@ -24,7 +26,7 @@ sealed class Overlay : IDisposable
     {
         ["crosshairColor"] = colour, ["isEnable"] = true, ["crosshairThickness"] = 4, ["crosshairGap"] = 10,
         ["crosshairLength"] = 30, ["showCrosshair"] = true, ["showDot"] = true, ["showOutSideEllips"] = true,
-        ["dotSize"] = 8, ["outSideEllipsSize"] = 120, ["outSideEllipsThickness"] = 4, ["processList"] = new[] { "game.exe" },
+        ["dotSize"] = 8, ["outSideEllipsSize"] = 120, ["outSideEllipsThickness"] = 4, ["processList"] = new[] { Game },
     };
 
     public Overlay(object config, string pipe = null, bool withConfig = true)
@@ -53,11 +55,11 @@ sealed class Overlay : IDisposable
     public void WriteConfig(object config) => File.WriteAllText(ConfigFile, JsonSerializer.Serialize(config));
 
     /// <summary>
-    /// Starts a process whose image file is game.exe, the name the config lists.
+    /// Starts a process whose image file is the name the config lists.
     /// </summary>
     public Process StartGame()
     {
-        var path = Path.Combine(dir, "game.exe");
+        var path = Path.Combine(dir, Game);
         File.Copy("/bin/sleep", path, true);
         var game = Start(path, "60");
         games.Add(game);
