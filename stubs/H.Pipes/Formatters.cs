@@ -1,4 +1,4 @@
-// Stand-in for H.Formatters and H.Formatters.Newtonsoft.Json: turns a pipe message into bytes and back.
+// Stand-in for H.Formatters and H.Formatters.Newtonsoft.Json: turns a pipe message's bytes into the message.
 using System.Text;
 using Newtonsoft.Json;
 
@@ -6,7 +6,6 @@ namespace H.Formatters
 {
     public interface IFormatter
     {
-        byte[] Serialize(object obj);
         T Deserialize<T>(byte[] bytes);
     }
 
@@ -15,8 +14,6 @@ namespace H.Formatters
     /// </summary>
     public class NewtonsoftJsonFormatter : IFormatter
     {
-        public byte[] Serialize(object obj) => Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(obj));
-
         public T Deserialize<T>(byte[] bytes) => JsonConvert.DeserializeObject<T>(Encoding.UTF8.GetString(bytes));
     }
 }

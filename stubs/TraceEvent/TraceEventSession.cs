@@ -16,14 +16,12 @@ namespace Microsoft.Diagnostics.Tracing.Session
         Create = 1,
     }
 
-    public class TraceEventSession : IDisposable
+    public class TraceEventSession
     {
-        public string SessionName { get; }
         public ETWTraceEventSource Source { get; } = new ETWTraceEventSource();
 
-        public TraceEventSession(string sessionName, TraceEventSessionOptions options = TraceEventSessionOptions.Create)
+        public TraceEventSession(string sessionName, TraceEventSessionOptions options)
         {
-            SessionName = sessionName;
         }
 
         public bool EnableKernelProvider(KernelTraceEventParser.Keywords flags)
@@ -31,30 +29,27 @@ namespace Microsoft.Diagnostics.Tracing.Session
             Source.Keywords |= flags;
             return true;
         }
-
-        public void Dispose() => Source.Dispose();
     }
 }
 
 namespace Microsoft.Diagnostics.Tracing
 {
-    public class ETWTraceEventSource : IDisposable
+    public class ETWTraceEventSource
     {
         private const int PollMilliseconds = 200;
-        private volatile bool stopped;
 
         internal KernelTraceEventParser.Keywords Keywords;
         public KernelTraceEventParser Kernel { get; } = new KernelTraceEventParser();
 
         /// <summary>
-        /// Blocks until disposed. Processes running at the start are the baseline, as a kernel session reports
+        /// Never returns. Processes running at the start are the baseline, as a kernel session reports
         /// only what starts or stops after it began. A process that loads a new image (exec) counts as started
         /// anew, since a new process here is first a copy of its parent.
         /// </summary>
         public bool Process()
         {
             var known = Snapshot().ToDictionary(id => id, ImageFileName);
-            while (!stopped)
+            while (true)
             {
                 Thread.Sleep(PollMilliseconds);
                 if ((Keywords & KernelTraceEventParser.Keywords.Process) == 0)
@@ -72,7 +67,6 @@ namespace Microsoft.Diagnostics.Tracing
                 }
                 known = now;
             }
-            return true;
         }
 
         private static IEnumerable<int> Snapshot() => System.Diagnostics.Process.GetProcesses().Select(p => p.Id);
@@ -92,8 +86,6 @@ namespace Microsoft.Diagnostics.Tracing
                 return null;
             }
         }
-
-        public void Dispose() => stopped = true;
     }
 }
 
@@ -104,7 +96,6 @@ namespace Microsoft.Diagnostics.Tracing.Parsers
         [Flags]
         public enum Keywords : long
         {
-            None = 0,
             Process = 1,
         }
 
