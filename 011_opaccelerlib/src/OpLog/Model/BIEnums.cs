@@ -134,7 +134,7 @@ namespace opaccelerlib.OpLog.Model
     Error,
   }
 
-  /// The settings a click changes (none of the clicks here names one).
+  /// How an acceleration start ended, as a game_start event's status.
   public enum BIStartStatus
   {
     [Description("成功")] Success,
@@ -164,7 +164,7 @@ namespace opaccelerlib.OpLog.Model
     第5分钟,
   }
 
-  /// App settings an event reports with a click.
+  /// The settings a click changes (none of the clicks here names one).
   public enum BIAppSettingConfigType
   {
   }
