@@ -14,8 +14,8 @@ internal static class Program
     {
         var vm = AivmHelper.Instance;
         vm.CurrentPackName = args.Length > 0 ? args[0] : "com.example.game";
-        vm.GuestWidth = 1280;
-        vm.GuestHeight = 720;
+        vm.Width = 1280;
+        vm.Height = 720;
         vm.CurrentFit = 0.5;
         var box = new AivmBoxWin { Background = Brushes.DarkSlateGray, SizeToContent = SizeToContent.WidthAndHeight };
         box.virtualBtnCanvas.Width = 640;

@@ -31,8 +31,6 @@ namespace AivmLib
         public string VMRomVersion { get; set; } = "";
         public int MemorySize { get; set; }
         public int CPUCount { get; set; }
-        public int GuestWidth { get; set; }
-        public int GuestHeight { get; set; }
         public int GuestDpi { get; set; }
 
         private string m_CurrentPackName = "";
@@ -51,9 +49,9 @@ namespace AivmLib
         public string LastPackName { get; private set; } = "";
 
         /// <summary>The guest resolution, which the key layouts are kept for.</summary>
-        public int Width => GuestWidth;
+        public int Width { get; set; }
 
-        public int Height => GuestHeight;
+        public int Height { get; set; }
 
         /// <summary>The VM window's pixels per guest pixel; 0 until the VM window tells it.</summary>
         public double CurrentFit { get; set; }
@@ -126,8 +124,8 @@ namespace AivmLib
 
         public void GetGuestDisplayMode(out int cx, out int cy, out int dpi)
         {
-            cx = GuestWidth;
-            cy = GuestHeight;
+            cx = Width;
+            cy = Height;
             dpi = GuestDpi;
         }
 
@@ -136,7 +134,7 @@ namespace AivmLib
         {
             Initialize = false;
             VMPath = VMLogPath = BootLogPath = VMRomVersion = "";
-            VirtualVersion = VirtualReVersion = MemorySize = CPUCount = GuestWidth = GuestHeight = GuestDpi = 0;
+            VirtualVersion = VirtualReVersion = MemorySize = CPUCount = Width = Height = GuestDpi = 0;
         }
 
         /// <summary>Kills the processes of that name and waits for them; returns how many there were.</summary>
