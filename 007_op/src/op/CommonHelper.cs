@@ -1,4 +1,5 @@
 using Newtonsoft.Json.Linq;
+using opaccelerlib.Extension;
 using Serilog;
 using System;
 using System.IO;
@@ -15,17 +16,13 @@ namespace op
     {
         public static CommonHelper Instance { get; } = new CommonHelper();
 
-        private static readonly string[] Units = { "B", "KB", "MB", "GB", "TB" };
-
         /// <summary>
-        /// 1536 → "1.50KB": the largest unit that keeps the number at 1 or more.
+        /// 1536 → "1.50KB": the largest unit that keeps the number at 1 or more (whole bytes, as GetByteUnit counts).
         /// </summary>
         public static string FormatBytes(double bytes)
         {
-            var unit = 0;
-            for (; unit < Units.Length - 1 && Math.Abs(bytes) >= 1024; unit++)
-                bytes /= 1024;
-            return bytes.ToString("F2") + Units[unit];
+            var (value, unit) = ((long)bytes).GetByteUnit();
+            return value.ToString("F2") + unit;
         }
 
         public static string GetSizeMB(double bytes)
