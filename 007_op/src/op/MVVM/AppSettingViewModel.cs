@@ -30,5 +30,14 @@ namespace op.MVVM
         public bool RemoteDns => bool.TryParse(Get(LocalSettingEnum.remote_dns), out var on) && on;
 
         private static string Get(LocalSettingEnum key) => OPNetGlobalSetting.MK?.GetStringOrDefault(key.GetDescription(), null);
+
+        /// <summary>
+        /// The object kept as JSON under the key in the settings store; empty when nothing is kept there.
+        /// </summary>
+        public static T Read<T>(string key, T empty = default)
+        {
+            var json = OPNetGlobalSetting.MK?.GetStringOrDefault(key, null);
+            return string.IsNullOrEmpty(json) ? empty : SerializationHelper.ScriptDeserialize<T>(json);
+        }
     }
 }

@@ -76,15 +76,9 @@ namespace op.MVVM
         }
 
         /// The node the PC game was last accelerated through, null when none was kept.
-        public PCHistoryNodeInfo GetPcGameLastNode(OPGameInfo game) => Read<PCHistoryNodeInfo>($"pc_last_node_{game?.ID}");
+        public PCHistoryNodeInfo GetPcGameLastNode(OPGameInfo game) => AppSettingViewModel.Read<PCHistoryNodeInfo>($"pc_last_node_{game?.ID}");
 
         /// The node the Android game was last accelerated through, null when none was kept.
-        public OPHistoryNodeInfo GetOPGameLastNode(OPGameInfo game) => Read<OPHistoryNodeInfo>($"op_last_node_{game?.ID}");
-
-        private static T Read<T>(string key)
-        {
-            var json = OPNetGlobalSetting.MK?.GetStringOrDefault(key, null);
-            return string.IsNullOrEmpty(json) ? default : SerializationHelper.ScriptDeserialize<T>(json);
-        }
+        public OPHistoryNodeInfo GetOPGameLastNode(OPGameInfo game) => AppSettingViewModel.Read<OPHistoryNodeInfo>($"op_last_node_{game?.ID}");
     }
 }

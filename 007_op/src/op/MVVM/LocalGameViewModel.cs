@@ -29,9 +29,9 @@ namespace op.MVVM
 
         public ICommand HomePageGameCardJumpGameInfoCommand { get; }
 
-        public List<OPGameBaseInfo> LocalGameInfoSource => m_Games ??= Read<List<OPGameBaseInfo>>(GamesKey);
+        public List<OPGameBaseInfo> LocalGameInfoSource => m_Games ??= AppSettingViewModel.Read(GamesKey, new List<OPGameBaseInfo>());
 
-        private Dictionary<string, LocalGameInfo> Infos => m_Infos ??= Read<Dictionary<string, LocalGameInfo>>(InfosKey);
+        private Dictionary<string, LocalGameInfo> Infos => m_Infos ??= AppSettingViewModel.Read(InfosKey, new Dictionary<string, LocalGameInfo>());
 
         /// The setting of the game with that ID; a game not set yet gets defaults, kept from then on.
         public LocalGameInfo GetLocalGameInfo(string id)
@@ -65,12 +65,6 @@ namespace op.MVVM
                 OPNetGlobalSetting.MK?.Set(GamesKey, LocalGameInfoSource.GetSerialization());
                 SetLocalGameConfig(GetLocalGameInfo(game.ID.ToString()));
             }
-        }
-
-        private static T Read<T>(string key) where T : new()
-        {
-            var json = OPNetGlobalSetting.MK?.GetStringOrDefault(key, null);
-            return string.IsNullOrEmpty(json) ? new T() : SerializationHelper.ScriptDeserialize<T>(json);
         }
 
         public LocalGameViewModel()

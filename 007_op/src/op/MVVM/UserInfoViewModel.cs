@@ -1,9 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using op.MVVM.Model.Enum;
-using opaccelerlib;
 using opaccelerlib.Extension;
 using opaccelerlib.Model;
-using opaccelerlib.NetService;
 
 namespace op.MVVM
 {
@@ -18,7 +16,7 @@ namespace op.MVVM
 
         public UserInfo UserInfo
         {
-            get => _UserInfo ??= ReadSignedInUser();
+            get => _UserInfo ??= AppSettingViewModel.Read<UserInfo>(LocalSettingEnum.op_user_info.GetDescription());
             set => SetProperty(ref _UserInfo, value, nameof(UserInfo));
         }
 
@@ -31,12 +29,6 @@ namespace op.MVVM
         {
             msg = UserInfo == null ? "用户未登录" : UserInfo.IsAdult != 1 ? "用户未实名" : "";
             return msg == "";
-        }
-
-        private static UserInfo ReadSignedInUser()
-        {
-            var json = OPNetGlobalSetting.MK?.GetStringOrDefault(LocalSettingEnum.op_user_info.GetDescription(), null);
-            return string.IsNullOrEmpty(json) ? null : SerializationHelper.ScriptDeserialize<UserInfo>(json);
         }
     }
 }
