@@ -205,7 +205,7 @@ namespace op.MVVM
         {
             ViewModelLocator.GameNodeVM.CurrentGameInfo = game;
             CurrentGameInfo = game;
-            var local = ViewModelLocator.LocalGameVM.GetLocalGameInfo(game.ID.ToString());
+            var local = LocalGameInfo;
             StartGameText = !string.IsNullOrWhiteSpace(local.Path) || local.RunPlat != PlatTypeEnum.None ? "启动游戏" : "获取游戏";
             m_ThumbnailIndex = 0;
             UpdateThumbnailPage();
