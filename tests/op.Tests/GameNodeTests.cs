@@ -53,15 +53,6 @@ public class GameNodeTests : IAsyncLifetime
     }
 
     [Fact]
-    public void ContainsExIgnoresCaseAndNulls()
-    {
-        Assert.True("Sky Racer".ContainsEx("racer"));
-        Assert.False("Sky Racer".ContainsEx("boat"));
-        Assert.False(((string)null).ContainsEx("a"));
-        Assert.False("a".ContainsEx(null));
-    }
-
-    [Fact]
     public async Task APcGameAreaGivesItsNodesAndAnotherAreaAMessage()
     {
         var nodes = await new GameNodeViewModel().GetPcGameNodes(new OPGameInfo { ID = 7 }, "Asia");

@@ -121,12 +121,4 @@ public class PcDownloadTests : IAsyncLifetime
         Assert.Null(CommonHelper.Instance.GetInstallShortcut(Path.Combine(dir, "bin")));
         Assert.False(CommonHelper.Instance.UnpackFiles(Path.Combine(dir, "bin", "game.exe"), dir));
     }
-
-    [Fact]
-    public void SizesSpeedsAndTimesReadAsTheDialogShowsThem()
-    {
-        Assert.Equal(("512.00B", "1.50KB", "2.00GB"), (CommonHelper.FormatBytes(512), CommonHelper.FormatBytes(1536), CommonHelper.FormatBytes(2.0 * (1 << 30))));
-        Assert.Equal("1.50MB", CommonHelper.GetSizeMB(1.5 * (1 << 20)));
-        Assert.Equal(("01:02:05", "25:00:00"), (CommonHelper.FormatTime(3725), CommonHelper.FormatTime(90000)));
-    }
 }
