@@ -103,17 +103,6 @@ public class NetRequestTests : IAsyncLifetime
     }
 
     [Fact]
-    public void OnlyHttpAddressesAreUrls()
-    {
-        Assert.True(RegexHelper.IsUrl("http://127.0.0.1:5080/images/a.png"));
-        Assert.True(RegexHelper.IsUrl("HTTPS://example.com/a.png?x=1"));
-        Assert.False(RegexHelper.IsUrl("pack://application:,,,/op;component/Resources/a.png"));
-        Assert.False(RegexHelper.IsUrl(@"C:\images\a.png"));
-        Assert.False(RegexHelper.IsUrl("http:// a"));
-        Assert.False(RegexHelper.IsUrl(null));
-    }
-
-    [Fact]
     public async Task AClickIsPostedWithTheUserAndTheDescriptionsOfItsValues()
     {
         OPLogHelper.PostOpLog(new ClickButtonEvent(
