@@ -40,8 +40,14 @@ internal partial class VlcMemoryVideoRenderer
     }
 
     /// <summary>
-    /// <see cref="MaxDisplayFps"/> 节流：距上一次显示不足一帧间隔的帧不显示；0 或负数不限制。
+    /// <see cref="MaxDisplayFps"/> 节流：距上一帧的显示时刻不足一帧间隔的帧不显示；0 或负数不限制。
+    /// 显示时刻每显示一帧前进一个间隔（帧晚到不会推迟下一帧），落后超过一个间隔时从当前时刻前一个间隔重新开始。
     /// </summary>
-    internal static bool IsDueForDisplay(long now, long lastShown, double maxFps, long ticksPerSecond)
-        => maxFps <= 0 || lastShown == 0 || now - lastShown >= ticksPerSecond / maxFps;
+    internal static bool IsDueForDisplay(long now, ref long lastShown, double maxFps, long ticksPerSecond)
+    {
+        var interval = maxFps <= 0 ? 0 : (long)(ticksPerSecond / maxFps);
+        if (lastShown != 0 && now - lastShown < interval) return false;
+        lastShown = lastShown == 0 ? now : Math.Max(lastShown + interval, now - interval);
+        return true;
+    }
 }

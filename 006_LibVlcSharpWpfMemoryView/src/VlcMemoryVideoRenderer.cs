@@ -241,8 +241,7 @@ internal partial class VlcMemoryVideoRenderer : IDisposable
                 // A picture from a predecessor's buffer can still arrive after this renderer took
                 // over the player.
                 if (picture == 0 || picture != _decodeBuffer) return;
-                if (!IsDueForDisplay(now, _lastShownTimestamp, MaxDisplayFps, Stopwatch.Frequency)) return;
-                _lastShownTimestamp = now;
+                if (!IsDueForDisplay(now, ref _lastShownTimestamp, MaxDisplayFps, Stopwatch.Frequency)) return;
 
                 var stride = _decodeWidth * 4;
                 var size = stride * _decodeHeight;

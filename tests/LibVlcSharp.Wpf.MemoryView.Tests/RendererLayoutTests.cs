@@ -27,12 +27,22 @@ public class RendererLayoutTests
     [Fact]
     public void DisplayIsPacedToMaxDisplayFps()
     {
-        const long second = 1000;
-        // 25 fps: a frame 30 ms after the last shown one is dropped, one 40 ms after is shown.
-        Assert.False(VlcMemoryVideoRenderer.IsDueForDisplay(1030, 1000, 25, second));
-        Assert.True(VlcMemoryVideoRenderer.IsDueForDisplay(1040, 1000, 25, second));
-        // The first frame of a play is always shown; 0 means no limit.
-        Assert.True(VlcMemoryVideoRenderer.IsDueForDisplay(1001, 0, 25, second));
-        Assert.True(VlcMemoryVideoRenderer.IsDueForDisplay(1001, 1000, 0, second));
+        const long second = 1_000_000;
+        // Frames that arrive a little early or late: ten seconds of a 30 fps source are shown at about 30 fps under a
+        // cap of 30, and a 60 fps source at no more than 25 under a cap of 25.
+        Assert.InRange(Shown(30, 30), 295, 300);
+        Assert.InRange(Shown(60, 25), 245, 251);
+        // 0 means no limit.
+        Assert.Equal(600, Shown(60, 0));
+
+        static int Shown(int sourceFps, double maxFps)
+        {
+            long lastShown = 0;
+            var shown = 0;
+            for (var k = 0; k < sourceFps * 10; k++)
+                if (VlcMemoryVideoRenderer.IsDueForDisplay(second + k * second / sourceFps + (k * 7 % 5 - 2) * 2_000, ref lastShown, maxFps, second))
+                    shown++;
+            return shown;
+        }
     }
 }
