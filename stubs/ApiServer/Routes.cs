@@ -25,23 +25,43 @@ namespace ApiServer
             return copy;
         }
 
+        /// Nodes as served: a node (an object with an "ip") that the data gives no "port" is answered at this server's own
+        /// port, so the client's reachability check (a TCP connect) reaches it whatever port the stand-in listens on; its
+        /// "detectUrl", kept as a path under "images", becomes an address on this server.
+        private static JsonNode AtOwnPort(HttpRequest req, JsonNode node)
+        {
+            if (node is JsonArray items)
+                foreach (var item in items)
+                    AtOwnPort(req, item);
+            else if (node is JsonObject obj)
+            {
+                if (obj.ContainsKey("ip") && obj["port"] == null)
+                    obj["port"] = req.Host.Port ?? 80;
+                if (obj["detectUrl"] != null)
+                    obj["detectUrl"] = $"{req.Scheme}://{req.Host}/images/{(string)obj["detectUrl"]}";
+                foreach (var child in obj.Select(x => x.Value).ToList())
+                    AtOwnPort(req, child);
+            }
+            return node;
+        }
+
         public static void Map(WebApplication app, DataStore store)
         {
-            // Node areas of one package, {"packagename":[pkg]}: the "areas" entry for that package.
+            // Node areas of one package, {"packagename":[pkg]}: the "areas" entry for that package, portless nodes at this server's port.
             app.MapPost("/pcapi/dradevo_pc/game/op/limited/area", async (HttpRequest req) =>
             {
                 var pkg = (string)(await JsonNode.ParseAsync(req.Body))?["packagename"]?[0];
                 var areas = pkg == null ? null : store.Read()["areas"]?[pkg];
-                return areas == null ? Answer(0, $"no nodes for {pkg}") : Answer(1, "ok", areas.DeepClone());
+                return areas == null ? Answer(0, $"no nodes for {pkg}") : Answer(1, "ok", AtOwnPort(req, areas.DeepClone()));
             });
 
             // Nodes of one area of a PC game, {"id", "area"}: the "pcnodes" entry of that game id and area
-            // ({"dlNode", "cfNode", "siNode", "nodes"}).
+            // ({"dlNode", "cfNode", "siNode", "nodes"}), portless nodes at this server's port.
             app.MapPost("/pcapi/dradevo_pc/game/pc/area/node", async (HttpRequest req) =>
             {
                 var body = await JsonNode.ParseAsync(req.Body);
                 var nodes = store.Read()["pcnodes"]?[$"{(int?)body?["id"]}"]?[(string)body?["area"] ?? ""];
-                return nodes == null ? Answer(0, $"no nodes for game {body?["id"]} in {body?["area"]}") : Answer(1, "ok", nodes.DeepClone());
+                return nodes == null ? Answer(0, $"no nodes for game {body?["id"]} in {body?["area"]}") : Answer(1, "ok", AtOwnPort(req, nodes.DeepClone()));
             });
 
             // Local games, form fields shortcut ("a,b") and platforms: the "games" whose shortcut was sent.

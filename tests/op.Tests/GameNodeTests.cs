@@ -90,6 +90,24 @@ public class GameNodeTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task TheShippedStandInsNodesPassTheReachabilityCheckOnAnyPort()
+    {
+        var data = Path.Combine(Directory.CreateTempSubdirectory("api").FullName, "data.json");
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "data.json"), data);
+        await using var api = ApiStandIn.Create(["--urls", "http://127.0.0.1:0", "--data", data]);
+        await api.StartAsync();
+        Environment.SetEnvironmentVariable(OPNetGlobalSetting.ApiUrlVariable, api.Urls.First());
+        var vm = new GameNodeViewModel();
+
+        var pc = await vm.GetPcGameNodes(new OPGameInfo { ID = 1 }, "Asia");
+        var quest = (await vm.GetOPGameNodes(new OPGameInfo { PackageName = "com.example.quest" })).CommonNodes.MajorNodes.Single();
+
+        // What a PC start and an Android start through the node window measure.
+        Assert.Equal("p1", vm.GetLocalNode(pc.Nodes, 0, true).Single().GameNodeInfo.ID);
+        Assert.Equal("q2", vm.GetLocalNode(quest.ProxyList, 0, true).Single().GameNodeInfo.ID);
+    }
+
+    [Fact]
     public void APcGameKeepsTheNodeItWasLastAcceleratedThrough()
     {
         Mmkv.Init(Directory.CreateTempSubdirectory("mk").FullName);

@@ -23,6 +23,7 @@ public class UserInfoTests
         Assert.Equal(("用户未实名", AccountState.Logged, 42), (msg, vm.LoginState, vm.UserInfo.Rid));
 
         store.Set("op_user_info", """{"rid": 42, "isAdult": 1}""");
-        Assert.True(new UserInfoViewModel().CheckUserRealAuth(out msg));
+        // A verification after the first check counts at the next one.
+        Assert.True(vm.CheckUserRealAuth(out msg));
     }
 }

@@ -29,8 +29,17 @@ namespace op.MVVM
         public OPGameInfo CurrentGameInfo
         {
             get => _CurrentGameInfo;
-            set => SetProperty(ref _CurrentGameInfo, value, nameof(CurrentGameInfo));
+            set
+            {
+                SetProperty(ref _CurrentGameInfo, value, nameof(CurrentGameInfo));
+                OnPropertyChanged(nameof(ShowsAccGame));
+            }
         }
+
+        /// <summary>
+        /// Whether the page shows the game under acceleration: only there the acceleration panel shows.
+        /// </summary>
+        public bool ShowsAccGame => CurrentGameInfo != null && CurrentGameInfo.ID == ViewModelLocator.AccServiceVM.CurrentAccGame?.ID;
 
         /// <summary>
         /// Where the current game was opened from, for the BI events of what follows on it.
@@ -72,7 +81,8 @@ namespace op.MVVM
         public ICommand PCGameDownloadChoiceCommand { get; }
 
         /// <summary>
-        /// The accelerate button: a PC game starts at once, an Android game gets its node picked first.
+        /// The accelerate button: a PC game starts at once, an Android game gets its node picked first (or, putting its
+        /// history node first, starts on its kept node).
         /// </summary>
         public ICommand GameAccCommand { get; }
 
@@ -118,7 +128,9 @@ namespace op.MVVM
                 ContorlType = BIControlType.加速按钮,
                 CurrentAppPage = new BIPageTypeConverter().CurrentClientPageConverter(ViewModelLocator.MainWinVM.CurrentPage)
             };
-            if (CurrentGameInfo?.GameDevice != 0)
+            // An Android game putting its history node first, with one kept, starts on it without the node window.
+            var android = CurrentGameInfo?.GameDevice != 0;
+            if (android && !(LocalGameInfo.PriorityHistoryNode && ViewModelLocator.GameNodeVM.GetOPGameLastNode(CurrentGameInfo) != null))
             {
                 SelectGameAreaNode("android");
                 return;
@@ -126,9 +138,12 @@ namespace op.MVVM
             if (ViewModelLocator.AccServiceVM.GameAccStatus == AccStatus.RUNNING)
             {
                 if (await ViewModelLocator.MsgVM.ShowMsgWinAsync("游戏加速中切换游戏加速可能导致当前游戏断线") == MessageBoxResult.Cancel) return;
-                ViewModelLocator.AccServiceVM.Stop(false);
+                ViewModelLocator.AccServiceVM.Stop(android);
             }
-            ViewModelLocator.AccServiceVM.Start(CurrentGameInfo, AccDeviceType.pc);
+            if (android)
+                await AndroidGameRun(CurrentGameInfo, false);
+            else
+                ViewModelLocator.AccServiceVM.Start(CurrentGameInfo, AccDeviceType.pc);
         }
 
         private void SelectGameAreaNode(string device)

@@ -78,6 +78,11 @@ namespace op.MVVM
         /// The node the PC game was last accelerated through, null when none was kept.
         public PCHistoryNodeInfo GetPcGameLastNode(OPGameInfo game) => AppSettingViewModel.Read<PCHistoryNodeInfo>($"pc_last_node_{game?.ID}");
 
+        public void SetOPGameLastNode(OPGameInfo game, OPHistoryNodeInfo node)
+        {
+            OPNetGlobalSetting.MK?.Set($"op_last_node_{game.ID}", node.GetSerialization());
+        }
+
         /// The node the Android game was last accelerated through, null when none was kept.
         public OPHistoryNodeInfo GetOPGameLastNode(OPGameInfo game) => AppSettingViewModel.Read<OPHistoryNodeInfo>($"op_last_node_{game?.ID}");
     }

@@ -384,6 +384,8 @@ namespace op.MVVM
                                     commonAreas.LocalOPGameInfos.Add(new LocalOPGameInfo()
                                     {
                                         NodeInfo = cnode.GameNode,
+                                        DLNodeInfo = cnode.DownLoadNode,
+                                        SINodeInfo = cnode.LoginNode,
                                         Name = cnode.Server,
                                         ID = cnode.GameNodeName,
                                         MinorNodes = commonNodes.MinorNodes?.Where(x => x.GameNodeName == cnode.GameNodeName)?.ToList()

@@ -7,18 +7,12 @@ namespace op.MVVM
 {
     /// <summary>
     /// The signed-in user, whom the BI events name. Sign-in is not part of this client's code: it keeps the user in
-    /// the settings store (op_user_info, a LocalUserInfo's JSON), read here while no user is set; null while nobody
-    /// is signed in.
+    /// the settings store (op_user_info, a LocalUserInfo's JSON), read here as it is at each use, so a later sign-in,
+    /// sign-out or verification counts; null while nobody is signed in.
     /// </summary>
     public class UserInfoViewModel : ObservableObject
     {
-        private UserInfo _UserInfo;
-
-        public UserInfo UserInfo
-        {
-            get => _UserInfo ??= AppSettingViewModel.Read<UserInfo>(LocalSettingEnum.op_user_info.GetDescription());
-            set => SetProperty(ref _UserInfo, value, nameof(UserInfo));
-        }
+        public UserInfo UserInfo => AppSettingViewModel.Read<UserInfo>(LocalSettingEnum.op_user_info.GetDescription());
 
         public AccountState LoginState => UserInfo == null ? AccountState.NotLogged : AccountState.Logged;
 

@@ -161,9 +161,14 @@ namespace opacceler.MVVM
                             {
                                 if (CurrentAccDeviceType == AccDeviceType.PC)
                                 {
-                                    // The last used node is saved only for PC acceleration. An
-                                    // empty IP is stored as "".
+                                    // A PC game keeps its node with its area. An empty IP is
+                                    // stored as "".
                                     ViewModelLocator.GameNodeVM.SetPcGameLastNode(CurrentAccGame, CurrentNodeInfo.IP ?? "", CurrentAccArea, CurrentNodeInfo.ID.ToString());
+                                }
+                                else if (_accOPNode != null)
+                                {
+                                    // An Android game keeps the major node the start chose.
+                                    ViewModelLocator.GameNodeVM.SetOPGameLastNode(CurrentAccGame, _accOPNode);
                                 }
                                 // The game is recorded in the local game list once acceleration
                                 // reaches RUNNING, for both PC and phone games.

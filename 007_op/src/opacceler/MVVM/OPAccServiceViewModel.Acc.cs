@@ -41,6 +41,11 @@ public partial class OPAccServiceViewModel
     private void StartAccService() => AccStartV2().GetAwaiter().GetResult();
 
     /// <summary>
+    /// The major node that an Android start chose, which the game keeps as its last node once it runs.
+    /// </summary>
+    private OPHistoryNodeInfo _accOPNode;
+
+    /// <summary>
     /// Runs the whole start sequence for CurrentAccGame and reports progress through SendMsg at 15,
     /// 20, 30, 40, 50, 60, 70 and 100. Every early exit stops acceleration with an AppErrInfo and
     /// posts a failed GameStartEvent before it returns. Any exception ends in the catch at the
@@ -71,11 +76,13 @@ public partial class OPAccServiceViewModel
             ;
 
             // This check runs before any network or driver work, so an unverified user never
-            // reaches node selection. The message text decides the dialog type: the not-logged-in
-            // message opens the login window, and any other message uses the OK-style window.
+            // reaches node selection. The message text decides the dialog type that the BI event
+            // names (login for the not-logged-in message, OK-style for any other); the sign-in's
+            // login window is not in this client, so the OK-style message window tells either.
             if (!ViewModelLocator.UserInfoVM.CheckUserRealAuth(out var msg))
             {
                 var show_type = msg == "用户未登录" ? BIShowWindowType.Login : BIShowWindowType.OKS;
+                _ = ViewModelLocator.MsgVM.ShowMsgWinAsync(msg, showCancel: false);
                 // CurrentAccGame takes precedence over the detail view's CurrentGameInfo for
                 // analytics. When both are null, no click event is posted, but the stop below
                 // still runs.
@@ -710,6 +717,7 @@ public partial class OPAccServiceViewModel
                 }
                 else
                 {
+                    node = op_node_task.CommonNodes?.MajorNodes?.FirstOrDefault(x => x.GameNode.ID == CurrentNodeInfo.ID);
                     // For a preselected node, the proxy candidates of the matching major node are
                     // measured. The user's chosen name is kept, and only the address is replaced
                     // by the fastest candidate.
@@ -729,6 +737,9 @@ public partial class OPAccServiceViewModel
                         CurrentSNNodeInfo = selectNode.LoginNode;
                     }
                 }
+
+                _accOPNode = node == null ? null : new OPHistoryNodeInfo { Node = node.GameNodeName, GameID = CurrentAccGame.ID.ToString(),
+                    IsVipNode = op_node_task.VipNodes?.MajorNodes?.Contains(node) == true };
 
                 // fastest_node is set only when a proxy list was used. The dispatch report is
                 // skipped when the node's own address was used directly.

@@ -48,7 +48,7 @@ namespace opacceler.MVVM
         public OPGameInfo CurrentAccGame
         {
             get { return _CurrentAccGame; }
-            set { SetProperty(ref _CurrentAccGame, value); }
+            set { SetProperty(ref _CurrentAccGame, value); ViewModelLocator.GameDetailVM.LastGameInfoChanged(nameof(GameDetailViewModel.ShowsAccGame)); }
         }
         private AccDeviceType _CurrentAccDeviceType;
         /// <summary>
