@@ -27,19 +27,20 @@ namespace op.UI.CustomControl
     {
         public AutoPaging()
         {
-            InitializeComponent();
-            // In the designer the commands and load handlers are never created, so bindings to
-            // them resolve to null there.
-            if (DesignerProperties.GetIsInDesignMode(this))
-            {
-                return;
-            }
+            // The commands are plain properties without change notice, so they are created before
+            // InitializeComponent: the page buttons' bindings read them once when the XAML loads.
             JumpGameInfoDetailCommand = new RelayCommand<OPGameBaseInfo>(JumpGameInfoDetail);
             PageUpCommand = new RelayCommand(() =>
             {
                 PageUp(PageControlEnum.GoBack);
             });
             PageDwnCommand = new RelayCommand(PageDwn);
+            InitializeComponent();
+            // In the designer the load handlers are never created.
+            if (DesignerProperties.GetIsInDesignMode(this))
+            {
+                return;
+            }
             // The collection-changed hook is attached only once backGrid has loaded, because the
             // default view of itempanel.Items is watched and every add or remove resets paging to
             // the first page.

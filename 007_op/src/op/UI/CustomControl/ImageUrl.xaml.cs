@@ -21,8 +21,8 @@ namespace op.UI.CustomControl
     public partial class ImageUrl : UserControl
     {
         /// <summary>
-        /// Cancelled on unload so loads started after that return early; it is checked only before
-        /// each load, not during it.
+        /// Cancelled on unload so loads started after that return early, until the control is loaded
+        /// again; it is checked only before each load, not during it.
         /// </summary>
         private CancellationTokenSource? cancellationTokenSource;
         public static readonly DependencyProperty IconSourceProperty = DependencyProperty.Register("IconSource",
@@ -168,9 +168,21 @@ typeof(int), typeof(ImageUrl), new PropertyMetadata(0));
         {
             this.InitializeComponent();
             this.Unloaded += ImageUrl_Unloaded;
-            // Created once per instance and never reset, so after the first unload a control that
-            // is reloaded never loads new icons.
+            this.Loaded += ImageUrl_Loaded;
             cancellationTokenSource = new CancellationTokenSource();
+        }
+
+        /// <summary>
+        /// A control loaded again after an unload (a tab shown again) gets a fresh token and loads
+        /// its icon again, which the unload cleared.
+        /// </summary>
+        private void ImageUrl_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (cancellationTokenSource?.IsCancellationRequested ?? false)
+            {
+                cancellationTokenSource = new CancellationTokenSource();
+                GameIconOnSourceChanged(this, new DependencyPropertyChangedEventArgs(IconProperty, "", Icon));
+            }
         }
 
         private void ImageUrl_Unloaded(object sender, RoutedEventArgs e)
