@@ -9,6 +9,7 @@ using opaccelerlib.NetService;
 using opaccelerlib.NetService.Model;
 using opaccelerlib.OpLog.Model;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
@@ -172,15 +173,23 @@ namespace op.MVVM
         public void LastGameInfoChanged(string propertyName) => OnPropertyChanged(propertyName);
 
         /// <summary>
-        /// Opens the dialog that gets the current PC game (download, launcher or the game's own path), over the
-        /// main window, with the game's launchers to choose from.
+        /// Starts the current PC game from its run path as Windows starts that file; without one, opens the dialog
+        /// that gets the game (download, launcher or the game's own path), over the main window, with the game's
+        /// launchers to choose from, found installed or not first; its close updates the button text.
         /// </summary>
-        private void PCGameDownloadChoice()
+        private async void PCGameDownloadChoice()
         {
+            if (!string.IsNullOrWhiteSpace(LocalGameInfo.Path))
+            {
+                Process.Start(new ProcessStartInfo(LocalGameInfo.Path) { UseShellExecute = true });
+                return;
+            }
             ViewModelLocator.PCGameDownloadChoiceVM.PlatformLists = CurrentGameInfo?.PlatformList ?? new List<OPGamePlatformInfo>();
+            await CommonHelper.Instance.IsInstalPcPlat();
             var win = new PCGameDownloadChoiceWindow { Owner = Application.Current.MainWindow };
             WindowManagementHelper.AddWin(win, WindowsResources.PCGameDownloadChoiceWin);
             win.ShowDialog();
+            UpdateStartGameText();
         }
 
         /// <summary>
@@ -205,11 +214,16 @@ namespace op.MVVM
         {
             ViewModelLocator.GameNodeVM.CurrentGameInfo = game;
             CurrentGameInfo = game;
-            var local = LocalGameInfo;
-            StartGameText = !string.IsNullOrWhiteSpace(local.Path) || local.RunPlat != PlatTypeEnum.None ? "启动游戏" : "获取游戏";
+            UpdateStartGameText();
             m_ThumbnailIndex = 0;
             UpdateThumbnailPage();
             CurrentThumbnail = game.Thumbnails?.FirstOrDefault();
+        }
+
+        private void UpdateStartGameText()
+        {
+            var local = LocalGameInfo;
+            StartGameText = !string.IsNullOrWhiteSpace(local.Path) || local.RunPlat != PlatTypeEnum.None ? "启动游戏" : "获取游戏";
         }
 
         /// <summary>
