@@ -136,6 +136,31 @@ public class VirtualBtnManagementTests : IDisposable
         }
     }
 
+    // A selected control's key handling: Shift then Q gives it Q only, not first a lone LeftShift that would clash.
+    [Fact]
+    public void A_modifier_is_taken_alone_only_when_released_before_another_key()
+    {
+        var taken = new[] { (0xA0, true), (0x51, true), (0x51, false), (0xA0, false), (0xA0, true), (0xA0, false) }
+            .Select(k => m_Helper.KeyTaken(k.Item1, k.Item2));
+        Assert.Equal(new[] { 0, 0x51, 0, 0, 0, 0xA0 }, taken);
+    }
+
+    // The mark (a save leaves the control out) lasts only while the control it clashed with still holds those keys.
+    [Fact]
+    public void A_clash_mark_is_cleared_when_the_other_control_is_given_other_keys_or_removed()
+    {
+        object skill = new(), line = new();
+        m_Helper.SetSettingKeys(skill, new[] { 0x51 }, VirtualBtnType.Skill);
+        Assert.True(m_Helper.SetSettingKeys(line, new[] { 0x51 }, VirtualBtnType.CustomizeLine));
+        m_Helper.SetSettingKeys(skill, new[] { 0x45 }, VirtualBtnType.Skill);
+        Assert.False(m_Helper.IsKeyConflict(line));
+
+        Assert.True(m_Helper.SetSettingKeys(skill, new[] { 0x51 }, VirtualBtnType.Skill));
+        Assert.False(m_Helper.IsKeyConflict(line));
+        m_Helper.RemoveSettingKeys(line);
+        Assert.False(m_Helper.IsKeyConflict(skill));
+    }
+
     [Fact]
     public void Keys_clash_as_whole_combinations_but_the_direction_pad_key_by_key()
     {

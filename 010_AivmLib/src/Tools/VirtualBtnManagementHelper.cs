@@ -24,6 +24,7 @@ namespace AivmLib.Tools
         private List<KeyboardMap> m_KeyMap = new List<KeyboardMap>();
         private float m_KeyMapFit;
         private readonly List<(object Owner, int[] Keys, VirtualBtnType Type)> m_SettingKeys = new List<(object, int[], VirtualBtnType)>();
+        private int m_Modifier;
 
         /// <summary>
         /// Raised when keys given to a control clash with another control's: (the other control's keys, the kind
@@ -116,16 +117,33 @@ namespace AivmLib.Tools
 
         /// <summary>
         /// Registers the keys of a control on the editor's canvas. Each other control whose keys clash is reported
-        /// through OnKeyboardConflictEvent, so the editor can remove it; true when a clash is left afterwards.
+        /// through OnKeyboardConflictEvent, so the editor can remove it; true when a clash is left afterwards (IsKeyConflict).
         /// </summary>
         public bool SetSettingKeys(object owner, int[] keys, VirtualBtnType type)
         {
             RemoveSettingKeys(owner);
             foreach (var other in m_SettingKeys.Where(x => IsClash(keys, type, x.Keys, x.Type)).ToList())
                 OnKeyboardConflictEvent?.Invoke(other.Keys, type, other.Type);
-            bool conflict = m_SettingKeys.Any(x => IsClash(keys, type, x.Keys, x.Type));
             m_SettingKeys.Add((owner, keys, type));
-            return conflict;
+            return IsKeyConflict(owner);
+        }
+
+        /// <summary>Whether the control's keys clash with those of a control registered before it (a save leaves it out).</summary>
+        public bool IsKeyConflict(object owner)
+        {
+            int i = m_SettingKeys.FindIndex(x => x.Owner == owner);
+            return m_SettingKeys.Take(i).Any(x => IsClash(m_SettingKeys[i].Keys, m_SettingKeys[i].Type, x.Keys, x.Type));
+        }
+
+        /// <summary>
+        /// The key a selected control takes when vk goes down (down) or up; 0 for none. A modifier pressed alone is
+        /// taken when it is released, and only if no other key went down before that.
+        /// </summary>
+        public int KeyTaken(int vk, bool down)
+        {
+            bool taken = down ? !((vk >= 0x10 && vk <= 0x12) || (vk >= 0xA0 && vk <= 0xA5)) : vk == m_Modifier;
+            m_Modifier = down && !taken ? vk : 0;
+            return taken ? vk : 0;
         }
 
         public void RemoveSettingKeys(object owner) => m_SettingKeys.RemoveAll(x => x.Owner == owner);

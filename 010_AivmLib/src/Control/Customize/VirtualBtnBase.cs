@@ -61,7 +61,8 @@ namespace AivmLib.Control.Customize
         /// <summary>Set when the control is given keys (or its line end is moved); the editor reads and clears it.</summary>
         public bool IsKeyValueChanged { get; set; }
 
-        public bool IsKeyConflict { get; private set; }
+        /// <summary>Whether its keys clash with those of a control placed or given keys before it.</summary>
+        public bool IsKeyConflict => VirtualBtnManagementHelper.Instance.IsKeyConflict(this);
 
         public KeyBoardMouseDescriptionData DescriptionData
         {
@@ -137,15 +138,29 @@ namespace AivmLib.Control.Customize
         protected override void OnKeyDown(KeyEventArgs e)
         {
             base.OnKeyDown(e);
+            TakeKey(e, true);
+        }
+
+        protected override void OnKeyUp(KeyEventArgs e)
+        {
+            base.OnKeyUp(e);
+            TakeKey(e, false);
+        }
+
+        /// <summary>Gives the control the key the helper says it takes (a modifier alone only when released).</summary>
+        private void TakeKey(KeyEventArgs e, bool down)
+        {
             if (!IsSelected) return;
-            int[] keys = NextKeys(KeyInterop.VirtualKeyFromKey(e.Key == Key.System ? e.SystemKey : e.Key));
+            int vk = VirtualBtnManagementHelper.Instance.KeyTaken(KeyInterop.VirtualKeyFromKey(e.Key == Key.System ? e.SystemKey : e.Key), down);
+            int[] keys = vk == 0 ? null : NextKeys(vk);
             if (keys == null) return;
             // Reported before the keys change, so the editor removes only the other controls holding them.
             if (VisualParent != null)
-                IsKeyConflict = VirtualBtnManagementHelper.Instance.SetSettingKeys(this, keys, Type);
+                VirtualBtnManagementHelper.Instance.SetSettingKeys(this, keys, Type);
             m_Keys = keys;
             IsKeyValueChanged = true;
             UpdateLook();
+            UpdateLooks(VisualParent);
             e.Handled = true;
         }
 
@@ -153,12 +168,17 @@ namespace AivmLib.Control.Customize
         {
             base.OnVisualParentChanged(oldParent);
             if (VisualParent == null)
-            {
                 VirtualBtnManagementHelper.Instance.RemoveSettingKeys(this);
-                return;
-            }
-            IsKeyConflict = VirtualBtnManagementHelper.Instance.SetSettingKeys(this, m_Keys, Type);
-            UpdateLook();
+            else
+                VirtualBtnManagementHelper.Instance.SetSettingKeys(this, m_Keys, Type);
+            UpdateLooks(VisualParent ?? oldParent);
+        }
+
+        /// <summary>Redraws the controls on the canvas, whose clash marks may have changed.</summary>
+        private static void UpdateLooks(DependencyObject canvas)
+        {
+            foreach (var btn in (canvas as Panel)?.Children.OfType<VirtualBtnBase>() ?? Enumerable.Empty<VirtualBtnBase>())
+                btn.UpdateLook();
         }
 
         protected void UpdateLook()
