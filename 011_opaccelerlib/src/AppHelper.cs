@@ -76,7 +76,7 @@ namespace opaccelerlib
       return OPNetGlobalSetting.MK?.GetStringOrDefault("last_run_game", "") ?? "";
     }
 
-    /// Deletes the user's local config folder (settings store, images, logs); files in use are left.
+    /// Deletes the user's local config folder (settings store, images); files in use are left.
     public static void ClearLocalConfig()
     {
       DirectoryHelper.DeleteFolder(GetConfigPath());

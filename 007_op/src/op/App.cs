@@ -20,7 +20,7 @@ namespace op
         public static void Main()
         {
             Log.Logger = new LoggerConfiguration()
-                .WriteTo.File(Path.Combine(AppHelper.GetConfigPath(), "logs", "log-.txt"), rollingInterval: RollingInterval.Day)
+                .WriteTo.File(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logs", "log-.txt"), rollingInterval: RollingInterval.Day)
                 .CreateLogger();
             var app = new App();
             DispatcherHelper.Initialize();

@@ -194,8 +194,9 @@ namespace opacceler.MVVM
                             await ViewModelLocator.MsgVM.ShowMsgWinAsync(e.Message, "", "提示", true, "打开日志目录", "取消",
                                 () =>
                                 {
-                                    // The folder the client logs to (App.Main).
-                                    var current_log_path = System.IO.Path.Combine(AppHelper.GetConfigPath(), "logs");
+                                    // The logs path is relative to the current working directory,
+                                    // not to the executable location.
+                                    var current_log_path = System.IO.Directory.GetCurrentDirectory() + "\\logs\\";
                                     Process.Start(new ProcessStartInfo($"\"{current_log_path}\"") { UseShellExecute = true });
                                 })
                                 .ConfigureAwait(false);
