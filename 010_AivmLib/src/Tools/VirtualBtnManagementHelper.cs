@@ -141,10 +141,13 @@ namespace AivmLib.Tools
         /// </summary>
         public int KeyTaken(int vk, bool down)
         {
-            bool taken = down ? !((vk >= 0x10 && vk <= 0x12) || (vk >= 0xA0 && vk <= 0xA5)) : vk == m_Modifier;
+            bool taken = down ? !IsModifier(vk) : vk == m_Modifier;
             m_Modifier = down && !taken ? vk : 0;
             return taken ? vk : 0;
         }
+
+        /// <summary>Ctrl, Shift or Alt, either side.</summary>
+        public static bool IsModifier(int vk) => (vk >= 0x10 && vk <= 0x12) || (vk >= 0xA0 && vk <= 0xA5);
 
         public void RemoveSettingKeys(object owner) => m_SettingKeys.RemoveAll(x => x.Owner == owner);
 

@@ -114,7 +114,7 @@ namespace AivmLib.Control.Customize
         /// <summary>The modifiers held (as Ctrl, Shift, Alt) with vk; a modifier pressed alone is a key of its own.</summary>
         protected static int[] Combination(int vk)
         {
-            if ((vk >= 0x10 && vk <= 0x12) || (vk >= 0xA0 && vk <= 0xA5)) return new[] { vk };
+            if (VirtualBtnManagementHelper.IsModifier(vk)) return new[] { vk };
             var keys = new List<int>();
             if (Keyboard.Modifiers.HasFlag(ModifierKeys.Control)) keys.Add(0x11);
             if (Keyboard.Modifiers.HasFlag(ModifierKeys.Shift)) keys.Add(0x10);
