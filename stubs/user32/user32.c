@@ -3,7 +3,9 @@
  * carries the process id and whose client area is the whole X screen. WinEvent hooks are kept per process and
  * their events raised from a thread of this library, as Windows raises them for that process's window: the
  * foreground event once, when the hooked window comes to the front, and the location event every 200 ms while
- * the process lives, as a running game's window keeps being redrawn and moved. Window styles are only stored. */
+ * the process lives, as a running game's window keeps being redrawn and moved. The thread ends once no hook is
+ * left, so that it does not hold up the runtime's shutdown, and the next hook starts it again. Window styles are
+ * only stored. */
 #include <X11/Xlib.h>
 #include <errno.h>
 #include <pthread.h>
@@ -49,8 +51,10 @@ static void *raise_events(void *unused)
         struct { WINEVENTPROC proc; void *hook; uint32_t event, pid; } due[MAX_HOOKS];
         int n = 0;
         usleep(200000);
+        int set = 0;
         pthread_mutex_lock(&lock);
         for (int i = 0; i < MAX_HOOKS; i++) {
+            set |= hooks[i].proc != NULL;
             if (!hooks[i].proc || !alive(hooks[i].pid))
                 continue;
             int moves = hooks[i].eventMin <= EVENT_OBJECT_LOCATIONCHANGE && EVENT_OBJECT_LOCATIONCHANGE <= hooks[i].eventMax;
@@ -62,12 +66,15 @@ static void *raise_events(void *unused)
             due[n++].pid = hooks[i].pid;
             hooks[i].raised = 1;
         }
+        if (!set)
+            eventsStarted = 0;
         pthread_mutex_unlock(&lock);
+        if (!set)
+            return NULL;
         /* Called outside the lock, so a callback may unhook. */
         for (int i = 0; i < n; i++)
             due[i].proc(due[i].hook, due[i].event, window_of(due[i].pid), 0, 0, due[i].pid, now_ms());
     }
-    return NULL;
 }
 
 void *SetWinEventHook(uint32_t eventMin, uint32_t eventMax, void *hmod, WINEVENTPROC proc, uint32_t idProcess,
@@ -86,8 +93,8 @@ void *SetWinEventHook(uint32_t eventMin, uint32_t eventMax, void *hmod, WINEVENT
         hooks[i].raised = 0;
         handle = (void *)(uintptr_t)(i + 1);
     }
-    if (handle && !eventsStarted)
-        eventsStarted = pthread_create(&events, NULL, raise_events, NULL) == 0;
+    if (handle && !eventsStarted && (eventsStarted = pthread_create(&events, NULL, raise_events, NULL) == 0))
+        pthread_detach(events);
     pthread_mutex_unlock(&lock);
     return handle;
 }

@@ -120,6 +120,12 @@ public class CrosshairTests
         using var server = new NamedPipeServerStream(name);
         using var o = new Overlay(Overlay.Config(), name);
         server.WaitForConnection();
+        // A listed game has run and ended before the exit message comes.
+        var game = o.StartGame();
+        o.WaitForScreen(s => Shows(s, "#ff0000"));
+        game.Kill();
+        game.WaitForExit();
+        o.WaitForScreen(s => !Contains(s, "#ff0000"));
         Send(server, "{\"status\":\"change\"}");
         Thread.Sleep(500);
         Assert.False(o.Program.HasExited, o.Output);
