@@ -3,9 +3,9 @@
  * carries the process id and whose client area is the whole X screen. WinEvent hooks are kept per process and
  * their events raised from a thread of this library, as Windows raises them for that process's window: the
  * foreground event once, when the hooked window comes to the front, and the location event every 200 ms while
- * the process lives, as a running game's window keeps being redrawn and moved. The thread ends once no hook is
- * left, so that it does not hold up the runtime's shutdown, and the next hook starts it again. Window styles are
- * only stored. */
+ * the process lives, as a running game's window keeps being redrawn and moved. The thread ends once no hooked
+ * process lives, so that it does not hold up the runtime's shutdown, and the next hook starts it again. Window
+ * styles are only stored. */
 #include <X11/Xlib.h>
 #include <errno.h>
 #include <pthread.h>
@@ -51,12 +51,12 @@ static void *raise_events(void *unused)
         struct { WINEVENTPROC proc; void *hook; uint32_t event, pid; } due[MAX_HOOKS];
         int n = 0;
         usleep(200000);
-        int set = 0;
+        int live = 0;
         pthread_mutex_lock(&lock);
         for (int i = 0; i < MAX_HOOKS; i++) {
-            set |= hooks[i].proc != NULL;
             if (!hooks[i].proc || !alive(hooks[i].pid))
                 continue;
+            live = 1;
             int moves = hooks[i].eventMin <= EVENT_OBJECT_LOCATIONCHANGE && EVENT_OBJECT_LOCATIONCHANGE <= hooks[i].eventMax;
             if (hooks[i].raised && !moves)
                 continue;
@@ -66,10 +66,10 @@ static void *raise_events(void *unused)
             due[n++].pid = hooks[i].pid;
             hooks[i].raised = 1;
         }
-        if (!set)
+        if (!live)
             eventsStarted = 0;
         pthread_mutex_unlock(&lock);
-        if (!set)
+        if (!live)
             return NULL;
         /* Called outside the lock, so a callback may unhook. */
         for (int i = 0; i < n; i++)

@@ -31,7 +31,8 @@ sealed class Overlay : IDisposable
 
     public Overlay(object config, string pipe = null, bool withConfig = true)
     {
-        xvfb = Start("Xvfb", $"-displayfd 1 -screen 0 {Width}x{Height}x24 -nolisten tcp", redirect: true, log: true);
+        // -noreset: a screenshot's disconnect would otherwise reset the server while the overlay connects.
+        xvfb = Start("Xvfb", $"-displayfd 1 -screen 0 {Width}x{Height}x24 -nolisten tcp -noreset", redirect: true, log: true);
         xvfb.ErrorDataReceived += Log;
         xvfb.BeginErrorReadLine();
         Display = ":" + xvfb.StandardOutput.ReadLine();
