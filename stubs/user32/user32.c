@@ -66,8 +66,7 @@ static void *raise_events(void *unused)
             due[n++].pid = hooks[i].pid;
             hooks[i].raised = 1;
         }
-        if (!live)
-            eventsStarted = 0;
+        eventsStarted = live;
         pthread_mutex_unlock(&lock);
         if (!live)
             return NULL;

@@ -21,7 +21,8 @@ namespace op.MVVM
         /// </summary>
         public bool CheckUserRealAuth(out string msg)
         {
-            msg = UserInfo == null ? "用户未登录" : UserInfo.IsAdult != 1 ? "用户未实名" : "";
+            var user = UserInfo;
+            msg = user == null ? "用户未登录" : user.IsAdult != 1 ? "用户未实名" : "";
             return msg == "";
         }
     }
