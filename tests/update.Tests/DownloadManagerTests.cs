@@ -133,20 +133,17 @@ public sealed class DownloadManagerTests : IDisposable
     }
 
     [Fact]
-    public void ServerWithoutRangeFailsTheResumeAndTheRetrySucceeds()
+    public void ServerWithoutRangeReplacesThePartialFile()
     {
         rangeSupported = false;
         var path = Path.Combine(dir, "setup.exe.temp");
         File.WriteAllBytes(path, body.Take(100_000).ToArray());
 
         var (ok, _, done) = Download(new DownloadManager(), baseUrl + "files/setup.exe", path);
-        Assert.False(ok);
-        Assert.IsType<WebException>(Assert.Single(done).Error);
-
-        // The updater's "retry" starts a new download over the same file.
-        var (retried, _, _) = Download(new DownloadManager(), baseUrl + "files/setup.exe", path);
-        Assert.True(retried);
+        Assert.True(ok);
+        Assert.Contains("GET bytes=100000-", requests);
         Assert.Equal(body, File.ReadAllBytes(path));
+        Assert.Null(Assert.Single(done).Error);
     }
 
     [Fact]

@@ -126,8 +126,9 @@ namespace WebClientResumeDownload
                 FileInfo fi = new FileInfo(destinationPath);
                 startPos = fi.Length;
             }
-            using (FileStream writer = new FileStream(destinationPath, System.IO.FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
+            using (FileStream writer = new FileStream(destinationPath, System.IO.FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite))
             {
+                writer.Seek(0, SeekOrigin.End);
                 try
                 {
                     HttpWebRequest webReq = (HttpWebRequest)HttpWebRequest.Create(sourceUrl);
@@ -137,6 +138,12 @@ namespace WebClientResumeDownload
 
                     using (HttpWebResponse webRes = (HttpWebResponse)webReq.GetResponse())
                     {
+                        // A server that ignores the range answers with the whole file: it replaces the partial one.
+                        if (startPos > 0 && webRes.StatusCode != HttpStatusCode.PartialContent)
+                        {
+                            startPos = 0;
+                            writer.SetLength(0);
+                        }
                         using (Stream strResponse = webRes.GetResponseStream())
                         {
                             Byte[] downBuffer = new Byte[8192];
