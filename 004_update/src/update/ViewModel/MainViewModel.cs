@@ -558,6 +558,13 @@ namespace update.ViewModel
             pcs.Start();
             pcs.WaitForExit();
             LogHelper.WriteLog("update install completed exit code ->" + pcs?.ExitCode.ToString("X"), LocalLogPath, LogLevel.Info);
+            if (pcs.ExitCode != 0)
+            {
+                MessageBox.Show("安装程序执行失败 升级失败!", "升级错误");
+                LogHelper.PostBILog(new BIUpdateInfo("全量更新", "更新失败", "安装失败"), InstallPath);
+                CloseUpdate(true, true);
+                return;
+            }
             Thread.Sleep(1000);
             //需非静默安装 防止还在启动
             while (InstallTimer.Enabled)
