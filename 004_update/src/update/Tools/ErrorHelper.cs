@@ -246,9 +246,10 @@ namespace update.Tools
             {
                 if (disposing)
                 {
-                    // Detaches the handlers this instance attached to the AppDomain and to the WPF
-                    // dispatcher.
+                    // Detaches the handlers this instance attached to the AppDomain, the task
+                    // scheduler and the WPF dispatcher.
                     AppDomain.CurrentDomain.UnhandledException -= CurrentDomain_UnhandledException;
+                    TaskScheduler.UnobservedTaskException -= TaskScheduler_UnobservedTaskException;
                     if (Application.Current != null)
                         Application.Current.DispatcherUnhandledException -= Current_DispatcherUnhandledException;
                 }

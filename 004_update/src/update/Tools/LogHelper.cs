@@ -427,9 +427,8 @@ namespace update.Tools
                         };
                         logTimer.Start();
                     }
-
-                    logtimerlock?.Close();
                 }
+                logtimerlock?.Close();
 
             }
             catch (Exception ex)
@@ -515,7 +514,7 @@ namespace update.Tools
         {
             try
             {
-                Process p = new Process();
+                using Process p = new Process();
                 p.StartInfo.WorkingDirectory = workdir ?? "";
                 p.StartInfo.CreateNoWindow = true;
                 p.StartInfo.UseShellExecute = false;
