@@ -5,22 +5,18 @@ namespace update.Tests;
 public sealed class LogHelperTests : IDisposable
 {
     private readonly string dir = Directory.CreateTempSubdirectory("update-log").FullName;
-    private readonly string cwd = Directory.GetCurrentDirectory();
 
-    public void Dispose()
-    {
-        Directory.SetCurrentDirectory(cwd);
-        Directory.Delete(dir, true);
-    }
+    public void Dispose() => Directory.Delete(dir, true);
 
     [Fact]
-    public void StaticErrorLogWithoutAPathWritesTheDatedFile()
+    public void StaticErrorLogWritesTheDatedFileInTheErrorFolder()
     {
-        Directory.SetCurrentDirectory(dir);
+        // EntryPoint passes its error folder, ending with a separator.
+        var errorFolder = Path.Combine(dir, "updater_error") + Path.DirectorySeparatorChar;
 
-        LogHelper.WriteErrorLog(new Exception("no error path"), asyn: false);
+        LogHelper.WriteErrorLog(new Exception("not found install path"), LogLevel.Error, 1024 * 1024 * 5, true, "nk", errorFolder, asyn: false);
 
-        var log = Assert.Single(Directory.GetFiles(dir, "*.log"));
-        Assert.Contains("[Error]msg:no error path", File.ReadAllText(log));
+        var log = Path.Combine(errorFolder, DateTime.Now.ToString("yyMMdd") + ".log");
+        Assert.Contains("[Error]msg:not found install path", File.ReadAllText(log));
     }
 }

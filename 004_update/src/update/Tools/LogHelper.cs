@@ -158,8 +158,8 @@ namespace update.Tools
         /// <param name="errorPath">日志路径</param>
         public static void WriteErrorLog(Exception error,  LogLevel level = LogLevel.Error, long maxLength = 1024 * 1024 * 5, bool isExtension = true, string extension = "nk", string errorPath = "", bool asyn = true, bool outconsole = false)
         {
-            // Without errorPath the entry goes to yyMMdd.log in the current folder, as the instance WriteErrorLog without Path does.
-            WriteLogBasicAsyn($"msg:{error?.Message},source:{error?.Source},stack_trace:{error?.StackTrace},tartget_site:{error?.TargetSite}", !string.IsNullOrWhiteSpace(errorPath) ? errorPath : DateTime.Now.ToString("yyMMdd") + ".log", level, maxLength, isExtension, extension, true, asyn);
+            // errorPath is a folder ending with a separator, as for the instance WriteErrorLog: the entry goes to its yyMMdd.log.
+            WriteLogBasicAsyn($"msg:{error?.Message},source:{error?.Source},stack_trace:{error?.StackTrace},tartget_site:{error?.TargetSite}", errorPath + DateTime.Now.ToString("yyMMdd") + ".log", level, maxLength, isExtension, extension, true, asyn);
          
 
         }
