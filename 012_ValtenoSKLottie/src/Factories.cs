@@ -346,7 +346,9 @@ namespace Valteno.SKLottie
 			var skPath = new SKPath();
 
 			var newPath = sklPath.Data.CurrentValue;
-			foreach (var lottieBezierSegment in newPath.BezierSegments)
+			// Reverse direction walks the segments from the last to the first, so each one starts
+			// where the one before it ended and the outline stays one contour.
+			foreach (var lottieBezierSegment in sklPath.DrawingDirection == DrawingDirection.Reverse ? Enumerable.Reverse(newPath.BezierSegments) : newPath.BezierSegments)
 			{
 				if (lottieBezierSegment.IsALine)
 				{

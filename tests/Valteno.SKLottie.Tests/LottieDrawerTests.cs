@@ -199,6 +199,74 @@ public class LottieDrawerTests
     }
 
     [Fact]
+    public void ReversedPath_FillsAsOneOutline()
+    {
+        var path = new CommunityToolkit.WinUI.Lottie.LottieData.Path
+        {
+            Data = new(Polyline(true, new(20, 20), new(80, 20), new(80, 80), new(20, 80))),
+            DrawingDirection = DrawingDirection.Reverse,
+        };
+
+        var bitmap = Draw(Composition(Shapes(path, Fill(Red))));
+
+        Assert.Equal(SKColors.Red, bitmap.GetPixel(50, 50));
+        Assert.Equal(0, bitmap.GetPixel(10, 10).Alpha);
+    }
+
+    [Fact]
+    public void HiddenShape_LeavesTheRestOfItsGroupDrawn()
+    {
+        using var composition = new SklLottieComposition(Composition(Shapes(
+            new Rectangle { Position = Point(25, 50), Size = Point(20, 20) },
+            new Rectangle { Name = "hidden", Position = Point(75, 50), Size = Point(20, 20) },
+            Fill(Red))));
+        var layer = composition.Layers[0];
+        var contents = (List<SklShapeLayerContent>)layer.GetType().GetProperty("Contents")!.GetValue(layer)!;
+        contents.Single(v => v.Name == "hidden").IsVisible = false;
+
+        var bitmap = Draw(composition, c => c.CurrentFrame = 0);
+
+        Assert.Equal(SKColors.Red, bitmap.GetPixel(25, 50));
+        Assert.Equal(0, bitmap.GetPixel(75, 50).Alpha);
+    }
+
+    [Fact]
+    public void ImageLayer_WithUndecodableBytes_DrawsNothingAndTheRestStillDraws()
+    {
+        var asset = new EmbeddedImageAsset("img", 10, 10, [1, 2, 3, 4], "png");
+        var layer = new ImageLayer { RefId = "img", OutPoint = 60, Transform = At(20, 20) };
+
+        var bitmap = Draw(Composition([asset], layer, Solid(Blue, 10)));
+
+        Assert.Equal(SKColors.Blue, bitmap.GetPixel(5, 5));
+        Assert.Equal(0, bitmap.GetPixel(25, 25).Alpha);
+    }
+
+    [Fact]
+    public void Transform_StartsAnimatingAtItsEarliestAnimatedPart()
+    {
+        var fadeIn = new Animatable<Opacity>(new Opacity(0),
+            [new KeyFrame<Opacity>(10, new Opacity(0), null, null), new(20, new Opacity(1), null, null)]);
+        var y = new Animatable<double>(0, [new KeyFrame<double>(10, 0, null, null), new(20, 50, null, null)]);
+
+        Assert.Equal(10, new SklTransform(new Transform { Opacity = fadeIn }).AnimationStartFrame);
+        Assert.Equal(10, new SklTransform(new Transform { Position = new AnimatableXYZ(new(0), y, new(0)) }).AnimationStartFrame);
+        Assert.Equal(0, new SklTransform(new Transform()).AnimationStartFrame);
+    }
+
+    [Fact]
+    public void PathGeometry_EqualsAnotherWithTheSameSegments()
+    {
+        var segments = Polyline(true, new(20, 20), new(80, 20), new(80, 80)).BezierSegments;
+
+        var geometry = new SklPathGeometry(segments.ToList(), true);
+
+        Assert.Equal(geometry, new SklPathGeometry(segments.ToList(), true));
+        Assert.Equal(geometry.GetHashCode(), new SklPathGeometry(segments.ToList(), true).GetHashCode());
+        Assert.NotEqual(geometry, new SklPathGeometry(segments.ToList(), false));
+    }
+
+    [Fact]
     public void LinearGradient_BlendsAnimatedStops()
     {
         Sequence<GradientStop> Stops(Color color) => new([new ColorGradientStop(0, color), new ColorGradientStop(1, color)]);

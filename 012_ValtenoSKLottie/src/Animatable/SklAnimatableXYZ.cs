@@ -20,9 +20,9 @@ internal class SklAnimatableXYZ : ISklAnimatable<Vector3>
         Z = new SklAnimatableDouble(animatableXYZ.Z);
         InitialValue = _animatableXyz.InitialValue;
         IsAnimated = X.IsAnimated || Y.IsAnimated || Z.IsAnimated;
-        AnimationStartFrame = X.AnimationStartFrame;
+        AnimationStartFrame = X.IsAnimated || !IsAnimated ? X.AnimationStartFrame : double.MaxValue;
         // Only animated channels can lower the start frame, so Y and Z are checked separately
-        // against the X start.
+        // against the X start; a static X seeds it only when no channel is animated.
         if (Y.IsAnimated)
             AnimationStartFrame = Math.Min(AnimationStartFrame, Y.AnimationStartFrame);
         if (Z.IsAnimated)

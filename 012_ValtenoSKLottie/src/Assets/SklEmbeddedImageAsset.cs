@@ -12,6 +12,9 @@ class SklEmbeddedImageAsset : SklImageAsset, IDisposable
         // Must be set before the decoder runs below, since Bytes reads from this field.
         _embeddedImageAsset = embeddedImageAsset;
         using var codec = SKCodec.Create(new SKMemoryStream(Bytes));
+        // Bytes that no decoder recognises leave SkBitmap null, as a failed decode does below.
+        if (codec == null)
+            return;
         var info = codec.Info;
         SkBitmap = new SKBitmap(info.Width, info.Height, info.ColorType,
             info.IsOpaque ? SKAlphaType.Opaque : SKAlphaType.Premul);
@@ -24,6 +27,7 @@ class SklEmbeddedImageAsset : SklImageAsset, IDisposable
             case SKCodecResult.IncompleteInput:
                 break;
             default:
+                SkBitmap.Dispose();
                 SkBitmap = null;
                 break;
         }

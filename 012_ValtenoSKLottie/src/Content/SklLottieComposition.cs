@@ -162,7 +162,7 @@ namespace Valteno.SKLottie.Content
         {
             if (other is null) return false;
             if (ReferenceEquals(this, other)) return true;
-            return IsClosed == other.IsClosed && BezierSegments.Equals(other.BezierSegments);
+            return IsClosed == other.IsClosed && BezierSegments.SequenceEqual(other.BezierSegments);
         }
 
         public override bool Equals(object? obj)
@@ -175,7 +175,7 @@ namespace Valteno.SKLottie.Content
 
         public override int GetHashCode()
         {
-            return HashCode.Combine(IsClosed, BezierSegments);
+            return HashCode.Combine(IsClosed, BezierSegments.Count);
         }
     }
 }

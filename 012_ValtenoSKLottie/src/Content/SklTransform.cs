@@ -43,9 +43,10 @@ namespace Valteno.SKLottie.Content
             // The anchor is cast directly, so it must be an Animatable<Vector3> or the constructor
             // throws.
             Anchor = new SklAnimatableVector3((Animatable<Vector3>)transform.Anchor);
-            // Position seeds the minimum even when not animated; its start frame is then 0 from
-            // the default.
-            AnimationStartFrame = Position.AnimationStartFrame;
+            // A static position seeds the minimum only when no other part is animated, so its
+            // default start of 0 does not hide a later start of an animated part.
+            AnimationStartFrame = Position.IsAnimated || !(ScalePercent.IsAnimated || Opacity.IsAnimated || Rotation.IsAnimated || Anchor.IsAnimated)
+                ? Position.AnimationStartFrame : double.MaxValue;
             // Only animated parts lower the start frame, so a static part does not pull it to 0.
             if (ScalePercent.IsAnimated)
             {

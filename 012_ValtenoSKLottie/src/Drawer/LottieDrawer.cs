@@ -30,7 +30,7 @@ namespace Valteno.SKLottie.Drawer
             // The clip is built from the scaled size and applied before the canvas scale, so it is
             // in device pixels. For example, 512x512 at scale 2 clips to 0..1024 on each axis.
             var lottieBounds = new SKRect(0, 0, (float)(sklLottieComposition.Width * scale), (float)(sklLottieComposition.Height * scale));
-            var skPath = new SKPath();
+            using var skPath = new SKPath();
             skPath.AddRect(lottieBounds);
             canvas.ClipPath(skPath, SKClipOperation.Intersect, false);
             // The scale is applied after the clip so that everything drawn afterwards is in
@@ -388,9 +388,9 @@ namespace Valteno.SKLottie.Drawer
                 {
                     if (!DrawContent(canvas, sklShapeLayer, currentSklTrimPath, sklShapeGroup, shapeLayerContent, tempPathList, transformOpacity))
                     {
-                        // An invisible content item stops the group. Later items, any pending
-                        // paths and the style reset below are all skipped for this group.
-                        return;
+                        // An invisible content item is skipped; later items, pending paths and
+                        // the style reset below still run.
+                        continue;
                     }
                 }
 
@@ -705,7 +705,7 @@ namespace Valteno.SKLottie.Drawer
                 return;
             }
 
-            var paint = sklShapeGroup.SklSolidColorStroke.GetFramePaint();
+            using var paint = sklShapeGroup.SklSolidColorStroke.GetFramePaint();
             if (paint.PathEffect != null)
             {
                 if (sKPathEffect != null)
