@@ -261,7 +261,7 @@ public class VlcMemoryVideoControl : UserControl, IDisposable
                 if (_disposed || failedPlayer is null) return;
                 _logger?.Warning("[VlcMemoryVideoControl] 媒体出错，正在释放播放器资源");
                 // Only the current player is unhooked and cleared; a stale player is just stopped
-                // and disposed so that the live player stays untouched.
+                // and disposed so that the live player, and the renderer it draws to, stay untouched.
                 if (ReferenceEquals(_mediaPlayer, failedPlayer))
                 {
                     StopMediaPlayerBlocking(failedPlayer);
@@ -278,7 +278,8 @@ public class VlcMemoryVideoControl : UserControl, IDisposable
                         try { failedPlayer.Dispose(); } catch { }
                     }
                     catch { }
-                    ActivateNewRendererForNextPlayback(clearDisplay: true);
+                    if (_mediaPlayer is null)
+                        ActivateNewRendererForNextPlayback(clearDisplay: true);
                 }
             }
             catch { }
