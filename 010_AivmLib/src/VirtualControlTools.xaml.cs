@@ -281,6 +281,7 @@ namespace AivmLib
         protected override void OnClosed(EventArgs e)
         {
             VirtualBtnManagementHelper.Instance.OnKeyboardConflictEvent -= Instance_OnKeyboardConflictEvent;
+            SystemParameters.StaticPropertyChanged -= SystemParameters_StaticPropertyChanged;
             InitControl();
             base.OnClosed(e);
 
@@ -663,6 +664,9 @@ namespace AivmLib
             if (!item.IsLoaded) return;
             var data = e.AddedItems.Count > 0 ? e.AddedItems[0] as VirtualBtnDataInfo : null;
             if (data == null || m_CurrentConfigInfo == data) return;
+            // Offers to save unsaved edits to the current layout before the chosen one replaces it.
+            if (dragControlsAnimate.GetControlIsChanged() && m_CurrentConfigInfo != null && MessageBox.Show("当前配置已修改，是否需要保存？", "提示", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                SaveData(GetVirtualMapFromControl());
             SelectItem(data);
             e.Handled = true;
         }
