@@ -22,8 +22,18 @@ namespace op.UI.CustomControl
         {
             InitializeComponent();
             // Dropping the icon on unload lets a card leave the visual tree without keeping its
-            // bitmap alive.
+            // bitmap alive; loaded again, it takes its brush back and loads its icon again.
             this.Unloaded += GameContentCard_Unloaded;
+            this.Loaded += GameContentCard_Loaded;
+        }
+
+        private void GameContentCard_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (image.Background == null)
+            {
+                image.Background = iconBrush;
+                GameIconOnSourceChanged(this, new DependencyPropertyChangedEventArgs(GameIconProperty, null, GameIcon));
+            }
         }
 
         private void GameContentCard_Unloaded(object sender, RoutedEventArgs e)
@@ -120,9 +130,12 @@ namespace op.UI.CustomControl
             if (e.NewValue != null)
             {
                 var img = await ImageHelper.GetImageFromURL(cachePath, e.NewValue?.ToString(), gamepic, false, false);
-                // A slow earlier load that finishes after a newer one can overwrite the newer
-                // icon; nothing orders the awaits.
-                IconSource = img;
+                // A slow earlier load that finishes after GameIcon has changed again is dropped, so
+                // it cannot overwrite the newer icon.
+                if (Equals(e.NewValue, GameIcon))
+                {
+                    IconSource = img;
+                }
             }
             else
             {

@@ -117,8 +117,13 @@ typeof(int), typeof(ImageUrl), new PropertyMetadata(0));
                         }
                         try
                         {
-                            thiss.IconSource = await ImageHelper.GetImageFromURL(storePath, val, thiss.DefaultIcon, false,false, 0,
+                            var img = await ImageHelper.GetImageFromURL(storePath, val, thiss.DefaultIcon, false,false, 0,
                                 thiss.PixelHeight == 0 ? (int)thiss.Height : thiss.PixelHeight);
+                            // A load that ends after Icon has changed again leaves the newer picture.
+                            if (val == thiss.Icon)
+                            {
+                                thiss.IconSource = img;
+                            }
                         }
                         catch (Exception ex)
                         {
@@ -133,8 +138,12 @@ typeof(int), typeof(ImageUrl), new PropertyMetadata(0));
                         }
                         try
                         {
-                            thiss.IconSource = await ImageHelper.GetImageFromURL(storePath, val, thiss.DefaultIcon, thiss.LocalSourec,false, 0,
+                            var img = await ImageHelper.GetImageFromURL(storePath, val, thiss.DefaultIcon, thiss.LocalSourec,false, 0,
                                 thiss.PixelHeight == 0 ? (int)thiss.Height : thiss.PixelHeight);
+                            if (val == thiss.Icon)
+                            {
+                                thiss.IconSource = img;
+                            }
                         }
                         catch (Exception ex)
                         {
@@ -173,14 +182,15 @@ typeof(int), typeof(ImageUrl), new PropertyMetadata(0));
         }
 
         /// <summary>
-        /// A control loaded again after an unload (a tab shown again) gets a fresh token and loads
-        /// its icon again, which the unload cleared.
+        /// A control loaded again after an unload (a tab shown again) gets a fresh token, its brush
+        /// back and loads its icon again, which the unload cleared.
         /// </summary>
         private void ImageUrl_Loaded(object sender, RoutedEventArgs e)
         {
             if (cancellationTokenSource?.IsCancellationRequested ?? false)
             {
                 cancellationTokenSource = new CancellationTokenSource();
+                image.Background = iconBrush;
                 GameIconOnSourceChanged(this, new DependencyPropertyChangedEventArgs(IconProperty, "", Icon));
             }
         }
