@@ -424,6 +424,8 @@ namespace op.MVVM
             }
             catch (Exception ex)
             {
+                IsLoading = false;
+                ShowMsg("当前无可用节点");
                 Log.Error(ex, MethodBase.GetCurrentMethod().Name);
             }
         }
