@@ -895,7 +895,7 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
                                     string downloadAddr = HttpUtility.UrlDecode(ViewModelLocator.GameDetailVM.CurrentGameInfo?.DownloadAddress);
 
 
-                                    await Task.Run(() =>
+                                    bool spaceEnough = await Task.Run(() =>
                                     {
                                         var netHeader = new NetHeadRequst(downloadAddr);
                                         netHeader.Fire();
@@ -903,8 +903,14 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
                                         if (netHeader.ContentLength > spaceSize)
                                         {
                                             Toast.Show($"当前下载目标磁盘容量不足，请更换下载位置！", WindowManagementHelper.GetWin<MainWindow>(WindowsResources.AccelerMain));
+                                            return false;
                                         }
+                                        return true;
                                     });
+                                    if (!spaceEnough)
+                                    {
+                                        return;
+                                    }
 
                                     InstallFile = ViewModelLocator.PcDMVM.AddTask(new OPGameInfo
                                     {
@@ -1024,7 +1030,7 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
 
                                         string downloadAddr = HttpUtility.UrlDecode(Platform.DownloadUrl);
 
-                                        await Task.Run(() =>
+                                        bool spaceEnough = await Task.Run(() =>
                                         {
                                             var netHeader = new NetHeadRequst(downloadAddr);
                                             netHeader.Fire();
@@ -1032,8 +1038,14 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
                                             if (netHeader.ContentLength > spaceSize)
                                             {
                                                 Toast.Show($"当前下载目标磁盘容量不足，请更换下载位置！", WindowManagementHelper.GetWin<MainWindow>(WindowsResources.AccelerMain));
+                                                return false;
                                             }
+                                            return true;
                                         });
+                                        if (!spaceEnough)
+                                        {
+                                            return;
+                                        }
 
                                         int.TryParse(Platform.ID, out var pid);
 
@@ -1111,9 +1123,6 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
     {
         try
         {
-            UnZipPathTip = "";
-            UnZipPath = "";
-            InstallFile = "";
             if (ViewModelLocator.GameDetailVM.CurrentGameInfo != null)
             {
                 PackageInfo pi = PackageInfos.FirstOrDefault(t => t.ID == ViewModelLocator.GameDetailVM.CurrentGameInfo?.ID);
@@ -1138,6 +1147,9 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
             Log.Error("PCGameDownloadChoiceViewModel WinClose 异常：" + ex.ToString());
         }
 
+        UnZipPathTip = "";
+        UnZipPath = "";
+        InstallFile = "";
         ViewModelLocator.GameDetailVM.LastGameInfoChanged(nameof(ViewModelLocator.GameDetailVM.CurrentGameInfo));
         WindowManagementHelper.WinClose(WindowsResources.PCGameDownloadChoiceWin);
     }
