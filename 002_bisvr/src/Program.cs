@@ -21,7 +21,7 @@ namespace bisvr
     {        
         /// <summary>
         /// Handles the content payload first and the named event second, so one call can do both;
-        /// returns -1 only when every post attempt fails, otherwise 0.
+        /// returns -1 when every post attempt fails or app_update comes without its parameters, otherwise 0.
         /// </summary>
         private static async Task<int> RunAndReturnExitCode(Options o)
         {          
@@ -82,6 +82,11 @@ namespace bisvr
                 Log.Information("bisvr event->" + o.Event);
                 if(o.Event == "app_update")
                 {
+                    if (o.EventParameters.IsNullOrWhiteSpace())
+                    {
+                        Console.WriteLine("bisvr event_parameters missing");
+                        return -1;
+                    }
                     // The parameters are base64 JSON; update_type and update_status are required,
                     // failed_reason falls back to empty.
                     var json = Encoding.UTF8.GetString(Convert.FromBase64String(o.EventParameters));
