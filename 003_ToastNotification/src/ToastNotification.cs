@@ -89,7 +89,7 @@ namespace ToastNotification
                             }
                             else if (args["action"] == "Notification")
                             {
-                                res.action_desc += "ȫ����ͼ";
+                                res.action_desc = "ȫ����ͼ";
                             }
 
                             // The whole stored message is sent with the action filled in, not just
@@ -121,7 +121,7 @@ namespace ToastNotification
         /// </summary>
         public void TestNotification()
         {
-            string testRes = "\"uqid\":null,\"pkgname\":null,\"msg id\":1082446270,\"title\":\"<2024����ҹ��>��ʽ����!��������!\",\"content\":\"\",\"image_ur!\":\"https://cdn.dradevo.net/user/header/default/12.png\",\"click type\":\"inner\",\"click url\":\"game detail page/gamepkg=pc 787\",\"extra\":{\"pc left button text\":\"\",\"pc_right button text\":\"\",\"pc show type\":\"1\",\"unique id\":null},\"small picture\":\"\",\"big picture\":\"C:\\\\Users\\user\\\\AppData\\Locallldradevoerdevlimages\\l17052jpg\",\"origin picture\":\"https://cdn.dradevo.net//17052.jpg\",\"action\":\"Notification\",\"action desc\":\"�����ͼ\"}";
+            string testRes = "{\"uqid\":null,\"pkgname\":null,\"msg_id\":1082446270,\"title\":\"<2024����ҹ��>��ʽ����!��������!\",\"content\":\"\",\"image_url\":\"https://cdn.dradevo.net/user/header/default/12.png\",\"click_type\":\"inner\",\"click_url\":\"game detail page/gamepkg=pc 787\",\"extra\":{\"pc_left_button_text\":\"\",\"pc_right_button_text\":\"\",\"pc_show_type\":\"1\",\"unique_id\":null},\"small_picture\":\"\",\"big_picture\":\"C:\\\\Users\\\\user\\\\AppData\\\\Locallldradevoerdevlimages\\\\l17052jpg\",\"origin_picture\":\"https://cdn.dradevo.net//17052.jpg\",\"action\":\"Notification\",\"action_desc\":\"�����ͼ\"}";
             _SendEvent?.Invoke(testRes);
         }
 
