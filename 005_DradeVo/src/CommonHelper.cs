@@ -88,10 +88,10 @@ namespace DradeVo
         {
             try
             {
-                MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
+                using MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
                 // Read access shares the file for reading only, so a file still open for writing
                 // elsewhere fails to open and null is returned.
-                FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
+                using FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
                 byte[] retVal = md5.ComputeHash(fs);
                 fs.Close();
                 // The 16 hash bytes become 32 lowercase hex characters with no dashes.
