@@ -39,7 +39,7 @@ namespace opacceler.MVVM
             // PlayToPage flag asks for it.
             if (defSetting?.NodeFillSite == 1 || CurrentAccGame.PCSpeedInfo.PlayToPage == 1)
             {
-                Log.Logger.Information($"custom config game node fill site node: {CurrentDLNodeInfo.IP.FormatIP()}:{CurrentDLNodeInfo.Port} -> game node: {CurrentNodeInfo.IP.FormatIP()}:{CurrentNodeInfo.Port}");
+                Log.Logger.Information($"custom config game node fill site node: {CurrentDLNodeInfo?.IP.FormatIP()}:{CurrentDLNodeInfo?.Port} -> game node: {CurrentNodeInfo.IP.FormatIP()}:{CurrentNodeInfo.Port}");
                 hookNode = CurrentNodeInfo;
             }
             // A CF download node takes priority over both the download node and the game node.
@@ -427,11 +427,11 @@ namespace opacceler.MVVM
             try
             {
                 // Breaker gives up only when every accelerator mode for the current device has
-                // been added to breakerTryList. If GetAccModes returns null, tryModeTotal is null
-                // and this comparison never matches.
+                // been added to breakerTryList. A game without modes (GetAccModes null) gives up
+                // at the third failure, where there is no mode to switch to.
                 var tryCount = breakerTryList.Count;
                 var tryModeTotal = CurrentAccGame.GetAccModes(CurrentAccDeviceType)?.Count;
-                if (tryCount == tryModeTotal)
+                if (tryCount == (tryModeTotal ?? 0) && breakerCounter >= 2)
                 {
                     GameAccStatus = AccStatus.Error;
                     SendMsg(new AccelerateEventArgs(CurrentAccGame, CurrentNodeInfo, err.ErrMsg.IsNullOrWhiteSpace() ? "加速失败请将日志反馈给客服" : err.ErrMsg, this.GameAccStatus, 0, false));
@@ -452,11 +452,11 @@ namespace opacceler.MVVM
                     // throws, and the catch handles it like any other failure.
                     tryMode = CurrentAccGame.GetAccModes(CurrentAccDeviceType).FirstOrDefault(x => !breakerTryList.Contains(x.Type));
 
-                    if (!breakerTryList.Contains(CurrentAccMode.Type)) breakerTryList.Add(CurrentAccMode.Type);
+                    if (CurrentAccMode != null && !breakerTryList.Contains(CurrentAccMode.Type)) breakerTryList.Add(CurrentAccMode.Type);
                 }
 
 
-                Log.Logger.Warning("acc breaker acc mode " + CurrentAccMode.ModeName + " -> " + tryMode.ModeName);
+                Log.Logger.Warning("acc breaker acc mode " + CurrentAccMode?.ModeName + " -> " + tryMode.ModeName);
                 CurrentAccMode = tryMode;
 
                 SendMsg(new AccelerateEventArgs(CurrentAccGame, CurrentNodeInfo, "已将模式切换为" + CurrentAccMode.Type.GetDescription() + "再次尝试", this.GameAccStatus, 0, false));

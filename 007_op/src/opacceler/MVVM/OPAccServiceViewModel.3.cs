@@ -85,7 +85,7 @@ namespace opacceler.MVVM
                 else if (CurrentAccService.GetType() == typeof(WebHook))
                 {
                     var webHook = CurrentAccService as WebHook;
-                    if (!CurrentDLNodeInfo.DetectUrl.IsNullOrWhiteSpace())
+                    if (CurrentDLNodeInfo != null && !CurrentDLNodeInfo.DetectUrl.IsNullOrWhiteSpace())
                     {
                         downloadDelay = new Socks5DetectionHelper("127.0.0.1", webHook.CurrentConfig.localPort)
                             .Probe(CurrentDLNodeInfo.DetectUrl, 1).ToString();
@@ -200,9 +200,10 @@ namespace opacceler.MVVM
             int checkGameTimes = 0;
             GameStartTimer.Elapsed += (o, s) =>
             {
-                GameFlowInfo flow = (CurrentAccService as NetFilter).NF.CurrentGameFlowInfo;
+                // A web-mode service (WebHook) counts no game flow, so flow is null then.
+                GameFlowInfo flow = (CurrentAccService as NetFilter)?.NF.CurrentGameFlowInfo;
                 // Flow is in KB here. If flow is null, accFlow is null, every comparison with 50
-                // is false, and the check keeps running until the counter passes 4.
+                // is false, and the start is reported as failed on the fifth tick.
                 long? accFlow = (flow?.TotalInBytes + flow?.TotalOutBytes) / 1024;
                 long? webFlow = CurrentWeHookService?.TotalFlow();
                 long? totalFlow = accFlow;
@@ -217,8 +218,8 @@ namespace opacceler.MVVM
                 Log.Debug($"current game acc flow->{accFlow} web flow->{webFlow ?? 0} total flow->{totalFlow} checkgameTimes->{checkGameTimes + 1}");
 
                 // The start is reported once traffic passes 50 KB, or on the fifth tick (counter
-                // 4) if it is still below 50. Exactly 50 matches neither case.
-                if ((checkGameTimes == 4 && totalFlow < 50) || totalFlow > 50)
+                // 4) whatever the traffic.
+                if (checkGameTimes == 4 || totalFlow > 50)
                 {
                     GameStartTimer.Stop();
                     OPGameInfo gameInfo = CurrentAccGame;

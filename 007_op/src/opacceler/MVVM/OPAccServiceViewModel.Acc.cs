@@ -618,16 +618,15 @@ public partial class OPAccServiceViewModel
                         {
                             if (lastnode.IsVipNode)
                             {
-                                // The null-conditional operators guard only missing lists. If a
-                                // list exists but no entry matches, First throws, and the outer
-                                // catch stops acceleration.
+                                // A missing list, or a last node no longer listed, leaves node
+                                // null, and the fallback below picks a common node.
                                 node = op_node_task.VipNodes?.MajorNodes
-                                    ?.First(x => x.GameNodeName == lastnode.Node);
+                                    ?.FirstOrDefault(x => x.GameNodeName == lastnode.Node);
                             }
                             else
                             {
                                 node = op_node_task.CommonNodes?.MajorNodes
-                                    ?.First(x => x.GameNodeName == lastnode.Node);
+                                    ?.FirstOrDefault(x => x.GameNodeName == lastnode.Node);
                             }
                         }
                     }

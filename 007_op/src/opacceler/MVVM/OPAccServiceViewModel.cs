@@ -606,8 +606,8 @@ namespace opacceler.MVVM
 
         /// <summary>
         /// Entry point for mobile games. It stops any other emulator package that is running, then
-        /// starts acceleration with AccDeviceType.android. The accModeEntity is stored here and not
-        /// passed to Start, so it survives the reset because Start does not receive a mode.
+        /// starts acceleration with AccDeviceType.android. The accModeEntity is passed on to Start,
+        /// which sets it again after its reset.
         /// </summary>
         public async void OPStart(OPGameInfo gameInfo, bool auto_start, GameNodeInfo gameNode = null,
             GameNodeInfo dlNode = null, GameNodeInfo siNode = null, AccEndDelegate accEndEvent = null,
@@ -616,7 +616,7 @@ namespace opacceler.MVVM
             try
             {
                 AccEndEvent = accEndEvent;
-                // When accModeEntity is null, the current mode is left unchanged here, but Start's
+                // When accModeEntity is null, the current mode is left unchanged here, and Start's
                 // reset clears it afterwards.
                 if (accModeEntity != null)
                     CurrentAccMode = accModeEntity;
@@ -629,7 +629,7 @@ namespace opacceler.MVVM
                 AutoStartGame = auto_start;
                 // ConfigureAwait(false) means the code after this await is not bound to the UI
                 // thread.
-                await Task.Run(() => { Start(gameInfo, AccDeviceType.android, gameNode, dlNode, siNode, checkGameInfo: checkGameInfo, dependentInfo: dependentInfo); }).ConfigureAwait(false);
+                await Task.Run(() => { Start(gameInfo, AccDeviceType.android, gameNode, dlNode, siNode, accModeEntity, checkGameInfo: checkGameInfo, dependentInfo: dependentInfo); }).ConfigureAwait(false);
             }
             catch (Exception ex) { Log.Error(ex, MethodBase.GetCurrentMethod().Name); }
         }
@@ -643,9 +643,9 @@ namespace opacceler.MVVM
         {
             try
             {
-                // Task.Factory.StartNew with an async lambda returns a Task<Task>, so this await
-                // finishes at the lambda's first await, not when the whole start sequence ends.
-                // Exceptions thrown after that point never reach the catch below.
+                // Task.Factory.StartNew with an async lambda returns a Task<Task>; Unwrap makes this
+                // await last until the whole start sequence ends, so its exceptions reach the catch
+                // below.
                 await Task.Factory.StartNew(async () =>
                 {
                     ShowPlatformTips = false;
@@ -768,7 +768,7 @@ namespace opacceler.MVVM
                     accTimeWatch.Start();
                     StartAccService();
                     accTimeWatch.Stop();
-                });
+                }).Unwrap();
             }
             catch (Exception ex)
             {
