@@ -1154,8 +1154,7 @@ public partial class OPAccServiceViewModel
                     ));
 
                     break;
-                // StopAcc runs here, but execution continues past the switch. acc_service_status
-                // keeps its default, and its IsStart value then decides which branch below runs.
+                // StopAcc runs here and the start ends.
                 default:
                     GameAccStatus = AccStatus.Error;
                     SendMsg(new(CurrentAccGame, CurrentNodeInfo, "暂未实现的加速模式", GameAccStatus,
@@ -1166,7 +1165,7 @@ public partial class OPAccServiceViewModel
                         ErrMsg = "暂未实现的加速模式"
                     };
                     StopAcc(CurrentAccGame, CurrentNodeInfo, CurrentAccArea, ei, true);
-                    break;
+                    return;
             }
 
             Log.Information("game acc service end");

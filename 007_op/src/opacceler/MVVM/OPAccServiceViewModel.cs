@@ -469,11 +469,11 @@ namespace opacceler.MVVM
                             // GameDevice 1 opens the Android page. Any other value opens the PC
                             // page.
                             ViewModelLocator.MainWinVM.MainPageJump(CurrentAccGame.GameDevice == 1 ? MainPage.AndroidGamePage : MainPage.PCGamePage, true);
+                            if (ViewModelLocator.GameDetailVM.LastGameInfo?.ID == CurrentAccGame?.ID)
+                            {
+                                ShowAccInfoPanel = true;
+                            }
                         });
-                        if (ViewModelLocator.GameDetailVM.LastGameInfo?.ID == CurrentAccGame?.ID)
-                        {
-                            ShowAccInfoPanel = true;
-                        }
                     }
                 }
             }
