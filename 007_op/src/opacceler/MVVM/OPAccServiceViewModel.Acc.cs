@@ -618,16 +618,15 @@ public partial class OPAccServiceViewModel
                         {
                             if (lastnode.IsVipNode)
                             {
-                                // The null-conditional operators guard only missing lists. If a
-                                // list exists but no entry matches, First throws, and the outer
-                                // catch stops acceleration.
+                                // A missing list, or a last node no longer listed, leaves node
+                                // null, and the fallback below picks a common node.
                                 node = op_node_task.VipNodes?.MajorNodes
-                                    ?.First(x => x.GameNodeName == lastnode.Node);
+                                    ?.FirstOrDefault(x => x.GameNodeName == lastnode.Node);
                             }
                             else
                             {
                                 node = op_node_task.CommonNodes?.MajorNodes
-                                    ?.First(x => x.GameNodeName == lastnode.Node);
+                                    ?.FirstOrDefault(x => x.GameNodeName == lastnode.Node);
                             }
                         }
                     }
@@ -1155,8 +1154,7 @@ public partial class OPAccServiceViewModel
                     ));
 
                     break;
-                // StopAcc runs here, but execution continues past the switch. acc_service_status
-                // keeps its default, and its IsStart value then decides which branch below runs.
+                // StopAcc runs here and the start ends.
                 default:
                     GameAccStatus = AccStatus.Error;
                     SendMsg(new(CurrentAccGame, CurrentNodeInfo, "暂未实现的加速模式", GameAccStatus,
@@ -1167,7 +1165,7 @@ public partial class OPAccServiceViewModel
                         ErrMsg = "暂未实现的加速模式"
                     };
                     StopAcc(CurrentAccGame, CurrentNodeInfo, CurrentAccArea, ei, true);
-                    break;
+                    return;
             }
 
             Log.Information("game acc service end");
