@@ -32,6 +32,7 @@ public class UninstallTests : IAsyncLifetime
         // The program's folder: the cleanup leaves alone whatever nests with it.
         Directory.SetCurrentDirectory(Directory.CreateDirectory(Path.Combine(dir, "app")).FullName);
         WindowManagementHelper.Closed = new();
+        WindowManagementHelper.Closes = 0;
     }
 
     public async Task DisposeAsync()
@@ -133,6 +134,31 @@ public class UninstallTests : IAsyncLifetime
         // The log upload asked for its token first.
         Assert.Single(Server()["upload_tokens"].AsArray());
         Assert.False(Directory.Exists(AppHelper.GetConfigPath()));
+    }
+
+    [Fact]
+    public async Task ASecondConfirmWhileTheFirstRunsWaitsUntilTheFirstHasEnded()
+    {
+        var vm = Loaded(new MainViewModel { UnInstallAivm = false, ClearUserConfig = false });
+        // The first run is held where it shows its progress, before it posts anything.
+        var held = new TaskCompletionSource();
+        var release = new ManualResetEventSlim();
+        vm.PropertyChanged += (_, e) =>
+        {
+            if (e.PropertyName == nameof(vm.UnInstalling) && vm.UnInstalling && held.TrySetResult())
+                release.Wait();
+        };
+        _ = Task.Run(() => vm.ConfirmUnInstallCommand.Execute(null));
+        await held.Task.WaitAsync(TimeSpan.FromSeconds(60));
+        _ = Task.Run(() => vm.ConfirmUnInstallCommand.Execute(null));
+        await Task.Delay(1000);
+        var postedWhileHeld = Server().ContainsKey("bilog");
+        release.Set();
+        // Each run ends by closing the window.
+        await Task.Run(async () => { while (WindowManagementHelper.Closes < 2) await Task.Delay(50); }).WaitAsync(TimeSpan.FromSeconds(60));
+
+        Assert.False(postedWhileHeld);
+        Assert.Equal(2, Server()["feedback"].AsArray().Count);
     }
 
     [Fact]

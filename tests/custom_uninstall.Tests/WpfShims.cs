@@ -30,12 +30,14 @@ namespace opaccelerlib
     {
         public static Dictionary<string, System.Windows.Window> Wins { get; } = new();
         public static TaskCompletionSource<string> Closed { get; set; } = new();
+        public static int Closes;
 
         public static void AddWin<T>(T win, string key) where T : System.Windows.Window => Wins[key] = win;
 
         public static void WinClose(string key)
         {
             Wins.Remove(key);
+            Interlocked.Increment(ref Closes);
             Closed.TrySetResult(key);
         }
     }

@@ -47,7 +47,7 @@ namespace custom_uninstall.MVVM
         private string _UnInstallMsg;
         private bool _UnInstalling;
 
-        private readonly EventWaitHandle uninstallHandle = new ManualResetEvent(true);
+        private readonly EventWaitHandle uninstallHandle = new AutoResetEvent(true);
 
         public bool UnInstall
         {
