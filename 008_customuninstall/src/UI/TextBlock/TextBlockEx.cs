@@ -152,7 +152,7 @@ namespace custom_uninstall.UI.TextBlock
             animationUsingKeyFrames.KeyFrames.Add(keyFrame4);
             animationUsingKeyFrames.KeyFrames.Add(keyFrame5);
 
-            Storyboard.SetTargetName(translateTransform, "AnimatedTranslateTransform");
+            Storyboard.SetTargetName(animationUsingKeyFrames, "AnimatedTranslateTransform");
             Storyboard.SetTargetProperty(animationUsingKeyFrames, new PropertyPath(TranslateTransform.XProperty));
 
             animation = new Storyboard();
@@ -163,14 +163,14 @@ namespace custom_uninstall.UI.TextBlock
 
         /// <summary>
         /// Key frame values are set only on the first start, so a later change in text or width
-        /// keeps the old scroll distance. An empty Text gives perLen as infinity or NaN.
+        /// keeps the old scroll distance. An empty Text gives perLen 0.
         /// </summary>
         protected void StartAnimation(FrameworkElement parent)
         {
             if (animation == null)
             {
                 NameScope.SetNameScope(parent, new NameScope());
-                double perLen = this.ActualWidth / this.Text.Length;
+                double perLen = this.Text.Length == 0 ? 0 : this.ActualWidth / this.Text.Length;
                 animation = CreateAnimation();
                 Timeline timeline = animation?.Children.FirstOrDefault(a => a is DoubleAnimationUsingKeyFrames);
                 if (timeline != null && timeline is DoubleAnimationUsingKeyFrames)

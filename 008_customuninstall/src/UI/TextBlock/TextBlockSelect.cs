@@ -45,8 +45,8 @@ namespace custom_uninstall.UI.TextBlock
         }
 
         /// <summary>
-        /// Null or empty clears both Text and Inlines. A non-empty value is appended without
-        /// clearing first, so existing inlines stay.
+        /// Null or empty clears both Text and Inlines. A non-empty value replaces the existing
+        /// inlines.
         /// </summary>
         private static void OnText2PropertyChanged(object sender, DependencyPropertyChangedEventArgs args)
         {
@@ -62,6 +62,7 @@ namespace custom_uninstall.UI.TextBlock
                         txt.Inlines.Clear();
                         return;
                     }
+                    txt.Inlines.Clear();
                     txt.AddInlines(value);
                 }
                 else
