@@ -441,13 +441,11 @@ namespace custom_uninstall.MVVM
                                 }
                             }
                         }
-                        // basPath is built before the fallback below, so the fallback value
-                        // changes only what is stored, not the folder that gets read.
-                        var basPath = baseUserProfilePath + "\\logs\\";
                         if (string.IsNullOrWhiteSpace(baseUserProfilePath))
                         {
                             baseUserProfilePath = OPNetGlobalSetting.MK.GetStringOrDefault(LocalSettingEnum.KeepLogVMVBOXLogPath.GetDescription(), "");
                         }
+                        var basPath = baseUserProfilePath + "\\logs\\";
                         if (Directory.Exists(basPath))
                         {
                             OPNetGlobalSetting.MK.Set(LocalSettingEnum.KeepLogVMVBOXLogPath.GetDescription(), baseUserProfilePath);

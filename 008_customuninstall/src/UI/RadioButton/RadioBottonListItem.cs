@@ -53,13 +53,10 @@ namespace custom_uninstall.UI.RadioButton
             base.OnPreviewMouseDown(e);
         }
 
-        /// <summary>
-        /// The handler is added on every template application, so reapplying the template raises
-        /// the event more than once per click.
-        /// </summary>
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
+            PreviewMouseLeftButtonDown -= RadioBottonListItem_PreviewMouseLeftButtonDown;
             PreviewMouseLeftButtonDown += RadioBottonListItem_PreviewMouseLeftButtonDown;
             return;
         }

@@ -38,8 +38,9 @@ namespace custom_uninstall.UI.RadioButton
             set { SetValue(IconImageProperty, value); }   
         }
         /// <summary>
-        /// The stream is opened only to check the path: an invalid Uri or a missing resource throws
-        /// while the property is being set. Relative strings throw in the Uri constructor.
+        /// The stream is opened only to check the path, and closed again: an invalid Uri or a
+        /// missing resource throws while the property is being set. Relative strings throw in the
+        /// Uri constructor.
         /// </summary>
         private static void ImageSourceChanged(DependencyObject sender,
 
@@ -52,7 +53,7 @@ DependencyPropertyChangedEventArgs e)
 
             {
 
-                Application.GetResourceStream(new Uri(imagesource));
+                Application.GetResourceStream(new Uri(imagesource))?.Stream.Dispose();
 
             }            
 

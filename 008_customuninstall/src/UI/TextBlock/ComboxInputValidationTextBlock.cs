@@ -46,6 +46,7 @@ namespace custom_uninstall.UI.TextBlock
 
         public ComboxInputValidationTextBlock()
         {
+            SetCurrentValue(SourceProperty, new ObservableCollection<string>());
         }
 
         public override void OnApplyTemplate()
