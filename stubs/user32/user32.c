@@ -5,13 +5,17 @@
  * foreground event once, when the hooked window comes to the front, and the location event every 200 ms while
  * the process lives, as a running game's window keeps being redrawn and moved. The thread ends once no hooked
  * process lives, so that it does not hold up the runtime's shutdown, and the next hook starts it again. Window
- * styles are only stored. */
+ * styles are only stored. Windows delivers an out-of-context hook's events through the message loop of the thread
+ * that installed it; the overlay's loop runs on the process's first thread, so a hook installed on another thread
+ * is reported on stderr, as on Windows it would get no events. */
 #include <X11/Xlib.h>
 #include <errno.h>
 #include <pthread.h>
 #include <signal.h>
 #include <stdint.h>
+#include <stdio.h>
 #include <string.h>
+#include <sys/syscall.h>
 #include <sys/types.h>
 #include <time.h>
 #include <unistd.h>
@@ -80,6 +84,8 @@ void *SetWinEventHook(uint32_t eventMin, uint32_t eventMax, void *hmod, WINEVENT
                       uint32_t idThread, uint32_t flags)
 {
     (void)hmod; (void)idThread; (void)flags;
+    if (syscall(SYS_gettid) != getpid())
+        fprintf(stderr, "SetWinEventHook: process %u hooked off the window's thread\n", idProcess);
     void *handle = NULL;
     pthread_mutex_lock(&lock);
     for (int i = 0; i < MAX_HOOKS && !handle; i++) {

@@ -61,6 +61,19 @@ public class CrosshairTests
     }
 
     [Fact]
+    public void ARunningProcessListedByASaveIsHookedOnTheUiThread()
+    {
+        var config = Overlay.Config();
+        config["processList"] = new[] { "other.exe" };
+        using var o = new Overlay(config);
+        o.StartGame();
+        Thread.Sleep(1500);
+        o.WriteConfig(Overlay.Config());
+        o.WaitForScreen(s => Shows(s, "#ff0000"));
+        Assert.DoesNotContain("off the window's thread", o.Output);
+    }
+
+    [Fact]
     public void EndingTheListedProcessStopsTheDrawing()
     {
         using var o = new Overlay(Overlay.Config());
