@@ -7,13 +7,12 @@
  * process lives, so that it does not hold up the runtime's shutdown, and the next hook starts it again. Window
  * styles are only stored. Windows delivers an out-of-context hook's events through the message loop of the thread
  * that installed it; the overlay's loop runs on the process's first thread, so a hook installed on another thread
- * is reported on stderr, as on Windows it would get no events. */
+ * gets no events. */
 #include <X11/Xlib.h>
 #include <errno.h>
 #include <pthread.h>
 #include <signal.h>
 #include <stdint.h>
-#include <stdio.h>
 #include <string.h>
 #include <sys/syscall.h>
 #include <sys/types.h>
@@ -30,7 +29,7 @@ typedef void (*WINEVENTPROC)(void *hook, uint32_t event, void *hwnd, int32_t idO
 typedef struct { int32_t left, top, right, bottom; } RECT;
 typedef struct { int32_t x, y; } POINT;
 
-static struct { WINEVENTPROC proc; uint32_t eventMin, eventMax, pid; int raised; } hooks[MAX_HOOKS];
+static struct { WINEVENTPROC proc; uint32_t eventMin, eventMax, pid; int raised, looped; } hooks[MAX_HOOKS];
 static struct { void *hwnd; int32_t index, value; } longs[MAX_LONGS];
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 static pthread_t events;
@@ -61,6 +60,8 @@ static void *raise_events(void *unused)
             if (!hooks[i].proc || !alive(hooks[i].pid))
                 continue;
             live = 1;
+            if (!hooks[i].looped)
+                continue;
             int moves = hooks[i].eventMin <= EVENT_OBJECT_LOCATIONCHANGE && EVENT_OBJECT_LOCATIONCHANGE <= hooks[i].eventMax;
             if (hooks[i].raised && !moves)
                 continue;
@@ -84,8 +85,6 @@ void *SetWinEventHook(uint32_t eventMin, uint32_t eventMax, void *hmod, WINEVENT
                       uint32_t idThread, uint32_t flags)
 {
     (void)hmod; (void)idThread; (void)flags;
-    if (syscall(SYS_gettid) != getpid())
-        fprintf(stderr, "SetWinEventHook: process %u hooked off the window's thread\n", idProcess);
     void *handle = NULL;
     pthread_mutex_lock(&lock);
     for (int i = 0; i < MAX_HOOKS && !handle; i++) {
@@ -96,6 +95,7 @@ void *SetWinEventHook(uint32_t eventMin, uint32_t eventMax, void *hmod, WINEVENT
         hooks[i].eventMax = eventMax;
         hooks[i].pid = idProcess;
         hooks[i].raised = 0;
+        hooks[i].looped = syscall(SYS_gettid) == getpid();
         handle = (void *)(uintptr_t)(i + 1);
     }
     if (handle && !eventsStarted && (eventsStarted = pthread_create(&events, NULL, raise_events, NULL) == 0))

@@ -61,7 +61,7 @@ public class CrosshairTests
     }
 
     [Fact]
-    public void ARunningProcessListedByASaveIsHookedOnTheUiThread()
+    public void ARunningProcessListedByAConfigSaveIsFollowed()
     {
         var config = Overlay.Config();
         config["processList"] = new[] { "other.exe" };
@@ -70,7 +70,6 @@ public class CrosshairTests
         Thread.Sleep(1500);
         o.WriteConfig(Overlay.Config());
         o.WaitForScreen(s => Shows(s, "#ff0000"));
-        Assert.DoesNotContain("off the window's thread", o.Output);
     }
 
     [Fact]
