@@ -61,6 +61,18 @@ public class CrosshairTests
     }
 
     [Fact]
+    public void ARunningProcessListedByAConfigSaveIsFollowed()
+    {
+        var config = Overlay.Config();
+        config["processList"] = new[] { "other.exe" };
+        using var o = new Overlay(config);
+        o.StartGame();
+        Thread.Sleep(1500);
+        o.WriteConfig(Overlay.Config());
+        o.WaitForScreen(s => Shows(s, "#ff0000"));
+    }
+
+    [Fact]
     public void EndingTheListedProcessStopsTheDrawing()
     {
         using var o = new Overlay(Overlay.Config());
