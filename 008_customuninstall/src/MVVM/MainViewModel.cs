@@ -162,12 +162,15 @@ namespace custom_uninstall.MVVM
 
                      // Every LocalSettingEnum member is removed from the store except those in
                      // exclude_list. The install path, download path, agreement flags, skin, updater state and
-                     // boot log path survive because later steps still read them.
+                     // kept log paths survive because later steps still read them.
                      var needClearalue = Enum.GetValues(typeof(LocalSettingEnum)).Cast<LocalSettingEnum>().ToList();
                      var exclude_list = new List<LocalSettingEnum>() {
                         LocalSettingEnum.ALDownLoadPath,
                         LocalSettingEnum.AgencyState,
                         LocalSettingEnum.KeepLogBootLogPath,
+                        LocalSettingEnum.KeepLogVMLogPath,
+                        LocalSettingEnum.KeepLogVMVBOXLogPath,
+                        LocalSettingEnum.KeepLogVMVBOXLogPADPath,
                         LocalSettingEnum.Terms_,
                         LocalSettingEnum.Privacy_,
                         LocalSettingEnum.VMROMInstalledPath,
