@@ -679,7 +679,7 @@ namespace Valteno.SKLottie.Drawer
             }
 
             var needDraw = true;
-            SKPathEffect sKPathEffect = null;
+            SKPathEffect sKPathEffect = null, composedEffect = null;
             if (sklTrimPath != null)
             {
                 var start = (float)sklTrimPath.Start.CurrentValue.Value;
@@ -706,13 +706,14 @@ namespace Valteno.SKLottie.Drawer
             }
 
             using var paint = sklShapeGroup.SklSolidColorStroke.GetFramePaint();
+            using var dashEffect = paint.PathEffect;
             if (paint.PathEffect != null)
             {
                 if (sKPathEffect != null)
                 {
                     // An existing paint effect, such as dashes, is composed with the trim. A plain
                     // assignment would drop one of them.
-                    paint.PathEffect = SKPathEffect.CreateCompose(paint.PathEffect, sKPathEffect);
+                    paint.PathEffect = composedEffect = SKPathEffect.CreateCompose(paint.PathEffect, sKPathEffect);
                 }
             }
             else
@@ -728,6 +729,9 @@ namespace Valteno.SKLottie.Drawer
             }
 
             canvas.DrawPath(skPath, paint);
+            // The dash, trim and composed effects are made for this draw alone; the paint holds its own reference.
+            composedEffect?.Dispose();
+            sKPathEffect?.Dispose();
         }
 
         private static void FillPath(SKCanvas canvas, ISklShapeGroup sklShapeGroup, double transformOpacity, SKPath skPath)
