@@ -349,8 +349,7 @@ public class VlcMemoryVideoControl : UserControl, IDisposable
         {
             if (player.IsPlaying) return false;
 
-            var st = player.State;
-            return st is VLCState.Stopped or VLCState.Ended;
+            return player.State is VLCState.Stopped or VLCState.Ended;
         }
         catch (Exception ex)
         {
