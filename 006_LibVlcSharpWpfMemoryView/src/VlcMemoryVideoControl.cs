@@ -430,10 +430,10 @@ public class VlcMemoryVideoControl : UserControl, IDisposable
             {
                 try
                 {
-                    var v = _retiredRenderers.Dequeue();
+                    var retired = _retiredRenderers.Dequeue();
                     if (releaseFirstFrameCaches)
-                        v.ReleaseFirstFrameCachesForControlDispose();
-                    v.Dispose();
+                        retired.ReleaseFirstFrameCachesForControlDispose();
+                    retired.Dispose();
                 }
                 catch { }
             }
