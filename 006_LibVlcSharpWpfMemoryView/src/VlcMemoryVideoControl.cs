@@ -104,7 +104,7 @@ public class VlcMemoryVideoControl : UserControl, IDisposable
         }
     }
 
-    /// <summary>透传给渲染器的·保留首帧 JPEG 选项。</summary>
+    /// <summary>透传给渲染器的保留首帧 JPEG 选项。</summary>
     public bool HoldFirstFrameAsJpeg
     {
         get => _renderer.HoldFirstFrameAsJpeg;
