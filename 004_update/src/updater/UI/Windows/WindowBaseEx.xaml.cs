@@ -9,11 +9,11 @@ namespace updater.UI.Windows
     {
        
         #region 依赖属性
-        public static readonly DependencyProperty TitileBarStyleProperty = DependencyProperty.Register("TitileBarStyle", typeof(Style), typeof(WindowBaseEx), new PropertyMetadata(null));
-        public Style TitileBarStyle
+        public static readonly DependencyProperty TitleBarStyleProperty = DependencyProperty.Register("TitleBarStyle", typeof(Style), typeof(WindowBaseEx), new PropertyMetadata(null));
+        public Style TitleBarStyle
         {
-            get { return (Style)GetValue(TitileBarStyleProperty); }
-            set { SetValue(TitileBarStyleProperty, value); }
+            get { return (Style)GetValue(TitleBarStyleProperty); }
+            set { SetValue(TitleBarStyleProperty, value); }
         }
 
         public static readonly DependencyProperty CornerRadiusProperty = DependencyProperty.Register("CornerRadius", typeof(CornerRadius), typeof(WindowBaseEx), new PropertyMetadata(new CornerRadius(0,0,0,0)));
