@@ -30,11 +30,11 @@ namespace updater.UI.Windows
             set { SetValue(WindowDirectionProperty, value); }
         }
 
-        public static readonly DependencyProperty WindowEffecrColorProperty = DependencyProperty.Register("WindowEffecrColor", typeof(Color), typeof(WindowBaseEx), new PropertyMetadata(ColorConverter.ConvertFromString("#000000")));
-        public Color WindowEffecrColor
+        public static readonly DependencyProperty WindowEffectColorProperty = DependencyProperty.Register("WindowEffectColor", typeof(Color), typeof(WindowBaseEx), new PropertyMetadata(ColorConverter.ConvertFromString("#000000")));
+        public Color WindowEffectColor
         {
-            get { return (Color)GetValue(WindowEffecrColorProperty); }
-            set { SetValue(WindowEffecrColorProperty, value); }
+            get { return (Color)GetValue(WindowEffectColorProperty); }
+            set { SetValue(WindowEffectColorProperty, value); }
         }
         public static readonly DependencyProperty WindowShadowDepthProperty = DependencyProperty.Register("WindowShadowDepth", typeof(double), typeof(WindowBaseEx), new PropertyMetadata(10d));
         public double WindowShadowDepth
@@ -50,13 +50,13 @@ namespace updater.UI.Windows
             get { return (double)GetValue(WindowBlurRadiusProperty); }
             set { SetValue(WindowBlurRadiusProperty, value); }
         }
-        public static readonly DependencyProperty WindowEffecrOpacityProperty = DependencyProperty.Register("WindowEffecrOpacity", typeof(double), typeof(WindowBaseEx), new PropertyMetadata(0.2));
+        public static readonly DependencyProperty WindowEffectOpacityProperty = DependencyProperty.Register("WindowEffectOpacity", typeof(double), typeof(WindowBaseEx), new PropertyMetadata(0.2));
 
 
-        public double WindowEffecrOpacity
+        public double WindowEffectOpacity
         {
-            get { return (double)GetValue(WindowEffecrOpacityProperty); }
-            set { SetValue(WindowEffecrOpacityProperty, value); }
+            get { return (double)GetValue(WindowEffectOpacityProperty); }
+            set { SetValue(WindowEffectOpacityProperty, value); }
         }
         public static readonly DependencyProperty WindowStartupLocationProperty =
 DependencyProperty.Register("WindowStartupLocation", typeof(WindowStartupLocation), typeof(WindowBaseEx),
