@@ -23,7 +23,7 @@ namespace update
         public static void Main(string[] args)
         {
             // Runs first so that GetConfigPath and the helpers below work from the entry assembly.
-            Tools.ConfigHelper.SetCurrentAssmbly(Assembly.GetEntryAssembly());
+            Tools.ConfigHelper.SetCurrentAssembly(Assembly.GetEntryAssembly());
 
             var rootPath = Tools.ConfigHelper.GetConfigPath(true);
 
@@ -45,7 +45,7 @@ namespace update
             // Every log call here passes 1024 * 1024 * 5 = 5,242,880 bytes as the size limit.
             Tools.LogHelper.WriteLog("start upload", localLogPath, Tools.LogLevel.Info, 1024 * 1024 * 5, true, "nk", true);
             // Queued entries are written by a timer; every return below still waits for them.
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => Tools.LogHelper.WatiLogWriteEnd();
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => Tools.LogHelper.WaitLogWriteEnd();
 
             var errLogRootPath = rootPath + "\\updater_error\\";
 

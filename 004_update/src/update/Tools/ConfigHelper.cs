@@ -11,7 +11,7 @@ namespace update.Tools
     {
         private static Assembly CurrentAssembly { get; set; }
 
-        public static void SetCurrentAssmbly(Assembly assembly)
+        public static void SetCurrentAssembly(Assembly assembly)
         {
             CurrentAssembly = assembly;
         }

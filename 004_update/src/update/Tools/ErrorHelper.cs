@@ -86,7 +86,7 @@ namespace update.Tools
         /// Frame 1 is the caller of this method. JIT inlining can change which method occupies that
         /// frame.
         /// </summary>
-        public static string GetgEtMethod()
+        public static string GetMethod()
         {
             StackTrace ss = new StackTrace();
             return ss.GetFrame(1).GetMethod().Name;
@@ -185,23 +185,23 @@ namespace update.Tools
                 ErrorLog.WriteError(new Exception(string.Format("{0}{1}{2}{3}{4}{5}", name, error.Message, error.GetType().Name, error?.StackTrace, error.TargetSite?.Attributes, error.InnerException)),errorType==GlobalErrorType.warning? LogLevel.Warn: LogLevel.Error, LogMax, IsExtension, Extension);
         }
         public delegate void SqlErrorInform(Exception error, object commandParameters);
-        private static event SqlErrorInform _eventSqllErrorInform;
-        public static event SqlErrorInform EventSqllErrorInform
+        private static event SqlErrorInform _eventSqlErrorInform;
+        public static event SqlErrorInform EventSqlErrorInform
         {
             add
             {
                 if (value != null)
                 {
-                    _eventSqllErrorInform += value;
+                    _eventSqlErrorInform += value;
                 }
             }
             remove
             {
-                if (_eventSqllErrorInform == null)
+                if (_eventSqlErrorInform == null)
                     return;
                 if (value != null)
                 {
-                    _eventSqllErrorInform -= value;
+                    _eventSqlErrorInform -= value;
                 }
             }
         }
@@ -235,7 +235,7 @@ namespace update.Tools
         /// </summary>
         public static void SqlErrorPutting(Exception error, object commandParameters)
         {
-            _eventSqllErrorInform?.Invoke(error, commandParameters);
+            _eventSqlErrorInform?.Invoke(error, commandParameters);
         }
 
         private bool disposedValue;

@@ -13,7 +13,7 @@ using updater.Tools;
 
 namespace update.Tools
 {
-    public class LogeEntity
+    public class LogEntity
     {
         public LogLevel level { get; set; }
         public string msg { get; set; }
@@ -32,7 +32,7 @@ namespace update.Tools
         /// Raised only by WriteLogConsole, and before level filtering. Subscribers therefore also
         /// see entries below OutLogLevel.
         /// </summary>
-        public delegate void LogInfo(LogeEntity logStatus);
+        public delegate void LogInfo(LogEntity logStatus);
         private static event LogInfo _eventLogInfo;
         public static event LogInfo EventLogInfo
         {
@@ -175,7 +175,7 @@ namespace update.Tools
         /// <param name="level">日志等级，根据OutLogLevel配置确定是否写入。例OutLogLevel等级为debug 那么所有的日志都会被写入。</param>
         public void WriteLogConsole(string log, LogLevel level = LogLevel.Debug, long maxLength = 1024 * 1024 * 5, bool isExtension = true, string extension = "nk", bool istimestamp = true, bool asyn = true)
         {
-            _eventLogInfo?.Invoke(new LogeEntity { level = level, msg = log, timestamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss:fffffff") });
+            _eventLogInfo?.Invoke(new LogEntity { level = level, msg = log, timestamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss:fffffff") });
             StackFrame sf = new StackTrace(true).GetFrame(1);
             string filename_line = string.Format("file:{0},line:{1}",System.IO.Path.GetFileName(sf.GetFileName()), sf.GetFileLineNumber());
             // The caller's file and line are appended, except for Info entries when OutLogLevel is
@@ -197,7 +197,7 @@ namespace update.Tools
         /// <param name="level">日志等级，根据OutLogLevel配置确定是否写入。例OutLogLevel等级为debug 那么所有的日志都会被写入。</param>
         public static void WriteLogConsole(string log,string path, LogLevel level = LogLevel.Debug, long maxLength = 1024 * 1024 * 5, bool isExtension = true, string extension = "nk", bool istimestamp = true, bool asyn = true)
         {
-            _eventLogInfo?.Invoke(new LogeEntity { level = level, msg = log, timestamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss:fffffff") });
+            _eventLogInfo?.Invoke(new LogEntity { level = level, msg = log, timestamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss:fffffff") });
             StackFrame sf = new StackTrace(true).GetFrame(1);
 
             string filename_line = string.Format("file:{0},line:{1}",System.IO.Path.GetFileName(sf.GetFileName()), sf.GetFileLineNumber());
@@ -444,7 +444,7 @@ namespace update.Tools
         /// written, so the last one may still be in progress on return. This never returns while
         /// writes keep arriving.
         /// </summary>
-        public static void WatiLogWriteEnd()
+        public static void WaitLogWriteEnd()
         {
             try
             {

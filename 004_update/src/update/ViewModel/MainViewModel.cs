@@ -398,7 +398,7 @@ namespace update.ViewModel
                 LogHelper.WriteLog("patch update reverse failed->" + e.Message, LocalLogPath, LogLevel.Warn);
             }
 
-            LogHelper.WatiLogWriteEnd();
+            LogHelper.WaitLogWriteEnd();
 
             LogHelper.WriteLog($"patch update failed start full update", LocalLogPath, LogLevel.Info);
             //失败走走全量
@@ -608,7 +608,7 @@ namespace update.ViewModel
                 ErrorHelper.ErrorPutting(e, "start acceler");
             }
             CloseUpdate(true, true);
-            LogHelper.WatiLogWriteEnd();
+            LogHelper.WaitLogWriteEnd();
         }
 
         private void updateTimer(object sender, EventArgs e)
