@@ -67,21 +67,21 @@ namespace WebClientResumeDownload
             try
             {
                
-                long fileLenth = GetContentLengthFromUrl(url);
-                LogHelper.WriteLog(string.Format("download get file length->{0}", fileLenth), logPath);
+                long fileLength = GetContentLengthFromUrl(url);
+                LogHelper.WriteLog(string.Format("download get file length->{0}", fileLength), logPath);
                 if (File.Exists(filePath))
                 {
                     FileInfo fi = new FileInfo(filePath);
                     if (isCheckLocalFile)
                     {
-                        if (fi.Length == fileLenth)
+                        if (fi.Length == fileLength)
                         {
                             DownloadCompleted?.Invoke(this, new AsyncCompletedEventArgs(null, false, null));
                             return true;
                         }
                        
                     }
-                    if (fi.Length >= fileLenth)
+                    if (fi.Length >= fileLength)
                     {
                         File.Delete(filePath);
                         
@@ -92,17 +92,17 @@ namespace WebClientResumeDownload
                     }
                 }
 
-                DownloadFileWithResume(url, filePath, fileLenth);
+                DownloadFileWithResume(url, filePath, fileLength);
                 FileInfo fit = new FileInfo(filePath);
-                if (fileLenth > 0)
+                if (fileLength > 0)
                 {
-                    if (fit.Length == fileLenth)
+                    if (fit.Length == fileLength)
                     {
                         DownloadCompleted?.Invoke(this, new AsyncCompletedEventArgs(null, false, null));
                     }
                     else
                     {
-                        throw new WebException(string.Format("download file size not match file lenght-> {0}  total lenght->{1}", fit.Length, fileLenth));
+                        throw new WebException(string.Format("download file size not match file lenght-> {0}  total lenght->{1}", fit.Length, fileLength));
                     }
                 }
                 else

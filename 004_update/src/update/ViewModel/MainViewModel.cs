@@ -218,7 +218,7 @@ namespace update.ViewModel
         }
 
 
-        private bool KillMianProcess()
+        private bool KillMainProcess()
         {
             if (CurrentUpdater.WaitTime > 0 && !CheckMainRun())
             {
@@ -353,7 +353,7 @@ namespace update.ViewModel
                 //结束主程序
                 UpdateProgress(52, "检测文件占用中...");
                 int times = 0; int totaltimes = 5;
-                while (times < totaltimes && !KillMianProcess())
+                while (times < totaltimes && !KillMainProcess())
                 {
                     Thread.Sleep(1000);
                     times++;
@@ -517,7 +517,7 @@ namespace update.ViewModel
             //结束主程序
             UpdateProgress(52,"检测文件占用中...");
             int times = 0; int totaltimes = 5;
-            while (times < totaltimes && !KillMianProcess())
+            while (times < totaltimes && !KillMainProcess())
             {
                 Thread.Sleep(1000);
                 times++;
