@@ -360,7 +360,7 @@ namespace update.ViewModel
                     LogHelper.WriteLog($"kill main process failed retry->{times}", LocalLogPath, LogLevel.Warn);
                 }
 
-                if (times >= 5)
+                if (times >= totaltimes)
                 {
                     MessageBox.Show("主进程 op.exe 被占用无法退出 升级失败!", "升级错误");
                     CloseUpdate(true, true);
@@ -524,7 +524,7 @@ namespace update.ViewModel
                 LogHelper.WriteLog($"kill main process failed retry->{times}", LocalLogPath, LogLevel.Warn);
             }
 
-            if (times >= 5)
+            if (times >= totaltimes)
             {
                 MessageBox.Show("主进程 op.exe 被占用无法退出 升级失败!", "升级错误");
                 LogHelper.PostBILog(new BIUpdateInfo("全量更新", "更新失败", "文件占用"), InstallPath);
