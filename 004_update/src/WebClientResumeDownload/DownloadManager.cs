@@ -26,8 +26,7 @@ namespace WebClientResumeDownload
             webReq.Method = "HEAD";
             using (HttpWebResponse webRes = (HttpWebResponse)webReq.GetResponse())
             {
-                long fileSize = webRes.ContentLength;
-                return fileSize;
+                return webRes.ContentLength;
             }
         }
         public bool DownloadFileEx(string url,string StoreParentDir = "")

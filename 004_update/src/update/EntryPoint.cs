@@ -74,7 +74,7 @@ namespace update
                 var localZipPatch = udModel.GetRealPatchUrl();
 
                 // The image list is joined one per line only for the log entry below.
-                var images = udModel.Images; string imageUrl = udModel.Images?.Any() == true ? string.Join(Environment.NewLine, udModel.Images) : "";
+                string imageUrl = udModel.Images?.Any() == true ? string.Join(Environment.NewLine, udModel.Images) : "";
 
                 Tools.LogHelper.WriteLog($"url->{url} install path->{installPath} temp update path->{tempUpdatePath}  patch url->{localZipPatch} images url ->{imageUrl}", localLogPath, Tools.LogLevel.Info, 1024 * 1024 * 5, true, "nk", true);
 

@@ -384,20 +384,11 @@ namespace update.Tools
                           
                             try
                             {
-                                while (LogPool.TryDequeue(out LogStatus t))
+                                while (LogPool.TryDequeue(out LogStatus logStatus))
                                 {
-                                        LogStatus logStatus = t;
                                         try
                                         {
-                                            string meg = logStatus.meg,
-                                                    path = logStatus.path
-                                                    ;
-                                            LogLevel level = logStatus.level;
-                                            long maxLength = logStatus.maxLength;
-                                            bool isExtension = logStatus.isExtension,
-                                                istimestamp = logStatus.istimestamp
-                                                ;
-                                            WriteLogBasic(meg, path, level, maxLength, isExtension, logStatus.extension, istimestamp);
+                                            WriteLogBasic(logStatus.meg, logStatus.path, logStatus.level, logStatus.maxLength, logStatus.isExtension, logStatus.extension, logStatus.istimestamp);
 
                                         }
                                         catch (Exception ex)
