@@ -40,8 +40,8 @@ namespace DradeVo
                 // The IsReady test comes first so DriveFormat and AvailableFreeSpace are never
                 // read on a drive that is not ready. Sorting by free space descending puts the
                 // roomiest drive first.
-                var vaildDrive = allDrive.Where(r => r.IsReady && r.DriveType == DriveType.Fixed && r.DriveFormat == "NTFS").OrderByDescending(x => x.AvailableFreeSpace);
-                var selectedDrive = vaildDrive?.FirstOrDefault();
+                var validDrive = allDrive.Where(r => r.IsReady && r.DriveType == DriveType.Fixed && r.DriveFormat == "NTFS").OrderByDescending(x => x.AvailableFreeSpace);
+                var selectedDrive = validDrive?.FirstOrDefault();
                 if (selectedDrive != null)
                 {
                     // Drive names already end in a backslash, so "D:\" becomes "D:\opgames\".
