@@ -24,7 +24,7 @@ namespace DradeVo
         public static JArray         ja;
         public static string         uploadDir;
         public static string         isNotifyClient   = "1";
-        public static string         url              = ".";
+        public static string         pipeServerName   = ".";
         public static string         mess;
 
 

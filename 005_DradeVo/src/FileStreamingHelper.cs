@@ -141,7 +141,7 @@ namespace DradeVo
         {
             lock (notifyLock)
             {
-                using (var pipe = new NamedPipeClientStream(CommonHelper.url, PipeName, PipeDirection.Out))
+                using (var pipe = new NamedPipeClientStream(CommonHelper.pipeServerName, PipeName, PipeDirection.Out))
                 {
                     pipe.Connect(1000);
                     CommonHelper.sw = new StreamWriter(pipe);
