@@ -19,7 +19,7 @@ namespace DradeVo
     {
         public const string          UploadDir        = "opgames";//文件上传驱动器目录
         public static StreamWriter   sw;
-        public static PackageInfo[]  PackagePro;
+        public static PackageInfo[]  Packages;
         public static string         icoName          = "ico.png";
         public static JArray         ja;
         public static string         uploadDir;

@@ -48,23 +48,23 @@ namespace DradeVo
             {
                 CommonHelper.ja = JArray.Parse(await reader.ReadToEndAsync());
             }
-            CommonHelper.PackagePro = CommonHelper.ja.ToObject<PackageInfo[]>();
-            long need = (long)CommonHelper.PackagePro.Sum(p => p.PackageSize);
+            CommonHelper.Packages = CommonHelper.ja.ToObject<PackageInfo[]>();
+            long need = (long)CommonHelper.Packages.Sum(p => p.PackageSize);
             long free = CommonHelper.GetAvailableFreeSpaceOnDisk(Path.GetPathRoot(Path.GetFullPath(CommonHelper.uploadDir)));
             if (free < need)
             {
                 CommonHelper.mess = "{\"code\":0" + $",\"message\":\"磁盘空间不足：需要{GetSizeMB(need)}，可用{GetSizeMB(free)}\"}}";
                 return;
             }
-            foreach (var p in CommonHelper.PackagePro)
+            foreach (var p in CommonHelper.Packages)
             {
                 var dir = CommonHelper.uploadDir + "\\" + p.PackageName + "\\" + p.Version;
                 Directory.CreateDirectory(dir);
                 p.PackageSizeMB = GetSizeMB(p.PackageSize);
                 p.Icon = dir + "\\" + CommonHelper.icoName;
             }
-            pi = CommonHelper.PackagePro.FirstOrDefault() ?? pi;
-            CommonHelper.mess = "{\"code\":1" + $",\"message\":\"{DateTime.Now}收到{CommonHelper.PackagePro.Length}个包的上传清单\"}}";
+            pi = CommonHelper.Packages.FirstOrDefault() ?? pi;
+            CommonHelper.mess = "{\"code\":1" + $",\"message\":\"{DateTime.Now}收到{CommonHelper.Packages.Length}个包的上传清单\"}}";
         }
 
         /// <summary>
@@ -90,7 +90,7 @@ namespace DradeVo
                 string packageName = form.GetValueOrDefault("packageName"), version = form.GetValueOrDefault("version");
                 string fileName = form.GetValueOrDefault("fileName"), md5 = form.GetValueOrDefault("fileMD5");
                 string outputPath = CommonHelper.uploadDir + "\\" + packageName + "\\" + version + "\\" + fileName;
-                pi = CommonHelper.PackagePro?.FirstOrDefault(p => p.PackageName == packageName && p.Version == version) ?? pi;
+                pi = CommonHelper.Packages?.FirstOrDefault(p => p.PackageName == packageName && p.Version == version) ?? pi;
                 pi.UpFileInfo = fileName;
                 pi.IsUploading = 1;
                 pi.ExpStatus = 0;
