@@ -431,7 +431,7 @@ namespace opacceler.MVVM
                 // at the third failure, where there is no mode to switch to.
                 var tryCount = breakerTryList.Count;
                 var tryModeTotal = CurrentAccGame.GetAccModes(CurrentAccDeviceType)?.Count;
-                if (tryCount == (tryModeTotal ?? 0) && breakerCounter >= 2)
+                if (tryCount == (tryModeTotal ?? 0) && breakerCounter >= breakerThreshold)
                 {
                     GameAccStatus = AccStatus.Error;
                     SendMsg(new AccelerateEventArgs(CurrentAccGame, CurrentNodeInfo, err.ErrMsg.IsNullOrWhiteSpace() ? "加速失败请将日志反馈给客服" : err.ErrMsg, this.GameAccStatus, 0, false));
@@ -445,7 +445,7 @@ namespace opacceler.MVVM
                 // The first two failures retry with the mode passed in. From the third failure on,
                 // the next mode not yet in breakerTryList is chosen, and the failing mode is
                 // recorded so it is not picked again.
-                if (breakerCounter >= 2)
+                if (breakerCounter >= breakerThreshold)
                 {
 
                     // FirstOrDefault can return null here. Reading tryMode.ModeName below then
@@ -471,7 +471,7 @@ namespace opacceler.MVVM
                 // The catch forces the counter to 2 and recurses, so the next pass switches modes
                 // and adds one entry to breakerTryList. The recursion stops once that list covers
                 // every mode and the limit branch runs.
-                breakerCounter = 2;
+                breakerCounter = breakerThreshold;
                 Breaker(CurrentAccMode, new AppErrInfo() { ErrType = AppErrType.Unknown, ErrMsg = "熔断处未知异常" });
             }
 
