@@ -59,7 +59,7 @@ namespace opacceler.MVVM
                     // The hook identity string is "<package>:<rid>,<deviceId>". The game package
                     // name is used only when NodeFillSite is 1.
                     var hookCfg = new WebHookConfig(hookNode?.IP,
-                          (int)hookNode.Port, hookNode.Key,
+                          hookNode.Port, hookNode.Key,
                            hookNode?.OutUP,
                            CurrentAccGame.PCSpeedInfo.SpeedUrl,
                            $"{((defSetting?.NodeFillSite == 1 ? GameCommonPackageName : SiteCommonPackageName))}:{ViewModelLocator.UserInfoVM.UserInfo?.Rid},{deviceId}",
