@@ -205,7 +205,7 @@ namespace opacceler.MVVM
                 // Flow is in KB here. If flow is null, accFlow is null, every comparison with 50
                 // is false, and the start is reported as failed on the fifth tick.
                 long? accFlow = (flow?.TotalInBytes + flow?.TotalOutBytes) / 1024;
-                long? webFlow = CurrentWeHookService?.TotalFlow();
+                long? webFlow = CurrentWebHookService?.TotalFlow();
                 long? totalFlow = accFlow;
                 // Web hook flow is added only when it is positive. With a null or zero web flow,
                 // the total is the accelerated flow alone.

@@ -36,18 +36,18 @@ namespace opacceler.MVVM
             // caught and logged here or it would reach the dispatcher unhandled.
             try
             {
-                if (CurrentWeHookService == null)
+                if (CurrentWebHookService == null)
                 {
                     // ConfigureAwait(false) means the rest of this method may run off the UI
                     // thread.
                     string deviceId = await AppHelper.GetDeviceIdAsync(false).ConfigureAwait(false);
                     SiteNodeAcc(deviceId, false, false);
                 }
-                else if (CurrentWeHookService?.IsRun == false)
+                else if (CurrentWebHookService?.IsRun == false)
                 {
                     // Restart only a hook service that exists but has stopped; a running one is
                     // left alone.
-                    CurrentWeHookService?.Start();
+                    CurrentWebHookService?.Start();
                 }
                 // Runs on every path, so the per-game "site acceleration off" flag is cleared and
                 // saved whether acceleration was started or already running.

@@ -55,7 +55,7 @@ namespace opacceler.MVVM
                 if (!useLocalSystemProxy)
                 {
                     Log.Logger.Information("use http proxy");
-                    CurrentWeHookService = new WebHook();
+                    CurrentWebHookService = new WebHook();
                     // The hook identity string is "<package>:<rid>,<deviceId>". The game package
                     // name is used only when NodeFillSite is 1.
                     var hookCfg = new WebHookConfig(hookNode?.IP,
@@ -66,8 +66,8 @@ namespace opacceler.MVVM
                            hookNode.PluginName,
                            hookNode.PluginOption);
                     // If Start reports not started, execution falls through with OpenWebHook and
-                    // CurrentWeHookService left unchanged.
-                    if (CurrentWeHookService.Start(hookCfg).IsStart)
+                    // CurrentWebHookService left unchanged.
+                    if (CurrentWebHookService.Start(hookCfg).IsStart)
                     {
                         OpenWebHook = true;
                         return;
@@ -84,7 +84,7 @@ namespace opacceler.MVVM
             else
             {
                 OpenWebHook = false;
-                CurrentWeHookService = null;
+                CurrentWebHookService = null;
                 Log.Logger.Warning("http hook node is null");
             }
         }
@@ -304,7 +304,7 @@ namespace opacceler.MVVM
                         case AccModeType.WFP:
 
                             CurrentAccService?.Stop();
-                            CurrentWeHookService?.Stop();
+                            CurrentWebHookService?.Stop();
                             break;
                         case AccModeType.WEB:
                             CurrentAccService?.Stop();

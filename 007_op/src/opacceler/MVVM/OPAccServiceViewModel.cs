@@ -190,11 +190,11 @@ namespace opacceler.MVVM
         private Timer UpdateGameInfoTimer;
         private Timer GameStartTimer;
         private Stopwatch stopWatch;
-        WebHook _CurrentWeHookService;
-        public WebHook CurrentWeHookService
+        WebHook _CurrentWebHookService;
+        public WebHook CurrentWebHookService
         {
-            get { return _CurrentWeHookService; }
-            set { SetProperty(ref _CurrentWeHookService, value); }
+            get { return _CurrentWebHookService; }
+            set { SetProperty(ref _CurrentWebHookService, value); }
         }
 
         private bool _OpenWebHook;
@@ -551,9 +551,9 @@ namespace opacceler.MVVM
             try
             {
                 // The service is stopped only if it is running, and a null service is skipped.
-                if (CurrentWeHookService?.IsRun ?? false)
+                if (CurrentWebHookService?.IsRun ?? false)
                 {
-                    CurrentWeHookService?.Stop();
+                    CurrentWebHookService?.Stop();
                 }
 
                 var local_game = ViewModelLocator.LocalGameVM.GetLocalGameInfo(CurrentAccGame?.ID.ToString());
@@ -672,7 +672,7 @@ namespace opacceler.MVVM
                     // type OPStart always passes.
                     if(acc_type == AccDeviceType.android)
                     {
-                        var s5 = CurrentWeHookService?.CurrentConfig?.localPort;
+                        var s5 = CurrentWebHookService?.CurrentConfig?.localPort;
                         var proxy_str = $"127.0.0.1:{s5}";
                         // A system proxy that already points at this app's own local port is left
                         // as it is. Only a foreign proxy triggers the prompt.
