@@ -359,7 +359,7 @@ namespace opacceler.MVVM
         public ICommand DebugPanelShowCommand { get; set; }
         public ICommand NoticeMiddleClickCommand { get; set; }
         public ICommand NoticeBottomClickCommand { get; set; }
-        public ICommand NoticeTopClickComamnd { get; set; }
+        public ICommand NoticeTopClickCommand { get; set; }
         /// <summary>
         /// 最小化畅玩面板后，显示一个加速状态面板显示，通过命令停止加速
         /// </summary>
