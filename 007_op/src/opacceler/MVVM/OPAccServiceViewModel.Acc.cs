@@ -1351,7 +1351,7 @@ public partial class OPAccServiceViewModel
                 var ping = new PingHelper();
                 PingNodeTimer = new System.Timers.Timer();
                 // The 1 ms interval makes the first round run at once; the rounds after it run every
-                // two minutes, the heartbeat's pace (PingNodeRstfulAPI, PC games only).
+                // two minutes, the heartbeat's pace (PingNodeRestfulAPI, PC games only).
                 PingNodeTimer.Interval = 1;
                 PingNodeTimer.AutoReset = false;
                 {
@@ -1551,7 +1551,7 @@ public partial class OPAccServiceViewModel
                     GameStartTimer.Start();
                     Log.Debug("current game check flow start");
                     // Heartbeat, flow and game-start reports on the timers built above.
-                    PingNodeRstfulAPI(currentAccBIContext, biExposeSite, biAppPage, biAreaType);
+                    PingNodeRestfulAPI(currentAccBIContext, biExposeSite, biAppPage, biAreaType);
                 }
 
                 IsSuperModel = AppHelper.IsSuperMode;

@@ -20,9 +20,9 @@ namespace opacceler.MVVM
 {
     public partial class OPAccServiceViewModel : ObservableObject
     {
-        #region PingNodeRstfulAPI
+        #region PingNodeRestfulAPI
 
-        private void PingNodeRstfulAPI(BIContextEntity currentAccBIContext, string biExposeSite, BIAppPage biAppPage, BIAreaType biAreaType)
+        private void PingNodeRestfulAPI(BIContextEntity currentAccBIContext, string biExposeSite, BIAppPage biAppPage, BIAreaType biAreaType)
         {
             var ping = new PingHelper();
 
