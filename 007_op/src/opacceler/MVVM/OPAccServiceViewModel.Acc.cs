@@ -889,7 +889,7 @@ public partial class OPAccServiceViewModel
                     LocalConfig proxySiteConfig = null;
                     if (CurrentAccDeviceType == AccDeviceType.pc)
                     {
-                        var hosts_settting = CurrentAccGame.PCSpeedInfo.GetDefSetting();
+                        var hosts_setting = CurrentAccGame.PCSpeedInfo.GetDefSetting();
                         
                         if (!string.IsNullOrWhiteSpace(CurrentAccGame.PCSpeedInfo.PlayProgress))
                         {
@@ -929,7 +929,7 @@ public partial class OPAccServiceViewModel
                             // the game node when NodeFillDownload or PlayToDown is 1, then the cf
                             // download node whenever it has a non-blank IP.
                             var dlNode = CurrentDLNodeInfo;
-                            if (hosts_settting?.NodeFillDownload == 1 || CurrentAccGame.PCSpeedInfo.PlayToDown == 1)
+                            if (hosts_setting?.NodeFillDownload == 1 || CurrentAccGame.PCSpeedInfo.PlayToDown == 1)
                             {
                                 Log.Logger.Information("custom config game node fill dw node: " +
                                                        $"{dlNode?.IP.FormatIP()}:{dlNode?.Port} -> " +
@@ -963,7 +963,7 @@ public partial class OPAccServiceViewModel
                                     Local = "127.0.0.1",
                                     Local_Port = NetworkHelper.GetAvailablePort(15577),
                                     Head =
-                                        $"{(hosts_settting?.NodeFillDownload == 1 ? GameCommonPackageName : SiteCommonPackageName)}:{ViewModelLocator.UserInfoVM.UserInfo.Rid},{devid}",
+                                        $"{(hosts_setting?.NodeFillDownload == 1 ? GameCommonPackageName : SiteCommonPackageName)}:{ViewModelLocator.UserInfoVM.UserInfo.Rid},{devid}",
                                     PluginName = dlNode?.PluginName,
                                     PluginOption = dlNode?.PluginOption
                                 };
@@ -985,9 +985,9 @@ public partial class OPAccServiceViewModel
                                                    icmpDelayTime);
                         }
 
-                        if (hosts_settting != null && !hosts_settting.ICMPDelay.IsNullOrWhiteSpace())
+                        if (hosts_setting != null && !hosts_setting.ICMPDelay.IsNullOrWhiteSpace())
                         {
-                            int.TryParse(hosts_settting.ICMPDelay, out icmpDelayTime);
+                            int.TryParse(hosts_setting.ICMPDelay, out icmpDelayTime);
                             Log.Logger.Information("custom config icmp delay open -> " +
                                                    icmpDelayTime);
                         }
@@ -1000,7 +1000,7 @@ public partial class OPAccServiceViewModel
                             Log.Logger.Information("server config icmp proxy open -> true");
                         }
 
-                        if (hosts_settting?.ICMPProxy == 1)
+                        if (hosts_setting?.ICMPProxy == 1)
                         {
                             icmpProxy = 1;
                             Log.Logger.Information("custom config icmp proxy open -> true");
@@ -1181,9 +1181,9 @@ public partial class OPAccServiceViewModel
                 {
                     // Host writing runs only for pc, after the acceleration service has started.
                     // Any failure here is only logged and does not stop acceleration.
-                    var hosts_settting = CurrentAccGame.PCSpeedInfo.GetDefSetting();
+                    var hosts_setting = CurrentAccGame.PCSpeedInfo.GetDefSetting();
 
-                    if (hosts_settting?.Hosts?.Any() == true ||
+                    if (hosts_setting?.Hosts?.Any() == true ||
                         CurrentAccGame.PCSpeedInfo.Hosts?.Any() == true)
                     {
                         Log.Logger.Information("found host setting");
@@ -1200,9 +1200,9 @@ public partial class OPAccServiceViewModel
 
                         // A custom host list fully replaces the server's list and is added
                         // unconditionally. Server entries are added only when Enable is 1.
-                        if (hosts_settting?.Hosts?.Any() == true)
+                        if (hosts_setting?.Hosts?.Any() == true)
                         {
-                            hosts_settting.Hosts?.ForEach(host =>
+                            hosts_setting.Hosts?.ForEach(host =>
                             {
                                 HostsFile.Instance.Entries.Add(new HostsEntry
                                 {
@@ -1374,10 +1374,10 @@ public partial class OPAccServiceViewModel
 
                         if (CurrentAccDeviceType == AccDeviceType.pc)
                         {
-                            var hosts_settting = CurrentAccGame.PCSpeedInfo.GetDefSetting();
+                            var hosts_setting = CurrentAccGame.PCSpeedInfo.GetDefSetting();
                             // With PingType 1, PingHelper is used, and its -1 result is reported
                             // as a delay of 0. The ICMP path below is then skipped entirely.
-                            if (hosts_settting?.PingType == 1)
+                            if (hosts_setting?.PingType == 1)
                             {
                                 var ip = ping.Ping(ping_str).Result;
                                 Log.Logger.Information($"ping {ping_str} -> {ip} ");
@@ -1426,7 +1426,7 @@ public partial class OPAccServiceViewModel
                         }
 
 
-                        DateTime sartWT = DateTime.Now;
+                        DateTime startWT = DateTime.Now;
                         var reply = new Ping().Send(ping_str);
                         var endWT = DateTime.Now;
                         // On a failed ping, the wall-clock time the call took is reported as the
@@ -1438,7 +1438,7 @@ public partial class OPAccServiceViewModel
                         }
                         else
                         {
-                            delay = (int)(endWT - sartWT).TotalMilliseconds;
+                            delay = (int)(endWT - startWT).TotalMilliseconds;
                         }
                         CurrentDelay = $"{delay}ms";
 

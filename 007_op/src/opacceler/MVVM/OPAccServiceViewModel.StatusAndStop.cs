@@ -316,8 +316,8 @@ namespace opacceler.MVVM
                         // Failures here are logged and do not abort the rest of the stop sequence.
                         if (HostsFile.Instance.Entries.Any(x => x.Comment == "op_game"))
                         { 
-                            var entrys = HostsFile.Instance.Entries.Where(x => x.Comment == "op_game").ToList();
-                            HostsFile.Instance.Entries.Remove(entrys);
+                            var entries = HostsFile.Instance.Entries.Where(x => x.Comment == "op_game").ToList();
+                            HostsFile.Instance.Entries.Remove(entries);
                             HostsFile.Instance.Save();
                         }
                     }

@@ -513,7 +513,7 @@ namespace opacceler.MVVM
             var limit_flow = e.GameFlowInfo.GetLimitFlow().GetByteUnit();
             var limit_fmt_inspeed = e.GameFlowInfo.LimitInSpeed.GetByteSpeedUnit();
             var limit_fmt_outspeed = e.GameFlowInfo.LimitOutSpeed.GetByteSpeedUnit();
-            string limtifmt = $"下行：{limit_fmt_inspeed.value:0.##} {limit_fmt_inspeed.unitName} 上行：{limit_fmt_outspeed.value:0.##} {limit_fmt_outspeed.unitName} 总流量:{limit_flow.value:0.##}{limit_flow.unitName}";
+            string limit_fmt = $"下行：{limit_fmt_inspeed.value:0.##} {limit_fmt_inspeed.unitName} 上行：{limit_fmt_outspeed.value:0.##} {limit_fmt_outspeed.unitName} 总流量:{limit_flow.value:0.##}{limit_flow.unitName}";
 
             // The strings are always formatted, but they are published only in super mode, and
             // then through the UI dispatcher because this event is raised off the UI thread.
@@ -523,7 +523,7 @@ namespace opacceler.MVVM
                 {
                     GameFlowFormatInfo = game_fmt;
                     DlFlowFormatInfo = dl_fmt;
-                    LimitFlowFormatInfo = limtifmt;
+                    LimitFlowFormatInfo = limit_fmt;
                     TotalFlowFormatInfo = fmt;
                 }, true);
             }
