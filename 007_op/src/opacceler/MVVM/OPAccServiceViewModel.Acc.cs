@@ -1554,7 +1554,7 @@ public partial class OPAccServiceViewModel
                     PingNodeRestfulAPI(currentAccBIContext, biExposeSite, biAppPage, biAreaType);
                 }
 
-                IsSuperModel = AppHelper.IsSuperMode;
+                IsSuperMode = AppHelper.IsSuperMode;
             }
             else
             {

@@ -235,14 +235,14 @@ namespace opacceler.MVVM
             set { SetProperty(ref _PlatformTips, value); }
         }
 
-        private bool _IsSuperModel;
+        private bool _IsSuperMode;
         /// <summary>
         /// 加速当前的模式是否是加速器模式 预留
         /// </summary>
-        public bool IsSuperModel
+        public bool IsSuperMode
         {
-            get { return _IsSuperModel; }
-            set { SetProperty(ref _IsSuperModel, value); }
+            get { return _IsSuperMode; }
+            set { SetProperty(ref _IsSuperMode, value); }
         }
 
         public bool AutoStartGame { get; private set; }
