@@ -1426,7 +1426,7 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
         {
             var hashMD5 = HashMD5.Create();
 
-            var beUnZipMess = UnZipMess;
+            var prevUnZipMess = UnZipMess;
             UnZipMess = "文件校验中";
             var md5 = await Task.Run(() =>
             {
@@ -1436,7 +1436,7 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
             {
                 CurrentSet = PcDownloadSetEnum.Onekey_Download.GetDescription();
             }
-            UnZipMess = beUnZipMess;
+            UnZipMess = prevUnZipMess;
 
             var source = ViewModelLocator.GameDetailVM.CurrentGameInfo.DownloadMD5;
 
