@@ -64,10 +64,10 @@ public partial class OPAccServiceViewModel
             var biControlType = ViewModelLocator.GameDetailVM.CurrentAccBIContext.ContorlType;
             // When GameDevice is 0, the page is always GameGfx and the area type is always cloud.
             // Other devices take both values from the detail view's context.
-            var biAppPage = CurrentAccGame?.GameDevice == 0
+            var biAppPage = CurrentAccGame?.GameDevice == (int)AccDeviceType.PC
                 ? BIAppPage.GameGfx
                 : ViewModelLocator.GameDetailVM.CurrentAccBIContext.CurrentAppPage;
-            var biAreaType = CurrentAccGame?.GameDevice == 0 ? BIAreaType.cloud : ViewModelLocator.GameDetailVM.CurrentAccBIContext.AreaType;
+            var biAreaType = CurrentAccGame?.GameDevice == (int)AccDeviceType.PC ? BIAreaType.cloud : ViewModelLocator.GameDetailVM.CurrentAccBIContext.AreaType;
             // The expose site falls back to the ExposeSite enum description only when ExposeString
             // is null-safe and blank. Otherwise the explicit string wins.
             var biExposeSite = ViewModelLocator.GameDetailVM.CurrentAccBIContext?.ExposeString?.IsNullOrWhiteSpace() == true
@@ -91,7 +91,7 @@ public partial class OPAccServiceViewModel
                     var inTerritory = CurrentAccGame.Inland == 0
                         ? BIArea.domestic.GetDescription()
                         : BIArea.GOABROAD.GetDescription();
-                    var terminal = CurrentAccGame.GameDevice == 0 ? BIGameTerminal.win : BIGameTerminal.cloud;
+                    var terminal = CurrentAccGame.GameDevice == (int)AccDeviceType.PC ? BIGameTerminal.win : BIGameTerminal.cloud;
 
                     OPLogHelper.PostOpLog(new ClickButtonEvent(
                             new BIButtonExposeInfo(biAppPage, show_type,
@@ -107,7 +107,7 @@ public partial class OPAccServiceViewModel
                     var inTerritory = ViewModelLocator.GameDetailVM.CurrentGameInfo.Inland == 0
                         ? BIArea.domestic.GetDescription()
                         : BIArea.GOABROAD.GetDescription();
-                    var terminal = ViewModelLocator.GameDetailVM.CurrentGameInfo.GameDevice == 0 ? BIGameTerminal.win : BIGameTerminal.cloud;
+                    var terminal = ViewModelLocator.GameDetailVM.CurrentGameInfo.GameDevice == (int)AccDeviceType.PC ? BIGameTerminal.win : BIGameTerminal.cloud;
 
                     OPLogHelper.PostOpLog(new ClickButtonEvent(
                             new BIButtonExposeInfo(biAppPage, show_type,
@@ -140,19 +140,19 @@ public partial class OPAccServiceViewModel
                     var inTerritory = CurrentAccGame.Inland == 0
                         ? BIArea.domestic.GetDescription()
                         : BIArea.GOABROAD.GetDescription();
-                    var terminal = CurrentAccGame.GameDevice == 0 ? BIGameTerminal.win : BIGameTerminal.cloud;
+                    var terminal = CurrentAccGame.GameDevice == (int)AccDeviceType.PC ? BIGameTerminal.win : BIGameTerminal.cloud;
                     var game = ViewModelLocator.LocalGameVM.GetLocalGameInfo(CurrentAccGame.ID.ToString());
                     // GetLocalGameInfo must return a non-null object here, because Path is read
                     // without a null check.
                     var exists = !game.Path.IsNullOrWhiteSpace();
-                    var gameDir = CurrentAccGame.GameDevice == 0
+                    var gameDir = CurrentAccGame.GameDevice == (int)AccDeviceType.PC
                         ? (exists ? game.Path : op.Extension.GameInfoExtension.GetGamePath(CurrentAccGame))
                         : "";
                     // For a pc game (GameDevice 0), isDlGame is "是" only when a local path exists.
                     // isPackageExistsGame is always its opposite. For any other device, both are
                     // "否".
-                    var isDlGame = CurrentAccGame.GameDevice == 0 ? (exists && !string.IsNullOrWhiteSpace(gameDir) ? "是" : "否") : "否";
-                    var isPackageExistsGame = (CurrentAccGame.GameDevice == 0 ? (isDlGame == "是" ? "否" : "是") : "否");
+                    var isDlGame = CurrentAccGame.GameDevice == (int)AccDeviceType.PC ? (exists && !string.IsNullOrWhiteSpace(gameDir) ? "是" : "否") : "否";
+                    var isPackageExistsGame = (CurrentAccGame.GameDevice == (int)AccDeviceType.PC ? (isDlGame == "是" ? "否" : "是") : "否");
                     // The match is by PackageName against the local game list, not by ID.
                     var isInSpeedGameList = ViewModelLocator.LocalGameVM.LocalGameInfoSource
                         .Any(t => t.PackageName == CurrentAccGame.PackageName)
@@ -177,14 +177,14 @@ public partial class OPAccServiceViewModel
                     var inTerritory = ViewModelLocator.GameDetailVM.CurrentGameInfo.Inland == 0
                         ? BIArea.domestic.GetDescription()
                         : BIArea.GOABROAD.GetDescription();
-                    var terminal = ViewModelLocator.GameDetailVM.CurrentGameInfo.GameDevice == 0 ? BIGameTerminal.win : BIGameTerminal.cloud;
+                    var terminal = ViewModelLocator.GameDetailVM.CurrentGameInfo.GameDevice == (int)AccDeviceType.PC ? BIGameTerminal.win : BIGameTerminal.cloud;
                     var game = ViewModelLocator.LocalGameVM.GetLocalGameInfo(ViewModelLocator.GameDetailVM.CurrentGameInfo.ID.ToString());
                     var exists = !game.Path.IsNullOrWhiteSpace();
-                    var gameDir = ViewModelLocator.GameDetailVM.CurrentGameInfo.GameDevice == 0
+                    var gameDir = ViewModelLocator.GameDetailVM.CurrentGameInfo.GameDevice == (int)AccDeviceType.PC
                         ? (exists ? game.Path : op.Extension.GameInfoExtension.GetGamePath(ViewModelLocator.GameDetailVM.CurrentGameInfo))
                         : "";
-                    var isDlGame = ViewModelLocator.GameDetailVM.CurrentGameInfo.GameDevice == 0 ? (exists && !string.IsNullOrWhiteSpace(gameDir) ? "是" : "否") : "否";
-                    var isPackageExistsGame = (ViewModelLocator.GameDetailVM.CurrentGameInfo.GameDevice == 0 ? (isDlGame == "是" ? "否" : "是") : "否");
+                    var isDlGame = ViewModelLocator.GameDetailVM.CurrentGameInfo.GameDevice == (int)AccDeviceType.PC ? (exists && !string.IsNullOrWhiteSpace(gameDir) ? "是" : "否") : "否";
+                    var isPackageExistsGame = (ViewModelLocator.GameDetailVM.CurrentGameInfo.GameDevice == (int)AccDeviceType.PC ? (isDlGame == "是" ? "否" : "是") : "否");
                     var isInSpeedGameList = ViewModelLocator.LocalGameVM.LocalGameInfoSource
                         .Any(t => t.PackageName == ViewModelLocator.GameDetailVM.CurrentGameInfo.PackageName)
                         ? BIIsResultNull.Exist
@@ -241,16 +241,16 @@ public partial class OPAccServiceViewModel
                             : BIArea.GOABROAD.GetDescription();
                         var game = ViewModelLocator.LocalGameVM.GetLocalGameInfo(opgame.ID.ToString());
                         var exists = !game.Path.IsNullOrWhiteSpace();
-                        var gameDir = opgame.GameDevice == 0
+                        var gameDir = opgame.GameDevice == (int)AccDeviceType.PC
                             ? (exists ? game.Path : op.Extension.GameInfoExtension.GetGamePath(opgame))
                             : "";
-                        var isDlGame = opgame.GameDevice == 0 ? (exists && !string.IsNullOrWhiteSpace(gameDir) ? "是" : "否") : "否";
-                        var isPackageExistsGame = (opgame.GameDevice == 0 ? (isDlGame == "是" ? "否" : "是") : "否");
+                        var isDlGame = opgame.GameDevice == (int)AccDeviceType.PC ? (exists && !string.IsNullOrWhiteSpace(gameDir) ? "是" : "否") : "否";
+                        var isPackageExistsGame = (opgame.GameDevice == (int)AccDeviceType.PC ? (isDlGame == "是" ? "否" : "是") : "否");
                         var isInSpeedGameList = ViewModelLocator.LocalGameVM.LocalGameInfoSource
                             .Any(t => t.PackageName == opgame.PackageName)
                             ? BIIsResultNull.Exist
                             : BIIsResultNull.NotExist;
-                        var terminal = opgame.GameDevice == 0 ? BIGameTerminal.win : BIGameTerminal.cloud;
+                        var terminal = opgame.GameDevice == (int)AccDeviceType.PC ? BIGameTerminal.win : BIGameTerminal.cloud;
 
                         OPLogHelper.PostOpLog(new GameStartEvent(
                             new BIGameStartImportInfo(currentAccBIContext.StartActionType,
@@ -293,16 +293,16 @@ public partial class OPAccServiceViewModel
                             : BIArea.GOABROAD.GetDescription();
                         var game = ViewModelLocator.LocalGameVM.GetLocalGameInfo(opgame.ID.ToString());
                         var exists = !game.Path.IsNullOrWhiteSpace();
-                        var gameDir = opgame.GameDevice == 0
+                        var gameDir = opgame.GameDevice == (int)AccDeviceType.PC
                             ? (exists ? game.Path : op.Extension.GameInfoExtension.GetGamePath(opgame))
                             : "";
-                        var isDlGame = opgame.GameDevice == 0 ? (exists && !string.IsNullOrWhiteSpace(gameDir) ? "是" : "否") : "否";
-                        var isPackageExistsGame = (opgame.GameDevice == 0 ? (isDlGame == "是" ? "否" : "是") : "否");
+                        var isDlGame = opgame.GameDevice == (int)AccDeviceType.PC ? (exists && !string.IsNullOrWhiteSpace(gameDir) ? "是" : "否") : "否";
+                        var isPackageExistsGame = (opgame.GameDevice == (int)AccDeviceType.PC ? (isDlGame == "是" ? "否" : "是") : "否");
                         var isInSpeedGameList = ViewModelLocator.LocalGameVM.LocalGameInfoSource
                             .Any(t => t.PackageName == opgame.PackageName)
                             ? BIIsResultNull.Exist
                             : BIIsResultNull.NotExist;
-                        var terminal = opgame.GameDevice == 0 ? BIGameTerminal.win : BIGameTerminal.cloud;
+                        var terminal = opgame.GameDevice == (int)AccDeviceType.PC ? BIGameTerminal.win : BIGameTerminal.cloud;
 
                         OPLogHelper.PostOpLog(new GameStartEvent(
                             new BIGameStartImportInfo(currentAccBIContext.StartActionType,
@@ -340,16 +340,16 @@ public partial class OPAccServiceViewModel
                             : BIArea.GOABROAD.GetDescription();
                         var game = ViewModelLocator.LocalGameVM.GetLocalGameInfo(opgame.ID.ToString());
                         var exists = !game.Path.IsNullOrWhiteSpace();
-                        var gameDir = opgame.GameDevice == 0
+                        var gameDir = opgame.GameDevice == (int)AccDeviceType.PC
                             ? (exists ? game.Path : op.Extension.GameInfoExtension.GetGamePath(opgame))
                             : "";
-                        var isDlGame = opgame.GameDevice == 0 ? (exists && !string.IsNullOrWhiteSpace(gameDir) ? "是" : "否") : "否";
-                        var isPackageExistsGame = (opgame.GameDevice == 0 ? (isDlGame == "是" ? "否" : "是") : "否");
+                        var isDlGame = opgame.GameDevice == (int)AccDeviceType.PC ? (exists && !string.IsNullOrWhiteSpace(gameDir) ? "是" : "否") : "否";
+                        var isPackageExistsGame = (opgame.GameDevice == (int)AccDeviceType.PC ? (isDlGame == "是" ? "否" : "是") : "否");
                         var isInSpeedGameList = ViewModelLocator.LocalGameVM.LocalGameInfoSource
                             .Any(t => t.PackageName == opgame.PackageName)
                             ? BIIsResultNull.Exist
                             : BIIsResultNull.NotExist;
-                        var terminal = opgame.GameDevice == 0 ? BIGameTerminal.win : BIGameTerminal.cloud;
+                        var terminal = opgame.GameDevice == (int)AccDeviceType.PC ? BIGameTerminal.win : BIGameTerminal.cloud;
 
                         OPLogHelper.PostOpLog(new GameStartEvent(
                             new BIGameStartImportInfo(currentAccBIContext.StartActionType,
@@ -448,16 +448,16 @@ public partial class OPAccServiceViewModel
                             : BIArea.GOABROAD.GetDescription();
                         var game = ViewModelLocator.LocalGameVM.GetLocalGameInfo(opgame.ID.ToString());
                         var exists = !game.Path.IsNullOrWhiteSpace();
-                        var gameDir = opgame.GameDevice == 0
+                        var gameDir = opgame.GameDevice == (int)AccDeviceType.PC
                             ? (exists ? game.Path : op.Extension.GameInfoExtension.GetGamePath(opgame))
                             : "";
-                        var isDlGame = opgame.GameDevice == 0 ? (exists && !string.IsNullOrWhiteSpace(gameDir) ? "是" : "否") : "否";
-                        var isPackageExistsGame = (opgame.GameDevice == 0 ? (isDlGame == "是" ? "否" : "是") : "否");
+                        var isDlGame = opgame.GameDevice == (int)AccDeviceType.PC ? (exists && !string.IsNullOrWhiteSpace(gameDir) ? "是" : "否") : "否";
+                        var isPackageExistsGame = (opgame.GameDevice == (int)AccDeviceType.PC ? (isDlGame == "是" ? "否" : "是") : "否");
                         var isInSpeedGameList = ViewModelLocator.LocalGameVM.LocalGameInfoSource
                             .Any(t => t.PackageName == opgame.PackageName)
                             ? BIIsResultNull.Exist
                             : BIIsResultNull.NotExist;
-                        var terminal = opgame.GameDevice == 0 ? BIGameTerminal.win : BIGameTerminal.cloud;
+                        var terminal = opgame.GameDevice == (int)AccDeviceType.PC ? BIGameTerminal.win : BIGameTerminal.cloud;
 
                         OPLogHelper.PostOpLog(new GameStartEvent(
                             new BIGameStartImportInfo(currentAccBIContext.StartActionType,
@@ -515,16 +515,16 @@ public partial class OPAccServiceViewModel
                             : BIArea.GOABROAD.GetDescription();
                         var game = ViewModelLocator.LocalGameVM.GetLocalGameInfo(opgame.ID.ToString());
                         var exists = !game.Path.IsNullOrWhiteSpace();
-                        var gameDir = opgame.GameDevice == 0
+                        var gameDir = opgame.GameDevice == (int)AccDeviceType.PC
                             ? (exists ? game.Path : op.Extension.GameInfoExtension.GetGamePath(opgame))
                             : "";
-                        var isDlGame = opgame.GameDevice == 0 ? (exists && !string.IsNullOrWhiteSpace(gameDir) ? "是" : "否") : "否";
-                        var isPackageExistsGame = (opgame.GameDevice == 0 ? (isDlGame == "是" ? "否" : "是") : "否");
+                        var isDlGame = opgame.GameDevice == (int)AccDeviceType.PC ? (exists && !string.IsNullOrWhiteSpace(gameDir) ? "是" : "否") : "否";
+                        var isPackageExistsGame = (opgame.GameDevice == (int)AccDeviceType.PC ? (isDlGame == "是" ? "否" : "是") : "否");
                         var isInSpeedGameList = ViewModelLocator.LocalGameVM.LocalGameInfoSource
                             .Any(t => t.PackageName == opgame.PackageName)
                             ? BIIsResultNull.Exist
                             : BIIsResultNull.NotExist;
-                        var terminal = opgame.GameDevice == 0 ? BIGameTerminal.win : BIGameTerminal.cloud;
+                        var terminal = opgame.GameDevice == (int)AccDeviceType.PC ? BIGameTerminal.win : BIGameTerminal.cloud;
 
                         OPLogHelper.PostOpLog(new GameStartEvent(
                             new BIGameStartImportInfo(currentAccBIContext.StartActionType,
@@ -570,16 +570,16 @@ public partial class OPAccServiceViewModel
                             : BIArea.GOABROAD.GetDescription();
                         var game = ViewModelLocator.LocalGameVM.GetLocalGameInfo(opgame.ID.ToString());
                         var exists = !game.Path.IsNullOrWhiteSpace();
-                        var gameDir = opgame.GameDevice == 0
+                        var gameDir = opgame.GameDevice == (int)AccDeviceType.PC
                             ? (exists ? game.Path : op.Extension.GameInfoExtension.GetGamePath(opgame))
                             : "";
-                        var isDlGame = opgame.GameDevice == 0 ? (exists && !string.IsNullOrWhiteSpace(gameDir) ? "是" : "否") : "否";
-                        var isPackageExistsGame = (opgame.GameDevice == 0 ? (isDlGame == "是" ? "否" : "是") : "否");
+                        var isDlGame = opgame.GameDevice == (int)AccDeviceType.PC ? (exists && !string.IsNullOrWhiteSpace(gameDir) ? "是" : "否") : "否";
+                        var isPackageExistsGame = (opgame.GameDevice == (int)AccDeviceType.PC ? (isDlGame == "是" ? "否" : "是") : "否");
                         var isInSpeedGameList = ViewModelLocator.LocalGameVM.LocalGameInfoSource
                             .Any(t => t.PackageName == opgame.PackageName)
                             ? BIIsResultNull.Exist
                             : BIIsResultNull.NotExist;
-                        var terminal = opgame.GameDevice == 0 ? BIGameTerminal.win : BIGameTerminal.cloud;
+                        var terminal = opgame.GameDevice == (int)AccDeviceType.PC ? BIGameTerminal.win : BIGameTerminal.cloud;
 
                         OPLogHelper.PostOpLog(new GameStartEvent(
                             new BIGameStartImportInfo(currentAccBIContext.StartActionType,
@@ -658,18 +658,18 @@ public partial class OPAccServiceViewModel
                                 : BIArea.GOABROAD.GetDescription();
                             var game = ViewModelLocator.LocalGameVM.GetLocalGameInfo(opgame.ID.ToString());
                             var exists = !game.Path.IsNullOrWhiteSpace();
-                            var gameDir = opgame.GameDevice == 0
+                            var gameDir = opgame.GameDevice == (int)AccDeviceType.PC
                                 ? (exists ? game.Path : op.Extension.GameInfoExtension.GetGamePath(opgame))
                                 : "";
-                            var isDlGame = opgame.GameDevice == 0
+                            var isDlGame = opgame.GameDevice == (int)AccDeviceType.PC
                                 ? (exists && !string.IsNullOrWhiteSpace(gameDir) ? "是" : "否")
                                 : "否";
-                            var isPackageExistsGame = (opgame.GameDevice == 0 ? (isDlGame == "是" ? "否" : "是") : "否");
+                            var isPackageExistsGame = (opgame.GameDevice == (int)AccDeviceType.PC ? (isDlGame == "是" ? "否" : "是") : "否");
                             var isInSpeedGameList = ViewModelLocator.LocalGameVM.LocalGameInfoSource
                                 .Any(t => t.PackageName == opgame.PackageName)
                                 ? BIIsResultNull.Exist
                                 : BIIsResultNull.NotExist;
-                            var terminal = opgame.GameDevice == 0 ? BIGameTerminal.win : BIGameTerminal.cloud;
+                            var terminal = opgame.GameDevice == (int)AccDeviceType.PC ? BIGameTerminal.win : BIGameTerminal.cloud;
 
                             OPLogHelper.PostOpLog(new GameStartEvent(
                                 new BIGameStartImportInfo(currentAccBIContext.StartActionType,
@@ -824,18 +824,18 @@ public partial class OPAccServiceViewModel
                         : BIArea.GOABROAD.GetDescription();
                     var game = ViewModelLocator.LocalGameVM.GetLocalGameInfo(opgame.ID.ToString());
                     var exists = !game.Path.IsNullOrWhiteSpace();
-                    var gameDir = opgame.GameDevice == 0
+                    var gameDir = opgame.GameDevice == (int)AccDeviceType.PC
                         ? (exists
                             ? game.Path
                             : op.Extension.GameInfoExtension.GetGamePath(opgame))
                         : "";
-                    var isDlGame = opgame.GameDevice == 0 ? (exists && !string.IsNullOrWhiteSpace(gameDir) ? "是" : "否") : "否";
-                    var isPackageExistsGame = (opgame.GameDevice == 0 ? (isDlGame == "是" ? "否" : "是") : "否");
+                    var isDlGame = opgame.GameDevice == (int)AccDeviceType.PC ? (exists && !string.IsNullOrWhiteSpace(gameDir) ? "是" : "否") : "否";
+                    var isPackageExistsGame = (opgame.GameDevice == (int)AccDeviceType.PC ? (isDlGame == "是" ? "否" : "是") : "否");
                     var isInSpeedGameList = ViewModelLocator.LocalGameVM.LocalGameInfoSource
                         .Any(t => t.PackageName == opgame.PackageName)
                         ? BIIsResultNull.Exist
                         : BIIsResultNull.NotExist;
-                    var terminal = opgame.GameDevice == 0 ? BIGameTerminal.win : BIGameTerminal.cloud;
+                    var terminal = opgame.GameDevice == (int)AccDeviceType.PC ? BIGameTerminal.win : BIGameTerminal.cloud;
 
                     OPLogHelper.PostOpLog(new GameStartEvent(
                         new BIGameStartImportInfo(currentAccBIContext.StartActionType,
@@ -1296,22 +1296,22 @@ public partial class OPAccServiceViewModel
                         : BIArea.GOABROAD.GetDescription();
                     var game = ViewModelLocator.LocalGameVM.GetLocalGameInfo(CurrentAccGame.ID.ToString());
                     var exists = !game.Path.IsNullOrWhiteSpace();
-                    var gameDir = CurrentAccGame.GameDevice == 0
+                    var gameDir = CurrentAccGame.GameDevice == (int)AccDeviceType.PC
                         ? (exists
                             ? game.Path
                             : op.Extension.GameInfoExtension.GetGamePath(CurrentAccGame))
                         : "";
-                    var isDlGame = CurrentAccGame.GameDevice == 0 ? (exists && !string.IsNullOrWhiteSpace(gameDir) ? "是" : "否") : "否";
+                    var isDlGame = CurrentAccGame.GameDevice == (int)AccDeviceType.PC ? (exists && !string.IsNullOrWhiteSpace(gameDir) ? "是" : "否") : "否";
                     // This yields the same result as the failure paths. A path that exists always
                     // makes gameDir non-blank, so "not exists" equals "not downloaded".
-                    var isPackageExistsGame = (CurrentAccGame.GameDevice == 0 ? (!exists ? "是" : "否") : "否");
+                    var isPackageExistsGame = (CurrentAccGame.GameDevice == (int)AccDeviceType.PC ? (!exists ? "是" : "否") : "否");
                     // The Any() check runs on a copy of the local game list, not on the live
                     // collection.
                     var isInSpeedGameList = new List<OPGameBaseInfo>(ViewModelLocator.LocalGameVM.LocalGameInfoSource)
                         .Any(t => t.PackageName == CurrentAccGame.PackageName)
                         ? BIIsResultNull.Exist
                         : BIIsResultNull.NotExist;
-                    var terminal = CurrentAccGame.GameDevice == 0 ? BIGameTerminal.win : BIGameTerminal.cloud;
+                    var terminal = CurrentAccGame.GameDevice == (int)AccDeviceType.PC ? BIGameTerminal.win : BIGameTerminal.cloud;
 
                     OPLogHelper.PostOpLog(new GameStartEvent(
                         new BIGameStartImportInfo(currentAccBIContext.StartActionType,

@@ -468,7 +468,7 @@ namespace opacceler.MVVM
                             await ViewModelLocator.GameDetailVM.SetCurrentGameInfo(CurrentAccGame, BIExposeSite.游戏加速面板.GetDescription());
                             // GameDevice 1 opens the Android page. Any other value opens the PC
                             // page.
-                            ViewModelLocator.MainWinVM.MainPageJump(CurrentAccGame.GameDevice == 1 ? MainPage.AndroidGamePage : MainPage.PCGamePage, true);
+                            ViewModelLocator.MainWinVM.MainPageJump(CurrentAccGame.GameDevice == (int)AccDeviceType.android ? MainPage.AndroidGamePage : MainPage.PCGamePage, true);
                             if (ViewModelLocator.GameDetailVM.LastGameInfo?.ID == CurrentAccGame?.ID)
                             {
                                 ShowAccInfoPanel = true;
