@@ -4,11 +4,11 @@ using System.Windows.Controls;
 namespace op.UI.CustomControl
 {
     /// <summary>
-    /// DelayContorl.xaml 的交互逻辑
+    /// DelayControl.xaml 的交互逻辑
     /// </summary>
-    public partial class DelayContorl : System.Windows.Controls.UserControl
+    public partial class DelayControl : System.Windows.Controls.UserControl
     {
-        public DelayContorl()
+        public DelayControl()
         {
             InitializeComponent();
 
@@ -25,6 +25,6 @@ namespace op.UI.CustomControl
 
         // Using a DependencyProperty as the backing store for Delay.  This enables animation, styling, binding, etc...
         public static readonly DependencyProperty DelayProperty =
-            DependencyProperty.Register("Delay", typeof(string), typeof(DelayContorl), new PropertyMetadata("0"));
+            DependencyProperty.Register("Delay", typeof(string), typeof(DelayControl), new PropertyMetadata("0"));
     }
 }
