@@ -5,7 +5,7 @@ namespace op.MVVM.Model.Enum;
 /// <summary>
 /// 整合包安装状态类型
 /// </summary>
-public enum PackInsatllStatus
+public enum PackInstallStatus
 {
     /// <summary>
     /// The Description text is the readable message for each status; member names stay lowercase as
