@@ -136,7 +136,7 @@ namespace opacceler.MVVM
 
             try
             {
-                switch (e.Stauts)
+                switch (e.Status)
                 {
                     case AccStatus.AccStarting:
                         {

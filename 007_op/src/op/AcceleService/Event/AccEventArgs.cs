@@ -13,13 +13,13 @@ namespace op.AcceleService.Event
     {
         public AccelerateEventArgs(OPGameInfo gameInfo, GameNodeInfo node, string msg, AccStatus status, int progress = 0, bool jumpPage = false)
         {
-            (GameInfo, Node, Message, Stauts, Progress, JumpPage) = (gameInfo, node, msg, status, progress, jumpPage);
+            (GameInfo, Node, Message, Status, Progress, JumpPage) = (gameInfo, node, msg, status, progress, jumpPage);
         }
 
         public OPGameInfo GameInfo { get; }
         public GameNodeInfo Node { get; }
         public string Message { get; }
-        public AccStatus Stauts { get; }
+        public AccStatus Status { get; }
         public int Progress { get; }
         public bool JumpPage { get; }
     }
