@@ -20,7 +20,7 @@ namespace op
         /// Finds which launchers of the download dialog (PlatformLists) are installed, those whose name an installed
         /// program's name (the machine's or the user's uninstall list) holds, and puts their GameIds in its Platforms.
         /// </summary>
-        public Task IsInstalPcPlat()
+        public Task IsInstallPcPlat()
         {
             return Task.Run(() =>
             {

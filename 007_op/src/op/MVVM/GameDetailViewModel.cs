@@ -200,7 +200,7 @@ namespace op.MVVM
                 return;
             }
             ViewModelLocator.PCGameDownloadChoiceVM.PlatformLists = CurrentGameInfo?.PlatformList ?? new List<OPGamePlatformInfo>();
-            await CommonHelper.Instance.IsInstalPcPlat();
+            await CommonHelper.Instance.IsInstallPcPlat();
             var win = new PCGameDownloadChoiceWindow { Owner = Application.Current.MainWindow };
             WindowManagementHelper.AddWin(win, WindowsResources.PCGameDownloadChoiceWin);
             win.ShowDialog();

@@ -591,7 +591,7 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
             {
                 OPGamePlatformInfo opi = PlatformLists.FirstOrDefault(t => t.ID == pid.ToString());
 
-                await CommonHelper.Instance.IsInstalPcPlat();
+                await CommonHelper.Instance.IsInstallPcPlat();
 
                 if (opi == null || !Platforms.Contains(opi.GameId))
                 {
@@ -1000,7 +1000,7 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
                     {
                         OPGamePlatformInfo opi = PlatformLists.FirstOrDefault(t => t.ID == PlatTypeID);
 
-                        await CommonHelper.Instance.IsInstalPcPlat();
+                        await CommonHelper.Instance.IsInstallPcPlat();
 
                         if (opi == null || !Platforms.Contains(opi.GameId))
                         {
@@ -1279,7 +1279,7 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
                     PlatTypeID = ((int)local_config.RunPlat).ToString();
                     var opi = PlatformLists.FirstOrDefault(t => t.ID == PlatTypeID);
 
-                    await CommonHelper.Instance.IsInstalPcPlat();
+                    await CommonHelper.Instance.IsInstallPcPlat();
 
                     if (!string.IsNullOrWhiteSpace(PlatTypeID) && opi != null && Platforms.Contains(opi.GameId))
                     {
@@ -1334,7 +1334,7 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
                     {
                         var opi = PlatformLists.FirstOrDefault(t => t.ID == PlatTypeID);
 
-                        await CommonHelper.Instance.IsInstalPcPlat();
+                        await CommonHelper.Instance.IsInstallPcPlat();
 
                         if (opi != null && Platforms.Contains(opi.GameId))
                         {
