@@ -9,7 +9,7 @@ namespace op.MVVM
     /// </summary>
     public class AivmViewModel
     {
-        public string CurrentRunPakgName { get; private set; }
+        public string CurrentRunPackageName { get; private set; }
 
         public bool AppExists(string pkg)
         {
@@ -21,15 +21,15 @@ namespace op.MVVM
             return Task.Run(() =>
             {
                 ADBHelper.Instance.Run($"shell monkey -p {pkg} -c android.intent.category.LAUNCHER 1");
-                CurrentRunPakgName = pkg;
+                CurrentRunPackageName = pkg;
             });
         }
 
         public void StopApp(string pkg)
         {
             ADBHelper.Instance.Run($"shell am force-stop {pkg}");
-            if (pkg == CurrentRunPakgName)
-                CurrentRunPakgName = null;
+            if (pkg == CurrentRunPackageName)
+                CurrentRunPackageName = null;
         }
 
         public Task FlushDnsCache()

@@ -622,9 +622,9 @@ namespace opacceler.MVVM
                     CurrentAccMode = accModeEntity;
                 // Only one package may run at a time. A different package that is already running
                 // is stopped before the new start.
-                if (!ViewModelLocator.AivmVM.CurrentRunPakgName.IsNullOrWhiteSpace() && ViewModelLocator.AivmVM.CurrentRunPakgName != gameInfo.PackageName)
+                if (!ViewModelLocator.AivmVM.CurrentRunPackageName.IsNullOrWhiteSpace() && ViewModelLocator.AivmVM.CurrentRunPackageName != gameInfo.PackageName)
                 {
-                    ViewModelLocator.AivmVM.StopApp(ViewModelLocator.AivmVM.CurrentRunPakgName);
+                    ViewModelLocator.AivmVM.StopApp(ViewModelLocator.AivmVM.CurrentRunPackageName);
                 }
                 AutoStartGame = auto_start;
                 // ConfigureAwait(false) means the code after this await is not bound to the UI
