@@ -44,7 +44,7 @@ public class PcDownloadTests : IAsyncLifetime
         var done = new TaskCompletionSource<AppDownloadInfo>();
         AppDownloadInfo added = null;
         dm.AddPcDownloadEvent += info => added = info;
-        dm.OnPcDownloadProgresEvent += (g, ad, e) =>
+        dm.OnPcDownloadProgressEvent += (g, ad, e) =>
         {
             Assert.Equal(e.ProgressPercentage, ad.ReceivedBytesSize * 100.0 / _file.Length, 6);
             if (paused.TrySetResult())

@@ -27,7 +27,7 @@ namespace op.MVVM
         private const int ProgressMs = 500;
         private readonly Dictionary<int, AppDownloadInfo> tasks = new Dictionary<int, AppDownloadInfo>();
 
-        public event Action<OPGameInfo, AivmDownloadViewModel, DownloadProgressChangedEventArgs> OnPcDownloadProgresEvent;
+        public event Action<OPGameInfo, AivmDownloadViewModel, DownloadProgressChangedEventArgs> OnPcDownloadProgressEvent;
         public event Action<AppDownloadInfo> AddPcDownloadEvent;
         public event Action<AppDownloadInfo> PcDownloadCompletedEvent;
 
@@ -139,7 +139,7 @@ namespace op.MVVM
                             var speed = (dl.ReceivedBytesSize - lastBytes) * 1000.0 / Math.Max(ms - Math.Max(lastMs, 0), 1);
                             (lastMs, lastBytes) = (ms, dl.ReceivedBytesSize);
                             var args = new DownloadProgressChangedEventArgs(dl.ReceivedBytesSize, total, speed);
-                            Raise(dl, () => OnPcDownloadProgresEvent?.Invoke(task.GameInfo, dl, args));
+                            Raise(dl, () => OnPcDownloadProgressEvent?.Invoke(task.GameInfo, dl, args));
                         }
                         token.ThrowIfCancellationRequested();
                     }

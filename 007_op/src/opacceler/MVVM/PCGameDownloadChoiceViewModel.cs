@@ -54,7 +54,7 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
         PCDownloadCommand = new RelayCommand(PCDownload);
         ChangeUnZipPathCommand = new RelayCommand(ChangeUnZipPath);
 
-        ViewModelLocator.PcDMVM.OnPcDownloadProgresEvent += PcDMVM_OnPcDownloadProgresEvent;
+        ViewModelLocator.PcDMVM.OnPcDownloadProgressEvent += PcDMVM_OnPcDownloadProgresEvent;
         ViewModelLocator.PcDMVM.AddPcDownloadEvent += PcDMVM_AddPcDownloadEvent;
         ViewModelLocator.PcDMVM.PcDownloadCompletedEvent += PcDMVM_PcDownloadCompletedEvent;
 
