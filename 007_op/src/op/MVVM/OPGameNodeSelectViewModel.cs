@@ -124,7 +124,7 @@ namespace op.MVVM
             #region 初始化通用设置
             // Runs after the commands are wired so the checkbox shows the saved choice as soon as
             // the window binds.
-            ReadCustomeAccMode();
+            ReadCustomAccMode();
             #endregion
         }
 
@@ -203,7 +203,7 @@ namespace op.MVVM
                 // same name.
                 node.Name = CurrentGameNode.Name;
 
-                SaveCustomeAccMode();
+                SaveCustomAccMode();
 
                 ViewModelLocator.GameDetailVM.CurrentAccBIContext = new BIContextEntity()
                 {
@@ -476,7 +476,7 @@ namespace op.MVVM
             {
                 // Saving here keeps the only-run choice even when the window is closed without
                 // starting.
-                SaveCustomeAccMode(); //保存本地设置
+                SaveCustomAccMode(); //保存本地设置
 
                 WindowManagementHelper.WinClose(WindowsResources.OPGameNodeSelectWin);
             }
@@ -490,7 +490,7 @@ namespace op.MVVM
         /// <summary>
         /// 读取通用设置
         /// </summary>
-        private void ReadCustomeAccMode()
+        private void ReadCustomAccMode()
         {
             // Without local game info the default false is kept.
             if (ViewModelLocator.GameDetailVM.LocalGameInfo == null)
@@ -505,7 +505,7 @@ namespace op.MVVM
         /// <summary>
         /// 保存通用设置
         /// </summary>
-        private void SaveCustomeAccMode()
+        private void SaveCustomAccMode()
         {
             if (ViewModelLocator.GameDetailVM.LocalGameInfo == null)
             {
