@@ -238,18 +238,16 @@ namespace op.MVVM
                     await ViewModelLocator.GameDetailVM.AndroidGameRun(CurrentOPGameInfo, false, node, CurrentGameNode.DLNodeInfo, CurrentGameNode.SINodeInfo);
                 }
 
-                var _controlType = BIControlType.加速按钮;
-
                 // Inland 0 logs as abroad; every other value, including a null game, logs as
                 // domestic.
-                var _Inland = ((OPGameBaseInfo)CurrentOPGameInfo)?.Inland == 0 ? BIArea.国外.GetDescription() : BIArea.国内.GetDescription();
+                var _Inland = CurrentOPGameInfo?.Inland == 0 ? BIArea.国外.GetDescription() : BIArea.国内.GetDescription();
 
                 OPLogHelper.PostOpLog(new ClickButtonEvent(
 
                          new BIButtonExposeInfo(
                              new BIPageTypeConverter().CurrentClientPageConverter(ViewModelLocator.MainWinVM.CurrentPage),//当前页面（App页面类型）
                              BIShowWindowType.游戏节点选择弹窗,//弹窗类型
-                             _controlType,//按钮类型
+                             BIControlType.加速按钮,//按钮类型
                              BIControlFunType.加速按钮//按钮功能
                              ),
                          BIAppPageLink.无.GetDescription(),//链接跳转页面
@@ -286,7 +284,7 @@ namespace op.MVVM
                     return;
                 }
                 // Unlike the launch log, values other than 0 and 1 give an empty area.
-                var _Inland = ((OPGameBaseInfo)CurrentOPGameInfo)?.Inland == 0 ? BIArea.国外.GetDescription() : ((OPGameBaseInfo)CurrentOPGameInfo)?.Inland == 1 ? BIArea.国内.GetDescription() : "";
+                var _Inland = CurrentOPGameInfo?.Inland == 0 ? BIArea.国外.GetDescription() : CurrentOPGameInfo?.Inland == 1 ? BIArea.国内.GetDescription() : "";
 
                 var _gameTerminal = Device == "pc" ? BIGameTerminal.PC : BIGameTerminal.Android;
 
