@@ -55,12 +55,12 @@ namespace op.UI.CustomControl
         /// <summary>
         /// Passed to the loader only for values that are not URLs; URL values always pass false.
         /// </summary>
-        public static readonly DependencyProperty LocalSourecProperty = DependencyProperty.Register("LocalSourec",
+        public static readonly DependencyProperty LocalSourceProperty = DependencyProperty.Register("LocalSource",
 typeof(bool), typeof(ImageUrl), new PropertyMetadata(false));
-        public bool LocalSourec
+        public bool LocalSource
         {
-            get => (bool)GetValue(LocalSourecProperty);
-            set => SetValue(LocalSourecProperty, value);
+            get => (bool)GetValue(LocalSourceProperty);
+            set => SetValue(LocalSourceProperty, value);
         }
 
         /// <summary>
@@ -108,7 +108,7 @@ typeof(int), typeof(ImageUrl), new PropertyMetadata(0));
                 if (!string.IsNullOrWhiteSpace(val))
                 {
                     // URLs and local values go through the same loader and differ only in the
-                    // LocalSourec flag passed.
+                    // LocalSource flag passed.
                     if (RegexHelper.IsUrl(val))
                     {
                         if (thiss.cancellationTokenSource?.IsCancellationRequested ?? false)
@@ -138,7 +138,7 @@ typeof(int), typeof(ImageUrl), new PropertyMetadata(0));
                         }
                         try
                         {
-                            var img = await ImageHelper.GetImageFromURL(storePath, val, thiss.DefaultIcon, thiss.LocalSourec,false, 0,
+                            var img = await ImageHelper.GetImageFromURL(storePath, val, thiss.DefaultIcon, thiss.LocalSource,false, 0,
                                 thiss.PixelHeight == 0 ? (int)thiss.Height : thiss.PixelHeight);
                             if (val == thiss.Icon)
                             {
