@@ -101,7 +101,7 @@ typeof(int), typeof(ImageUrl), new PropertyMetadata(0));
                 var storePath = System.IO.Path.Combine("images");
                 // Property callbacks run on the UI thread already; the cast is routed through the
                 // dispatcher so it stays on that thread in any case.
-                var thiss = await DispatcherHelper.UIDispatcher.InvokeAsync(() => d as ImageUrl);
+                var imageUrl = await DispatcherHelper.UIDispatcher.InvokeAsync(() => d as ImageUrl);
                 var val = e.NewValue?.ToString();
                 // An empty or whitespace value leaves the current image unchanged rather than
                 // clearing it.
@@ -111,18 +111,18 @@ typeof(int), typeof(ImageUrl), new PropertyMetadata(0));
                     // LocalSource flag passed.
                     if (RegexHelper.IsUrl(val))
                     {
-                        if (thiss.cancellationTokenSource?.IsCancellationRequested ?? false)
+                        if (imageUrl.cancellationTokenSource?.IsCancellationRequested ?? false)
                         {
                             return;
                         }
                         try
                         {
-                            var img = await ImageHelper.GetImageFromURL(storePath, val, thiss.DefaultIcon, false,false, 0,
-                                thiss.PixelHeight == 0 ? (int)thiss.Height : thiss.PixelHeight);
+                            var img = await ImageHelper.GetImageFromURL(storePath, val, imageUrl.DefaultIcon, false,false, 0,
+                                imageUrl.PixelHeight == 0 ? (int)imageUrl.Height : imageUrl.PixelHeight);
                             // A load that ends after Icon has changed again leaves the newer picture.
-                            if (val == thiss.Icon)
+                            if (val == imageUrl.Icon)
                             {
-                                thiss.IconSource = img;
+                                imageUrl.IconSource = img;
                             }
                         }
                         catch (Exception ex)
@@ -132,17 +132,17 @@ typeof(int), typeof(ImageUrl), new PropertyMetadata(0));
                     }
                     else
                     {
-                        if (thiss.cancellationTokenSource?.IsCancellationRequested ?? false)
+                        if (imageUrl.cancellationTokenSource?.IsCancellationRequested ?? false)
                         {
                             return;
                         }
                         try
                         {
-                            var img = await ImageHelper.GetImageFromURL(storePath, val, thiss.DefaultIcon, thiss.LocalSource,false, 0,
-                                thiss.PixelHeight == 0 ? (int)thiss.Height : thiss.PixelHeight);
-                            if (val == thiss.Icon)
+                            var img = await ImageHelper.GetImageFromURL(storePath, val, imageUrl.DefaultIcon, imageUrl.LocalSource,false, 0,
+                                imageUrl.PixelHeight == 0 ? (int)imageUrl.Height : imageUrl.PixelHeight);
+                            if (val == imageUrl.Icon)
                             {
-                                thiss.IconSource = img;
+                                imageUrl.IconSource = img;
                             }
                         }
                         catch (Exception ex)
@@ -151,7 +151,7 @@ typeof(int), typeof(ImageUrl), new PropertyMetadata(0));
                         }
                     }
                 }
-                thiss = null;
+                imageUrl = null;
             }
             catch (Exception ex)
             {
