@@ -57,7 +57,7 @@ namespace op.OPPage
             ViewModelLocator.GameDetailVM.ThumbnailPageUpCommand.Execute(null);
         }
 
-        private void cs(object sender, SelectionChangedEventArgs e)
+        private void Thumbnails_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
 
         }
