@@ -77,7 +77,7 @@ namespace op.MVVM
             set => SetProperty(ref _StartGameText, value, nameof(StartGameText));
         }
 
-        public ICommand ThumbnailPageDwnCommand { get; }
+        public ICommand ThumbnailPageDownCommand { get; }
         public ICommand ThumbnailPageUpCommand { get; }
         public ICommand PCGameDownloadChoiceCommand { get; }
 
@@ -112,7 +112,7 @@ namespace op.MVVM
 
         public GameDetailViewModel()
         {
-            ThumbnailPageDwnCommand = new RelayCommand(() => MoveThumbnailPage(ThumbnailPageSize));
+            ThumbnailPageDownCommand = new RelayCommand(() => MoveThumbnailPage(ThumbnailPageSize));
             ThumbnailPageUpCommand = new RelayCommand(() => MoveThumbnailPage(-ThumbnailPageSize));
             PCGameDownloadChoiceCommand = new RelayCommand(PCGameDownloadChoice);
             GameAccCommand = new RelayCommand(GameAcc);

@@ -47,9 +47,9 @@ namespace op.OPPage
             e.Handled = true;
         }
 
-        private void PageDwn_Click(object sender, RoutedEventArgs e)
+        private void PageDown_Click(object sender, RoutedEventArgs e)
         {
-            ViewModelLocator.GameDetailVM.ThumbnailPageDwnCommand.Execute(null);
+            ViewModelLocator.GameDetailVM.ThumbnailPageDownCommand.Execute(null);
         }
 
         private void PageUp_Click(object sender, RoutedEventArgs e)

@@ -34,7 +34,7 @@ namespace op.UI.CustomControl
             {
                 PageUp(PageControlEnum.GoBack);
             });
-            PageDwnCommand = new RelayCommand(PageDwn);
+            PageDownCommand = new RelayCommand(PageDown);
             InitializeComponent();
             // In the designer the load handlers are never created.
             if (DesignerProperties.GetIsInDesignMode(this))
@@ -132,14 +132,14 @@ namespace op.UI.CustomControl
         public static readonly DependencyProperty ItemMarginProperty =
             DependencyProperty.Register("ItemMargin", typeof(Thickness), typeof(AutoPaging), new PropertyMetadata(new Thickness(0.0, 0.0, 20.0, 0.0)));
 
-        public bool CanPageDwn
+        public bool CanPageDown
         {
-            get { return (bool)base.GetValue(CanPageDwnProperty); }
-            set { SetValue(CanPageDwnProperty, value); }
+            get { return (bool)base.GetValue(CanPageDownProperty); }
+            set { SetValue(CanPageDownProperty, value); }
         }
-        // Using a DependencyProperty as the backing store for CanPageDwn.  This enables animation, styling, binding, etc...
-        public static readonly DependencyProperty CanPageDwnProperty =
-            DependencyProperty.Register("CanPageDwn", typeof(bool), typeof(AutoPaging), new PropertyMetadata(false));
+        // Using a DependencyProperty as the backing store for CanPageDown.  This enables animation, styling, binding, etc...
+        public static readonly DependencyProperty CanPageDownProperty =
+            DependencyProperty.Register("CanPageDown", typeof(bool), typeof(AutoPaging), new PropertyMetadata(false));
 
         public bool CanPageUp
         {
@@ -305,7 +305,7 @@ ownerType: typeof(AutoPaging));
             set;
         }
 
-        public ICommand PageDwnCommand
+        public ICommand PageDownCommand
         {
             get;
             set;
@@ -359,17 +359,17 @@ ownerType: typeof(AutoPaging));
 
         /// <summary>
         /// Both flags go false for a null source, an empty source or a zero column count. Example:
-        /// 10 items, 4 columns, first index 4 gives CanPageDwn true (4+4&lt;10) and CanPageUp true.
+        /// 10 items, 4 columns, first index 4 gives CanPageDown true (4+4&lt;10) and CanPageUp true.
         /// </summary>
         private void UpdatePageStatus()
         {
             if (ItemSources == null)
             {
-                CanPageUp = CanPageDwn = false;
+                CanPageUp = CanPageDown = false;
                 return;
             }
             int num = ItemSources.Cast<object>().Count();
-            CanPageDwn = num > 0 && ColumnShowCount > 0 && m_ViewFirstIndex + ColumnShowCount < num;
+            CanPageDown = num > 0 && ColumnShowCount > 0 && m_ViewFirstIndex + ColumnShowCount < num;
             CanPageUp = num > 0 && ColumnShowCount > 0 && m_ViewFirstIndex > 0;
         }
 
@@ -383,9 +383,9 @@ ownerType: typeof(AutoPaging));
         /// Order matters: the index moves first, the animation targets the new index, and the flags
         /// are then recomputed from it.
         /// </summary>
-        public void PageDwn()
+        public void PageDown()
         {
-            if (!CanPageDwn)
+            if (!CanPageDown)
             {
                 return;
             }
