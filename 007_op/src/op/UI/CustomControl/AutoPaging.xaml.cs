@@ -46,7 +46,7 @@ namespace op.UI.CustomControl
             // the first page.
             WeakEventManager<FrameworkElement, RoutedEventArgs>.AddHandler(backGrid, "Loaded", delegate
             {
-                ((INotifyCollectionChanged)CollectionViewSource.GetDefaultView(this.itempanel.Items)).CollectionChanged += delegate
+                CollectionViewSource.GetDefaultView(this.itempanel.Items).CollectionChanged += delegate
                 {
                     UpdateItemUI();
                 };
@@ -170,8 +170,7 @@ namespace op.UI.CustomControl
             DependencyProperty.Register("ItemsTemplate", typeof(DataTemplate), typeof(AutoPaging), new PropertyMetadata(null, delegate (DependencyObject s, DependencyPropertyChangedEventArgs e)
             {
                 AutoPaging autoPaging = (AutoPaging)s;
-                DataTemplate itemTemplate = (DataTemplate)e.NewValue;
-                autoPaging.itempanel.ItemTemplate = itemTemplate;
+                autoPaging.itempanel.ItemTemplate = (DataTemplate)e.NewValue;
             }));
 
         public ControlTemplate ItemsControlTemplate
@@ -185,8 +184,7 @@ namespace op.UI.CustomControl
             DependencyProperty.Register("ItemsControlTemplate", typeof(ControlTemplate), typeof(AutoPaging), new PropertyMetadata(null, delegate (DependencyObject s, DependencyPropertyChangedEventArgs e)
             {
                 AutoPaging autoPaging = (AutoPaging)s;
-                ControlTemplate itemTemplate = (ControlTemplate)e.NewValue;
-                autoPaging.itempanel.Template = itemTemplate;
+                autoPaging.itempanel.Template = (ControlTemplate)e.NewValue;
             }));
 
 
@@ -250,8 +248,7 @@ ownerType: typeof(AutoPaging));
                         }
                         else
                         {
-                            RoutedEventArgs eventArgs = new(AutoPaging.ItemSourceChangedEvent);
-                            autoPaging.RaiseEvent(eventArgs);
+                            autoPaging.RaiseEvent(new RoutedEventArgs(AutoPaging.ItemSourceChangedEvent));
                         }
                     }
                 }
@@ -375,8 +372,7 @@ ownerType: typeof(AutoPaging));
 
         private void UpdateHorizontalScroll()
         {
-            double scrollableOffset = GetScrollableOffset();
-            sv_itempanel.HorizontalScrollRatio = scrollableOffset;
+            sv_itempanel.HorizontalScrollRatio = GetScrollableOffset();
         }
 
         /// <summary>
@@ -392,8 +388,7 @@ ownerType: typeof(AutoPaging));
             UpdateFirstIndex(PageControlEnum.Next);
             this.StartAnimation();
             UpdatePageStatus();
-            RoutedEventArgs args = new RoutedEventArgs(PageDownEvent);
-            RaiseEvent(args);
+            RaiseEvent(new RoutedEventArgs(PageDownEvent));
         }
         /// <summary>
         /// Does nothing when already on the first page; the enum lets callers choose how the index
@@ -408,8 +403,7 @@ ownerType: typeof(AutoPaging));
             UpdateFirstIndex(pageControlEnum);
             this.StartAnimation();
             UpdatePageStatus();
-            RoutedEventArgs args = new RoutedEventArgs(PageUpEvent);
-            RaiseEvent(args);
+            RaiseEvent(new RoutedEventArgs(PageUpEvent));
         }
 
         /// <summary>
@@ -688,7 +682,6 @@ ownerType: typeof(AutoPaging));
                 foreach (BaseGameCard baseGameCard in WPFUIHelper.GetChildObjects<BaseGameCard>(this))
                 {
                     baseGameCard.IsInViewport = this.IsElementInViewport(baseGameCard, this.backGrid);
-                    _ = baseGameCard.IsInViewport;
                 }
             }));
         }
