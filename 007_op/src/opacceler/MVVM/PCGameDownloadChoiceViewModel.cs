@@ -266,8 +266,8 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
                 pi.PackageSize = dp.TotalBytesToReceive;
                 pi.Progress = Math.Round(dp.ProgressPercentage, 1) >= 100 ? 99.9 : Math.Round(dp.ProgressPercentage, 1);
                 pi.UploadSpeed = "传输速率：" + CommonHelper.FormatBytes(dp.BytesPerSecondSpeed) + "/S";
-                pi.UplodedBytes = ad.ReceivedBytesSize > dp.TotalBytesToReceive ? dp.TotalBytesToReceive : ad.ReceivedBytesSize;
-                pi.UplodedBytesMB = "已下载：" + CommonHelper.GetSizeMB(pi.UplodedBytes);
+                pi.UploadedBytes = ad.ReceivedBytesSize > dp.TotalBytesToReceive ? dp.TotalBytesToReceive : ad.ReceivedBytesSize;
+                pi.UploadedBytesMB = "已下载：" + CommonHelper.GetSizeMB(pi.UploadedBytes);
                 pi.PackageSizeMB = "文件大小：" + CommonHelper.GetSizeMB(pi.PackageSize);
                 if (dp.BytesPerSecondSpeed == 0)
                 {
@@ -284,7 +284,7 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
                     }
                     else
                     {
-                        pi.OverTime = "预计剩余：" + CommonHelper.FormatTime((pi.PackageSize - pi.UplodedBytes) / dp.BytesPerSecondSpeed);
+                        pi.OverTime = "预计剩余：" + CommonHelper.FormatTime((pi.PackageSize - pi.UploadedBytes) / dp.BytesPerSecondSpeed);
                     }
                 }
                 if (pi.ID == gameInfo.ID)

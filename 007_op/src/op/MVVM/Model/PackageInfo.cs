@@ -10,7 +10,7 @@ namespace op.MVVM.Model
     public class PackageInfo : ObservableObject
     {
         private double _Progress;
-        private string _UploadSpeed, _UplodedBytesMB, _PackageSizeMB, _OverTime;
+        private string _UploadSpeed, _UploadedBytesMB, _PackageSizeMB, _OverTime;
 
         public int ID { get; set; }
         public string GameName { get; set; }
@@ -21,11 +21,11 @@ namespace op.MVVM.Model
         public string InstallName { get; set; }
         public bool CanDel { get; set; }
         public double PackageSize { get; set; }
-        public long UplodedBytes { get; set; }
+        public long UploadedBytes { get; set; }
 
         public double Progress { get => _Progress; set => SetProperty(ref _Progress, value); }
         public string UploadSpeed { get => _UploadSpeed; set => SetProperty(ref _UploadSpeed, value); }
-        public string UplodedBytesMB { get => _UplodedBytesMB; set => SetProperty(ref _UplodedBytesMB, value); }
+        public string UploadedBytesMB { get => _UploadedBytesMB; set => SetProperty(ref _UploadedBytesMB, value); }
         public string PackageSizeMB { get => _PackageSizeMB; set => SetProperty(ref _PackageSizeMB, value); }
         public string OverTime { get => _OverTime; set => SetProperty(ref _OverTime, value); }
     }
