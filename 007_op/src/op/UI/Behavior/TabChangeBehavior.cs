@@ -55,7 +55,7 @@ namespace op.UI.Behavior
                     // The target is the content's current margin, so the slide ends at its
                     // laid-out position.
                     _lastStoryboard = CreateAnimation(from, selectContent.Margin);
-                    // The storyboard is made controllable so that contentunload can seek and
+                    // The storyboard is made controllable so that ContentUnload can seek and
                     // resume it later.
                     _lastStoryboard.Begin(selectContent, true);
                 }
@@ -104,12 +104,12 @@ namespace op.UI.Behavior
         /// Handler for a content Unloaded event; it unsubscribes itself so it runs once per
         /// subscription.
         /// </summary>
-        public void contentunload(object sender, RoutedEventArgs e)
+        public void ContentUnload(object sender, RoutedEventArgs e)
         {
-            FrameworkElement? fewatch = null;
+            FrameworkElement? content = null;
             if (sender is FrameworkElement fe)
             {
-                fewatch = fe;
+                content = fe;
             }
             if (_lastStoryboard != null)
             {
@@ -117,11 +117,11 @@ namespace op.UI.Behavior
                 // Seeking to 0.25 s, the slide length, places the run at its end so that with
                 // AutoReverse it plays back out.
                 _lastStoryboard.Seek(TimeSpan.FromSeconds(0.25));
-                _lastStoryboard.Resume(fewatch);
+                _lastStoryboard.Resume(content);
             }
-            // A sender that is not a FrameworkElement leaves fewatch null, and the null-forgiving
+            // A sender that is not a FrameworkElement leaves content null, and the null-forgiving
             // access then throws.
-            fewatch!.Unloaded -= contentunload;
+            content!.Unloaded -= ContentUnload;
         }
     }
 }
