@@ -54,7 +54,7 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
         PCDownloadCommand = new RelayCommand(PCDownload);
         ChangeUnZipPathCommand = new RelayCommand(ChangeUnZipPath);
 
-        ViewModelLocator.PcDMVM.OnPcDownloadProgressEvent += PcDMVM_OnPcDownloadProgresEvent;
+        ViewModelLocator.PcDMVM.OnPcDownloadProgressEvent += PcDMVM_OnPcDownloadProgressEvent;
         ViewModelLocator.PcDMVM.AddPcDownloadEvent += PcDMVM_AddPcDownloadEvent;
         ViewModelLocator.PcDMVM.PcDownloadCompletedEvent += PcDMVM_PcDownloadCompletedEvent;
 
@@ -250,7 +250,7 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
         }
     }
 
-    private void PcDMVM_OnPcDownloadProgresEvent(OPGameInfo gameInfo, AivmDownloadViewModel ad, Downloader.DownloadProgressChangedEventArgs dp)
+    private void PcDMVM_OnPcDownloadProgressEvent(OPGameInfo gameInfo, AivmDownloadViewModel ad, Downloader.DownloadProgressChangedEventArgs dp)
     {
         try
         {
