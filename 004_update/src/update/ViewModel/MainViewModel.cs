@@ -437,7 +437,7 @@ namespace update.ViewModel
             var fileName = uri.Segments.Length > 1 ? uri.Segments[uri.Segments.Length - 1] : "installer.exe";
             StorePath = Path.Combine(exeCurrentPath, fileName);
             //临时下载文件
-            string filepth = StorePath + ".temp";
+            string tempFilePath = StorePath + ".temp";
 
             DownloadManager wdEx = new DownloadManager();
             wdEx.ProgressChanged += (s, e) =>
@@ -460,7 +460,7 @@ namespace update.ViewModel
                 }
             };
             //下载
-            if (!wdEx.DownloadFile(InstallerURL, filepth, false))
+            if (!wdEx.DownloadFile(InstallerURL, tempFilePath, false))
             {
                 if (MessageBox.Show("下载发生异常是否重试?", "升级错误", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                 {
@@ -487,7 +487,7 @@ namespace update.ViewModel
             UpdateProgress(50, "校验MD5中...");
             if (!string.IsNullOrWhiteSpace(InstallerCheckSum))
             {
-                var md5 = LabMD5.GenerateFileMD5(filepth, out string md5ErrorMsg);
+                var md5 = LabMD5.GenerateFileMD5(tempFilePath, out string md5ErrorMsg);
                 if (!string.IsNullOrWhiteSpace(md5))
                 {
                     LogHelper.WriteLog("o md5 ->" + InstallerCheckSum + " md5->" + md5, LocalLogPath, LogLevel.Info);
@@ -495,8 +495,8 @@ namespace update.ViewModel
                     {
                         if (MessageBox.Show("md5校验失败是否重新下载?", "升级错误", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                         {
-                            update.Tools.DirectoryHelper.FileDel(filepth, out string errmsg);
-                            LogHelper.WriteLog("md5 failed " + filepth + " del failed err->" + errmsg, LocalLogPath, LogLevel.Warn);
+                            update.Tools.DirectoryHelper.FileDel(tempFilePath, out string errmsg);
+                            LogHelper.WriteLog("md5 failed " + tempFilePath + " del failed err->" + errmsg, LocalLogPath, LogLevel.Warn);
                             Updater();
                             return;
                         }
@@ -511,7 +511,7 @@ namespace update.ViewModel
 
                 }
             }
-            File.Move(filepth, StorePath);
+            File.Move(tempFilePath, StorePath);
             Thread.Sleep(3000);
 
             //结束主程序
