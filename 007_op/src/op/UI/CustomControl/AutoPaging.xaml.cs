@@ -365,9 +365,9 @@ ownerType: typeof(AutoPaging));
                 CanPageUp = CanPageDown = false;
                 return;
             }
-            int num = ItemSources.Cast<object>().Count();
-            CanPageDown = num > 0 && ColumnShowCount > 0 && m_ViewFirstIndex + ColumnShowCount < num;
-            CanPageUp = num > 0 && ColumnShowCount > 0 && m_ViewFirstIndex > 0;
+            int itemCount = ItemSources.Cast<object>().Count();
+            CanPageDown = itemCount > 0 && ColumnShowCount > 0 && m_ViewFirstIndex + ColumnShowCount < itemCount;
+            CanPageUp = itemCount > 0 && ColumnShowCount > 0 && m_ViewFirstIndex > 0;
         }
 
         private void UpdateHorizontalScroll()
@@ -476,10 +476,10 @@ ownerType: typeof(AutoPaging));
         /// </summary>
         private double GetScrollableWidth()
         {
-            double num = this.itempanel.ActualWidth - (double)ColumnShowCount * (ItemWidth + ItemMargin.Left + ItemMargin.Right);
-            if (!(num <= 0.0))
+            double scrollableWidth = this.itempanel.ActualWidth - ColumnShowCount * (ItemWidth + ItemMargin.Left + ItemMargin.Right);
+            if (!(scrollableWidth <= 0.0))
             {
-                return num;
+                return scrollableWidth;
             }
             return 0.0;
         }
@@ -500,7 +500,7 @@ ownerType: typeof(AutoPaging));
             }
             else
             {
-                result = (double)m_ViewFirstIndex / (double)(this.itempanel.Items.Count - ColumnShowCount) * GetScrollableWidth();
+                result = (double)m_ViewFirstIndex / (this.itempanel.Items.Count - ColumnShowCount) * GetScrollableWidth();
             }
             return result;
         }
@@ -523,28 +523,28 @@ ownerType: typeof(AutoPaging));
             {
                 NewWidth -= this.AddCard.Width;
             }
-            int num = (int)(NewWidth / (this.ItemWidth + this.ItemMargin.Left + this.ItemMargin.Right + 20.0));
+            int columnCount = (int)(NewWidth / (this.ItemWidth + this.ItemMargin.Left + this.ItemMargin.Right + 20.0));
 
 
 
             // The count is capped at the item count so the strip never reserves empty slots; a
             // count of zero is still applied, which hides the strip.
-            if (num >= this.itempanel.Items.Count)
+            if (columnCount >= this.itempanel.Items.Count)
             {
-                num = this.itempanel.Items.Count;
+                columnCount = this.itempanel.Items.Count;
             }
-            if (num == this.ColumnShowCount || num < 0)
+            if (columnCount == this.ColumnShowCount || columnCount < 0)
             {
                 return;
             }
-            double num2 = (this.ItemWidth + this.ItemMargin.Left + this.ItemMargin.Right) * (double)num;
-            if (num2 >= 0.0)
+            double stripWidth = (this.ItemWidth + this.ItemMargin.Left + this.ItemMargin.Right) * columnCount;
+            if (stripWidth >= 0.0)
             {
-                this.backGrid.Width = num2;
+                this.backGrid.Width = stripWidth;
             }
 
 
-            this.ColumnShowCount = num;
+            this.ColumnShowCount = columnCount;
         }
 
         /// <summary>
@@ -557,19 +557,19 @@ ownerType: typeof(AutoPaging));
             {
                 NewWidth -= this.AddCard.Width;
             }
-            int num = (int)(NewWidth / (this.ItemWidth + this.ItemMargin.Left + this.ItemMargin.Right + 20.0));
+            int columnCount = (int)(NewWidth / (this.ItemWidth + this.ItemMargin.Left + this.ItemMargin.Right + 20.0));
 
 
 
-            if (num >= this.itempanel.Items.Count)
+            if (columnCount >= this.itempanel.Items.Count)
             {
-                num = this.itempanel.Items.Count;
+                columnCount = this.itempanel.Items.Count;
             }
-            if (num == this.ColumnShowCount || num < 0)
+            if (columnCount == this.ColumnShowCount || columnCount < 0)
             {
                 return 0;
             }
-            return num;
+            return columnCount;
 
         }
         private TimeSpan GetMoveTimeSpan(double value)
@@ -698,9 +698,9 @@ ownerType: typeof(AutoPaging));
             }
             // An explicit Width or Height is preferred, because backGrid's width is set by
             // UpdateColumnShowCount and may not be reflected in ActualWidth yet.
-            double num = double.IsNaN(elementPanel.Width) ? elementPanel.ActualWidth : elementPanel.Width;
-            double num2 = double.IsNaN(elementPanel.Height) ? elementPanel.ActualHeight : elementPanel.Height;
-            Rect rect = new Rect(new Point(0.0, 0.0), new Point(num, num2));
+            double width = double.IsNaN(elementPanel.Width) ? elementPanel.ActualWidth : elementPanel.Width;
+            double height = double.IsNaN(elementPanel.Height) ? elementPanel.ActualHeight : elementPanel.Height;
+            Rect rect = new Rect(new Point(0.0, 0.0), new Point(width, height));
             Rect rect2 = element.TransformToAncestor(elementPanel).TransformBounds(new Rect(new Point(0.0, 0.0), element.RenderSize));
             Point located = new Point(rect2.Left + rect2.Width / 2.0, rect2.Top + rect2.Height / 2.0);
             return rect.Contains(located);
