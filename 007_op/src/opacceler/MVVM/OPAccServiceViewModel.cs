@@ -672,8 +672,8 @@ namespace opacceler.MVVM
                     // type OPStart always passes.
                     if(acc_type == AccDeviceType.android)
                     {
-                        var s5 = CurrentWebHookService?.CurrentConfig?.localPort;
-                        var proxy_str = $"127.0.0.1:{s5}";
+                        var localPort = CurrentWebHookService?.CurrentConfig?.localPort;
+                        var proxy_str = $"127.0.0.1:{localPort}";
                         // A system proxy that already points at this app's own local port is left
                         // as it is. Only a foreign proxy triggers the prompt.
                         if (!WebHook.IsCurrentAccProxySetting(proxy_str))
