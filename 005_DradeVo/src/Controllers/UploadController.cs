@@ -112,9 +112,9 @@ namespace DradeVo.Controllers
                 long filesize;
                 if (outputPath.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase) && System.IO.File.Exists(outputPath))
                 {
-                    FileStream fs1 = System.IO.File.OpenWrite(outputPath);
-                    filesize = fs1.Length;
-                    fs1.Close();
+                    FileStream fileStream = System.IO.File.OpenWrite(outputPath);
+                    filesize = fileStream.Length;
+                    fileStream.Close();
                 }
                 else
                 {
