@@ -71,12 +71,12 @@ namespace update
                 var installPath = Encoding.UTF8.GetString(Convert.FromBase64String(udModel.InstallPath));
                 var tempUpdatePath = Encoding.UTF8.GetString(Convert.FromBase64String(udModel.TempUpdatePath));
 
-                var localZipPatch = udModel.GetRealPatchUrl();
+                var patchUrl = udModel.GetRealPatchUrl();
 
                 // The image list is joined one per line only for the log entry below.
                 string imageUrl = udModel.Images?.Any() == true ? string.Join(Environment.NewLine, udModel.Images) : "";
 
-                Tools.LogHelper.WriteLog($"url->{url} install path->{installPath} temp update path->{tempUpdatePath}  patch url->{localZipPatch} images url ->{imageUrl}", localLogPath, Tools.LogLevel.Info, 1024 * 1024 * 5, true, "nk", true);
+                Tools.LogHelper.WriteLog($"url->{url} install path->{installPath} temp update path->{tempUpdatePath}  patch url->{patchUrl} images url ->{imageUrl}", localLogPath, Tools.LogLevel.Info, 1024 * 1024 * 5, true, "nk", true);
 
                 // Only "op" processes started from the install folder are asked to close.
                 // GetFullPath makes the two paths compare in the same form.
@@ -96,11 +96,11 @@ namespace update
                             Tools.LogHelper.WriteLog($"found isntall path exe is run path ->{dir} ", localLogPath, Tools.LogLevel.Info, 1024 * 1024 * 5, true, "nk", true);
                             // Handel must parse as a positive long, and the message goes only to a
                             // window that still exists.
-                            if (!string.IsNullOrWhiteSpace(udModel.Handel) && long.TryParse(udModel.Handel, out long hwd) && hwd > 0)
+                            if (!string.IsNullOrWhiteSpace(udModel.Handel) && long.TryParse(udModel.Handel, out long hwnd) && hwnd > 0)
                             {
-                                if (WinApiHelper.IsWindow((IntPtr)hwd))
+                                if (WinApiHelper.IsWindow((IntPtr)hwnd))
                                 {
-                                    WinApiHelper.SendMessage((IntPtr)hwd, 0x80F3u, IntPtr.Zero, IntPtr.Zero);
+                                    WinApiHelper.SendMessage((IntPtr)hwnd, 0x80F3u, IntPtr.Zero, IntPtr.Zero);
 
                                     int errorCode = WinApiHelper.GetLastError();
                                     Tools.LogHelper.WriteLog($"send msg close app err code code ->{errorCode}", localLogPath, Tools.LogLevel.Info, 1024 * 1024 * 5, true, "nk", true);

@@ -187,14 +187,14 @@ namespace update.ViewModel
         {
             try
             {
-                var ps = Process.GetProcessesByName("op")?.Where((opb)=> 
+                var ps = Process.GetProcessesByName("op")?.Where((op)=> 
                                 {
-                                    var dir = System.IO.Path.GetDirectoryName(opb.MainModule.FileName);
+                                    var dir = System.IO.Path.GetDirectoryName(op.MainModule.FileName);
                                     var instPath = Encoding.UTF8.GetString(Convert.FromBase64String(CurrentUpdater.InstallPath));
-                                    if (System.IO.Path.GetFullPath(dir) == System.IO.Path.GetFullPath(instPath) && !opb.HasExited)
+                                    if (System.IO.Path.GetFullPath(dir) == System.IO.Path.GetFullPath(instPath) && !op.HasExited)
                                     {
                                         LogHelper.WriteLog($"app run path{System.IO.Path.GetFullPath(dir)}" +
-                                            $"  install path->{System.IO.Path.GetFullPath(instPath)} {opb.HasExited}", LocalLogPath, LogLevel.Warn);
+                                            $"  install path->{System.IO.Path.GetFullPath(instPath)} {op.HasExited}", LocalLogPath, LogLevel.Warn);
                                         return true;
                                     }
                                     else
@@ -202,7 +202,7 @@ namespace update.ViewModel
                                         if (System.IO.Path.GetFullPath(dir) != System.IO.Path.GetFullPath(instPath))
                                         {
                                             LogHelper.WriteLog($"find same app name run path {System.IO.Path.GetFullPath(dir)}" +
-                                                $"  install path->{System.IO.Path.GetFullPath(instPath)} {opb.HasExited}", LocalLogPath, LogLevel.Info);
+                                                $"  install path->{System.IO.Path.GetFullPath(instPath)} {op.HasExited}", LocalLogPath, LogLevel.Info);
                                         }
                                         return false;
                                     }
