@@ -88,8 +88,8 @@ namespace update.Tools
         /// </summary>
         public static string GetMethod()
         {
-            StackTrace ss = new StackTrace();
-            return ss.GetFrame(1).GetMethod().Name;
+            StackTrace stackTrace = new StackTrace();
+            return stackTrace.GetFrame(1).GetMethod().Name;
         }
 
         /// <summary>

@@ -275,8 +275,8 @@ namespace update.Tools
                         // and extensionCount stays empty.
                         if (subs.Count() > 1)
                         {
-                            string tempName = System.IO.Path.GetFileNameWithoutExtension(path);
-                            var data = subs.Where(x => x.StartsWith(tempName)).OrderBy(elog =>
+                            string baseName = System.IO.Path.GetFileNameWithoutExtension(path);
+                            var sortedNames = subs.Where(x => x.StartsWith(baseName)).OrderBy(elog =>
                             {
                                 string[] logt = Regex.Split(elog, extension, RegexOptions.RightToLeft); ;
                                 if (logt.Length <= 1)
@@ -287,8 +287,8 @@ namespace update.Tools
                                 return int.Parse(logt[1]);
                             }).ToList();
 
-                            path = System.IO.Path.GetDirectoryName(path) + "\\" + data.Last() + System.IO.Path.GetExtension(path);
-                            var slogs = Regex.Split(data.Last(), extension, RegexOptions.RightToLeft);
+                            path = System.IO.Path.GetDirectoryName(path) + "\\" + sortedNames.Last() + System.IO.Path.GetExtension(path);
+                            var slogs = Regex.Split(sortedNames.Last(), extension, RegexOptions.RightToLeft);
                             // extensionCount stays empty for the base file or for number 0, so the
                             // next rollover file gets suffix 1.
                             extensionCount = slogs.Length > 1 &&int.Parse(slogs[1])>0? slogs[1] : "";
@@ -367,10 +367,10 @@ namespace update.Tools
 
 
 
-                bool isWrite;
-                logtimerlock = new Mutex(false, "logtimer", out isWrite);
-                // Only a null logTimer leads to creating a new timer, whatever isWrite returns.
-                if (isWrite || logTimer==null)
+                bool createdNew;
+                logtimerlock = new Mutex(false, "logtimer", out createdNew);
+                // Only a null logTimer leads to creating a new timer, whatever createdNew returns.
+                if (createdNew || logTimer==null)
                 {
                     if (logTimer == null)
                     {
