@@ -33,13 +33,13 @@ namespace WebClientResumeDownload
         {
             Uri uri = new Uri(url);
 
-            string[] path =uri.Segments;
-            int count=path.Count();
+            string[] segments =uri.Segments;
+            int count=segments.Count();
             if(string.IsNullOrEmpty(StoreParentDir))
             {
                 if (count >2)
                 {
-                    StoreParentDir = path[count-2];
+                    StoreParentDir = segments[count-2];
                     StoreParentDir = StoreParentDir.TrimEnd('/');
                 }else
                 {
@@ -47,7 +47,7 @@ namespace WebClientResumeDownload
                 }
             }
 
-            string fileName = count >1 ? path[count-1] :string.Empty;
+            string fileName = count >1 ? segments[count-1] :string.Empty;
             if(string.IsNullOrWhiteSpace(fileName))
             {
                 return false;
@@ -92,16 +92,16 @@ namespace WebClientResumeDownload
                 }
 
                 DownloadFileWithResume(url, filePath, fileLength);
-                FileInfo fit = new FileInfo(filePath);
+                FileInfo downloadedFile = new FileInfo(filePath);
                 if (fileLength > 0)
                 {
-                    if (fit.Length == fileLength)
+                    if (downloadedFile.Length == fileLength)
                     {
                         DownloadCompleted?.Invoke(this, new AsyncCompletedEventArgs(null, false, null));
                     }
                     else
                     {
-                        throw new WebException(string.Format("download file size not match file lenght-> {0}  total lenght->{1}", fit.Length, fileLength));
+                        throw new WebException(string.Format("download file size not match file lenght-> {0}  total lenght->{1}", downloadedFile.Length, fileLength));
                     }
                 }
                 else
