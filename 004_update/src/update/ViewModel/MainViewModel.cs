@@ -295,12 +295,12 @@ namespace update.ViewModel
                 var fileName = uri.Segments.Length > 1 ? uri.Segments[uri.Segments.Length - 1] : "update_patch";
                 var storePath = Path.Combine(exeCurrentPath, fileName);
 
-                DownloadManager wdEx = new DownloadManager();
-                wdEx.ProgressChanged += (s, e) =>
+                DownloadManager downloadManager = new DownloadManager();
+                downloadManager.ProgressChanged += (s, e) =>
                 {
                     this.UpdateProgress(e.ProgressPercentage * 50 / 100, "");
                 };
-                wdEx.DownloadCompleted += (s, de) =>
+                downloadManager.DownloadCompleted += (s, de) =>
                 {
                     if (de.Error != null)
                     {
@@ -317,7 +317,7 @@ namespace update.ViewModel
                 };
                 //下载
                 LogHelper.WriteLog($"start download patch file->{uri} save path->{storePath}", LocalLogPath, LogLevel.Warn);
-                if (!wdEx.DownloadFile(CurrentUpdater.GetRealPatchUrl(), storePath, false))
+                if (!downloadManager.DownloadFile(CurrentUpdater.GetRealPatchUrl(), storePath, false))
                 {
                     if (MessageBox.Show("下载发生异常是否重试?", "升级错误",  MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                     {
@@ -439,12 +439,12 @@ namespace update.ViewModel
             //临时下载文件
             string tempFilePath = StorePath + ".temp";
 
-            DownloadManager wdEx = new DownloadManager();
-            wdEx.ProgressChanged += (s, e) =>
+            DownloadManager downloadManager = new DownloadManager();
+            downloadManager.ProgressChanged += (s, e) =>
             {
                 this.UpdateProgress(e.ProgressPercentage * 50 / 100, "");
             };
-            wdEx.DownloadCompleted += (s, de) =>
+            downloadManager.DownloadCompleted += (s, de) =>
             {
                 if (de.Error != null)
                 {
@@ -460,7 +460,7 @@ namespace update.ViewModel
                 }
             };
             //下载
-            if (!wdEx.DownloadFile(InstallerURL, tempFilePath, false))
+            if (!downloadManager.DownloadFile(InstallerURL, tempFilePath, false))
             {
                 if (MessageBox.Show("下载发生异常是否重试?", "升级错误", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                 {
@@ -545,7 +545,7 @@ namespace update.ViewModel
             }
             UpdateProgress(55, "安装中...");
             InstallTimer = new System.Timers.Timer(100);
-            InstallTimer.Elapsed += updateTimer;
+            InstallTimer.Elapsed += InstallTimer_Elapsed;
             InstallTimer.AutoReset = true;
             InstallTimer.Enabled = true;
             var arg = "/update /S /D=" + InstallPath;
@@ -611,7 +611,7 @@ namespace update.ViewModel
             LogHelper.WaitLogWriteEnd();
         }
 
-        private void updateTimer(object sender, EventArgs e)
+        private void InstallTimer_Elapsed(object sender, EventArgs e)
         {
             ProgressValue = ProgressValue + 1;
             UpdateProgress(ProgressValue);
