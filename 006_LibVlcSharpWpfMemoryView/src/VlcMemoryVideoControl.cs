@@ -696,8 +696,8 @@ public class VlcMemoryVideoControl : UserControl, IDisposable
 
         EnsurePlayerReadyAfterStop();
         using var media = new Media(_libVLC, uri);
-        foreach (var o in mediaOptions)
-            media.AddOption(o);
+        foreach (var option in mediaOptions)
+            media.AddOption(option);
         _mediaPlayer.Play(media);
     }
 
@@ -769,10 +769,10 @@ public class VlcMemoryVideoControl : UserControl, IDisposable
         // The player is released here, unlike Stop, so the next Play builds a new MediaPlayer.
         if (_mediaPlayer is not null)
         {
-            var p = _mediaPlayer;
-            StopMediaPlayerBlocking(p);
+            var player = _mediaPlayer;
+            StopMediaPlayerBlocking(player);
             UnhookMediaPlayerEvents();
-            try { p.Dispose(); } catch { }
+            try { player.Dispose(); } catch { }
             _mediaPlayer = null;
         }
 
@@ -802,9 +802,8 @@ public class VlcMemoryVideoControl : UserControl, IDisposable
         // 1000 ms.
         try
         {
-            var t = Task.Run(() => { try { player.Stop(); } catch { } });
-            var ms = Math.Max(1000, StopWaitTimeoutMs);
-            WaitForMediaTaskAllowingUiPumps(t, ms);
+            var stopTask = Task.Run(() => { try { player.Stop(); } catch { } });
+            WaitForMediaTaskAllowingUiPumps(stopTask, Math.Max(1000, StopWaitTimeoutMs));
         }
         catch { }
     }
