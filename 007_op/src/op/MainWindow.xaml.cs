@@ -1,6 +1,7 @@
 using op.MVVM;
 using op.MVVM.Model.Enum;
 using opaccelerlib;
+using opaccelerlib.NetService.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -62,7 +63,7 @@ namespace op
         {
             var name = e.Content?.GetType().Name;
             if (name != Pages[ViewModelLocator.MainWinVM.CurrentPage])
-                ViewModelLocator.MainWinVM.CurrentPage = name == Pages[MainPage.PCGameDetailPage] && ViewModelLocator.GameDetailVM.CurrentGameInfo?.GameDevice == 0
+                ViewModelLocator.MainWinVM.CurrentPage = name == Pages[MainPage.PCGameDetailPage] && ViewModelLocator.GameDetailVM.CurrentGameInfo?.GameDevice == (int)AccDeviceType.PC
                     ? MainPage.PCGameDetailPage : Pages.First(p => p.Value == name).Key;
         }
 

@@ -130,7 +130,7 @@ namespace op.MVVM
                 CurrentAppPage = new BIPageTypeConverter().CurrentClientPageConverter(ViewModelLocator.MainWinVM.CurrentPage)
             };
             // An Android game putting its history node first, with one kept, starts on it without the node window.
-            var android = CurrentGameInfo?.GameDevice != 0;
+            var android = CurrentGameInfo?.GameDevice != (int)AccDeviceType.PC;
             if (android && !(LocalGameInfo.PriorityHistoryNode && ViewModelLocator.GameNodeVM.GetOPGameLastNode(CurrentGameInfo) != null))
             {
                 SelectGameAreaNode("android");

@@ -91,14 +91,14 @@ namespace op.MVVM
                         $"{data.Row}-{data.Column}",
                         game.Name,
                         game.PackageName,
-                        (game.GameDevice == 1 ? BIGameTerminal.Android : BIGameTerminal.PC).GetDescription(),
+                        (game.GameDevice == (int)AccDeviceType.android ? BIGameTerminal.Android : BIGameTerminal.PC).GetDescription(),
                         (game.Inland == 0 ? BIArea.国外 : BIArea.国内).GetDescription(),
                         "",
                         game.ID),
                     ViewModelLocator.UserInfoVM.UserInfo);
 
                 var detail = ViewModelLocator.GameDetailVM.SetCurrentGameInfo(game, site);
-                ViewModelLocator.MainWinVM.CurrentPage = game.GameDevice == 1 ? MainPage.GameDetailPage : MainPage.PCGameDetailPage;
+                ViewModelLocator.MainWinVM.CurrentPage = game.GameDevice == (int)AccDeviceType.android ? MainPage.GameDetailPage : MainPage.PCGameDetailPage;
                 await detail;
             }
             catch (Exception ex)
