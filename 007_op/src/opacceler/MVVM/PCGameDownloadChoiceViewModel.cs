@@ -729,7 +729,7 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
 
                 if (ext == ".zip")
                 {
-                    string ifile = Path.GetFileNameWithoutExtension(InstallFile);
+                    string installFileName = Path.GetFileNameWithoutExtension(InstallFile);
 
                     UnZipMess = GameInstalling;
                     PlayText = Installing;
@@ -738,7 +738,7 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
 
                     bool result = await Task.Run(() =>
                     {
-                        return CommonHelper.Instance.UnpackFiles(InstallFile, UnZipPath + ifile + '\\');
+                        return CommonHelper.Instance.UnpackFiles(InstallFile, UnZipPath + installFileName + '\\');
                     });
 
                     if (CurrentSet == PcDownloadSetEnum.Manual_Set.GetDescription())
@@ -748,10 +748,10 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
 
                     if (result)
                     {
-                        var shortcut = CommonHelper.Instance.GetInstallShortcut(UnZipPath + ifile);
+                        var shortcut = CommonHelper.Instance.GetInstallShortcut(UnZipPath + installFileName);
                         if (shortcut != null)
                         {
-                            CommonHelper.Instance.CreateDesktopShortcut(Path.GetFileNameWithoutExtension(shortcut.Value.Name), shortcut.Value.Path, UnZipPath + ifile);
+                            CommonHelper.Instance.CreateDesktopShortcut(Path.GetFileNameWithoutExtension(shortcut.Value.Name), shortcut.Value.Path, UnZipPath + installFileName);
                         }
                         UnZipMess = "安装成功！关闭本窗口后自动打开安装目录。";
                         Log.Warning("[" + ViewModelLocator.GameDetailVM.CurrentGameInfo.Name + "]安装成功！关闭本窗口后自动打开安装目录。", MethodBase.GetCurrentMethod().Name);
@@ -861,9 +861,9 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
 
             if (PlayText == Close)
             {
-                string ifile = Path.GetFileNameWithoutExtension(InstallFile);
+                string installFileName = Path.GetFileNameWithoutExtension(InstallFile);
                 UnZipPath = UnZipPath.EndsWith('\\') ? UnZipPath : UnZipPath + '\\';
-                Process.Start("explorer.exe", Path.GetDirectoryName(UnZipPath + ifile + '\\'));
+                Process.Start("explorer.exe", Path.GetDirectoryName(UnZipPath + installFileName + '\\'));
                 WinClose();
                 return;
             }
@@ -888,9 +888,9 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
                                         id = ViewModelLocator.GameDetailVM.CurrentGameInfo.ID;
                                     }
 
-                                    string driver = GameDownloadPath.Substring(0, 1);
+                                    string drive = GameDownloadPath.Substring(0, 1);
 
-                                    long spaceSize = CommonHelper.Instance.GetAvailableFreeSpaceOnDisk(driver);
+                                    long spaceSize = CommonHelper.Instance.GetAvailableFreeSpaceOnDisk(drive);
 
                                     string downloadAddr = HttpUtility.UrlDecode(ViewModelLocator.GameDetailVM.CurrentGameInfo?.DownloadAddress);
 
@@ -1024,9 +1024,9 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
                                 {
                                     if (PlayStatus == 0)
                                     {
-                                        string driver = PlatDownloadPath.Substring(0, 1);
+                                        string drive = PlatDownloadPath.Substring(0, 1);
 
-                                        long spaceSize = CommonHelper.Instance.GetAvailableFreeSpaceOnDisk(driver);
+                                        long spaceSize = CommonHelper.Instance.GetAvailableFreeSpaceOnDisk(drive);
 
                                         string downloadAddr = HttpUtility.UrlDecode(Platform.DownloadUrl);
 
@@ -1469,9 +1469,9 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
         try
         {
             int id = ViewModelLocator.GameDetailVM.CurrentGameInfo == null ? 0 : ViewModelLocator.GameDetailVM.CurrentGameInfo.ID;
-            BIButtonExposeInfo biepinfo = new BIButtonExposeInfo(BIAppPage.GameList, BIShowWindowType.noCache, BIControlType.OtherlauncherPath, BIControlFunType.Jump);
+            BIButtonExposeInfo buttonExposeInfo = new BIButtonExposeInfo(BIAppPage.GameList, BIShowWindowType.noCache, BIControlType.OtherlauncherPath, BIControlFunType.Jump);
             string AreaType = ViewModelLocator.GameDetailVM.CurrentGameInfo?.Inland == 0 ? BIArea.Oversea.GetDescription() : ViewModelLocator.GameDetailVM.CurrentGameInfo?.Inland == 1 ? BIArea.Mainland.GetDescription() : "";
-            OPLogHelper.PostOpLog(new ClickButtonEvent(biepinfo,
+            OPLogHelper.PostOpLog(new ClickButtonEvent(buttonExposeInfo,
                 BIAppPageLink.GameOptWin.GetDescription(), BIAreaType.All.GetDescription(), BIExposeSite.No.GetDescription(), ViewModelLocator.GameDetailVM.CurrentGameInfo?.ExposeSort,
                 ViewModelLocator.GameDetailVM.CurrentGameInfo?.Name, ViewModelLocator.GameDetailVM.CurrentGameInfo?.PackageName, BIGameTerminal.PC.GetDescription(), AreaType,
                  "", id, Array.Empty<BIAppSettingConfigType>()), ViewModelLocator.UserInfoVM?.UserInfo);
@@ -1547,9 +1547,9 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
         try
         {
             int id = ViewModelLocator.GameDetailVM.CurrentGameInfo == null ? 0 : ViewModelLocator.GameDetailVM.CurrentGameInfo.ID;
-            BIButtonExposeInfo biepinfo = new BIButtonExposeInfo(BIAppPage.GameList, BIShowWindowType.noCache, BIControlType.PlatformDownloadPath, BIControlFunType.Jump);
+            BIButtonExposeInfo buttonExposeInfo = new BIButtonExposeInfo(BIAppPage.GameList, BIShowWindowType.noCache, BIControlType.PlatformDownloadPath, BIControlFunType.Jump);
             string AreaType = ViewModelLocator.GameDetailVM.CurrentGameInfo?.Inland == 0 ? BIArea.Oversea.GetDescription() : ViewModelLocator.GameDetailVM.CurrentGameInfo?.Inland == 1 ? BIArea.Mainland.GetDescription() : "";
-            OPLogHelper.PostOpLog(new ClickButtonEvent(biepinfo,
+            OPLogHelper.PostOpLog(new ClickButtonEvent(buttonExposeInfo,
                 BIAppPageLink.GameOptWin.GetDescription(), BIAreaType.All.GetDescription(), BIExposeSite.No.GetDescription(), ViewModelLocator.GameDetailVM.CurrentGameInfo?.ExposeSort,
                 ViewModelLocator.GameDetailVM.CurrentGameInfo?.Name, ViewModelLocator.GameDetailVM.CurrentGameInfo?.PackageName, BIGameTerminal.PC.GetDescription(), AreaType,
                  "", id, Array.Empty<BIAppSettingConfigType>()), ViewModelLocator.UserInfoVM?.UserInfo);
