@@ -1194,8 +1194,8 @@ public partial class OPAccServiceViewModel
                         HostsFile.Instance.Refresh();
                         if (HostsFile.Instance.Entries.Any(x => x.Comment == "op_game"))
                         {
-                            var has = HostsFile.Instance.Entries.Where(x => x.Comment == "op_game").ToList();
-                            HostsFile.Instance.Entries.Remove(has);
+                            var entries = HostsFile.Instance.Entries.Where(x => x.Comment == "op_game").ToList();
+                            HostsFile.Instance.Entries.Remove(entries);
                         }
 
                         // A custom host list fully replaces the server's list and is added
@@ -1379,9 +1379,9 @@ public partial class OPAccServiceViewModel
                             // as a delay of 0. The ICMP path below is then skipped entirely.
                             if (hosts_setting?.PingType == 1)
                             {
-                                var ip = ping.Ping(ping_str).Result;
-                                Log.Logger.Information($"ping {ping_str} -> {ip} ");
-                                if (ip == -1)
+                                var pingDelay = ping.Ping(ping_str).Result;
+                                Log.Logger.Information($"ping {ping_str} -> {pingDelay} ");
+                                if (pingDelay == -1)
                                 {
                                     if (CurrentAccGame != null)
                                     {
@@ -1402,7 +1402,7 @@ public partial class OPAccServiceViewModel
                                     new NetAlllocationdelay(CurrentAccGame.PackageName,
                                         opnode?.GameNode.ID,
                                         $"{opnode?.GameNode.IP}:{opnode?.GameNode.Port}", opnode.GameNode.IP,
-                                        ip, opnode.Delay).Fire();
+                                        pingDelay, opnode.Delay).Fire();
                                 }
 
                                 PingNodeTimer.Start();
