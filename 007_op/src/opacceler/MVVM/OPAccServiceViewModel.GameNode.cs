@@ -22,8 +22,8 @@ namespace opacceler.MVVM
         {
             try
             {
-                var hnode = ViewModelLocator.GameNodeVM.GetPcGameLastNode(CurrentAccGame);
-                var glocal = ViewModelLocator.LocalGameVM.GetLocalGameInfo(CurrentAccGame?.ID.ToString());
+                var historyNode = ViewModelLocator.GameNodeVM.GetPcGameLastNode(CurrentAccGame);
+                var localGame = ViewModelLocator.LocalGameVM.GetLocalGameInfo(CurrentAccGame?.ID.ToString());
                 // An area that is already set is kept as is. Only an empty one is filled from
                 // history or from the game's first listed area.
                 if (string.IsNullOrWhiteSpace(CurrentAccArea))
@@ -31,11 +31,11 @@ namespace opacceler.MVVM
                     // The history area is used when the global node mode is 1 or this game prefers
                     // its history node. The same test decides the history node choice further
                     // down.
-                    if(ViewModelLocator.AppSettingVM.AccNodeMode == 1 ||glocal.PriorityHistoryNode)
+                    if(ViewModelLocator.AppSettingVM.AccNodeMode == 1 ||localGame.PriorityHistoryNode)
                     {
-                        if(hnode != null&&!hnode.Area.IsNullOrWhiteSpace())
+                        if(historyNode != null&&!historyNode.Area.IsNullOrWhiteSpace())
                         {
-                            CurrentAccArea = hnode.Area;
+                            CurrentAccArea = historyNode.Area;
                             Serilog.Log.Logger.Information($"use history mode  acc game history area ->{CurrentAccArea}");
                         }
                         else
@@ -117,11 +117,11 @@ namespace opacceler.MVVM
 
                 // The history node only counts if its ID survives in the filtered local list.
                 // Otherwise selection falls through to random or lowest delay.
-                if (ViewModelLocator.AppSettingVM.AccNodeMode == 1 || glocal.PriorityHistoryNode)
+                if (ViewModelLocator.AppSettingVM.AccNodeMode == 1 || localGame.PriorityHistoryNode)
                 { 
-                    if(nodes!=null&&hnode!=null&&nodes.Any(x=>x.GameNodeInfo.ID==hnode.GameNodeID))
+                    if(nodes!=null&&historyNode!=null&&nodes.Any(x=>x.GameNodeInfo.ID==historyNode.GameNodeID))
                     {
-                        var cnode = nodes.First(x => x.GameNodeInfo.ID == hnode.GameNodeID);
+                        var cnode = nodes.First(x => x.GameNodeInfo.ID == historyNode.GameNodeID);
                         CurrentNodeInfo = cnode.GameNodeInfo;
                         Serilog.Log.Logger.Information($"found history node current node->{CurrentNodeInfo?.IP.FormatIP()}:{CurrentNodeInfo?.Port}  history node -> {cnode.GameNodeInfo?.IP.FormatIP()}:{cnode.GameNodeInfo?.Port} ");
                         return true;
