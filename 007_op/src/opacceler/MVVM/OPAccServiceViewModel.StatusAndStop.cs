@@ -421,7 +421,7 @@ namespace opacceler.MVVM
             catch (Exception ex) { Log.Logger.Error(ex, MethodBase.GetCurrentMethod().Name); }
 
         }
-        private void Breaker(AccModeEntity trynetModeType, AppErrInfo err)
+        private void Breaker(AccModeEntity retryMode, AppErrInfo err)
         {
 
             try
@@ -441,7 +441,7 @@ namespace opacceler.MVVM
                     return;
                 }
 
-                var tryMode = trynetModeType;
+                var tryMode = retryMode;
                 // The first two failures retry with the mode passed in. From the third failure on,
                 // the next mode not yet in breakerTryList is chosen, and the failing mode is
                 // recorded so it is not picked again.
