@@ -1468,13 +1468,13 @@ public partial class OPAccServiceViewModel
                     {
                         if (CurrentAccDeviceType == AccDeviceType.pc)
                         {
-                            var op_task = new NetGameDetail(CurrentAccGame!.ID);
-                            op_task.Fire();
+                            var detailRequest = new NetGameDetail(CurrentAccGame!.ID);
+                            detailRequest.Fire();
                             // Code 1 marks a successful detail fetch. Any other code leaves the
                             // limits untouched until the next round.
-                            if (op_task.OPRes?.Code == 1)
+                            if (detailRequest.OPRes?.Code == 1)
                             {
-                                var info = op_task.GameInfo;
+                                var info = detailRequest.GameInfo;
                                 // The limits are reapplied only when the process list or the rate
                                 // differs. The cast assumes the running service is a NetFilter.
                                 if (info.PCSpeedInfo.SpeedLimitProgressList !=
@@ -1538,9 +1538,9 @@ public partial class OPAccServiceViewModel
                             // The status is set to 2 first and raised to 1 only if a fresh detail
                             // fetch returns code 1.
                             ViewModelLocator.GameDetailVM.CurrentGameInfo.GameStartStatus = 2;
-                            var opGame = new NetGameDetail(CurrentAccGame.ID);
-                            opGame.Fire();
-                            if (opGame.OPRes.Code == 1)
+                            var detailRequest = new NetGameDetail(CurrentAccGame.ID);
+                            detailRequest.Fire();
+                            if (detailRequest.OPRes.Code == 1)
                             {
                                 ViewModelLocator.GameDetailVM.CurrentGameInfo.GameStartStatus = 1;
                             }
