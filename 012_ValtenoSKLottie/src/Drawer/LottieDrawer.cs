@@ -756,7 +756,7 @@ namespace Valteno.SKLottie.Drawer
                         var startPoint = Factories.ToSKPoint(sklLinearGradientFill.StartPoint.CurrentValue);
                         var endPoint = Factories.ToSKPoint(sklLinearGradientFill.EndPoint.CurrentValue);
                         var gradientStops = sklLinearGradientFill.GradientStops.CurrentValue.OrderBy(v => v.Offset).ToList();
-                        var ColorGradientStops = gradientStops.OfType<ColorGradientStop>().ToList();
+                        var colorGradientStops = gradientStops.OfType<ColorGradientStop>().ToList();
                         // With more than one opacity stop, every stop position gets both a color
                         // and an opacity. The missing value is interpolated between the nearest
                         // stops of the other kind on each side, or copied from the only neighbor.
@@ -765,78 +765,78 @@ namespace Valteno.SKLottie.Drawer
                         if (sklLinearGradientFill.GradientStops.CurrentValue.OfType<OpacityGradientStop>().ToArray().Length > 1)
                         {
                             var colors = new List<Color>();
-                            var opacitys = new List<double>();
+                            var opacities = new List<double>();
                             var positions = gradientStops.Select(v => (float)v.Offset).ToArray();
-                            ColorGradientStop temp_csg = null;
-                            ColorGradientStop temp_cef = null;
-                            OpacityGradientStop temp_osg = null;
-                            OpacityGradientStop temp_oef = null;
+                            ColorGradientStop previousColorStop = null;
+                            ColorGradientStop nextColorStop = null;
+                            OpacityGradientStop previousOpacityStop = null;
+                            OpacityGradientStop nextOpacityStop = null;
                             for (int i = 0; i < gradientStops.Count; i++)
                             {
-                                temp_cef = gradientStops.Skip(i + 1).OfType<ColorGradientStop>().FirstOrDefault();
-                                temp_oef = gradientStops.Skip(i + 1).OfType<OpacityGradientStop>().FirstOrDefault();
+                                nextColorStop = gradientStops.Skip(i + 1).OfType<ColorGradientStop>().FirstOrDefault();
+                                nextOpacityStop = gradientStops.Skip(i + 1).OfType<OpacityGradientStop>().FirstOrDefault();
                                 if (gradientStops[i] is OpacityGradientStop osg)
                                 {
-                                    opacitys.Add(osg.Opacity.Value);
-                                    temp_osg = osg;
-                                    if (temp_csg == null)
+                                    opacities.Add(osg.Opacity.Value);
+                                    previousOpacityStop = osg;
+                                    if (previousColorStop == null)
                                     {
-                                        if (temp_cef == null)
+                                        if (nextColorStop == null)
                                         {
                                             throw new NotSupportedException("无法处理的 SklLinearGradientFill,OpacityGradientStop 的前后都没有 ColorGradientStop.");
                                         }
 
-                                        colors.Add(temp_cef.Color);
+                                        colors.Add(nextColorStop.Color);
                                     }
                                     else
                                     {
-                                        if (temp_cef != null)
+                                        if (nextColorStop != null)
                                         {
                                             // t is the fraction of the way between the surrounding
                                             // color stops. Offsets 0.2 and 0.6 with the stop at
                                             // 0.3 give t = 0.25.
-                                            var t = (osg.Offset - temp_csg.Offset) / (temp_cef.Offset - temp_csg.Offset);
-                                            var a = temp_csg.Color.A + ((temp_cef.Color.A - temp_csg.Color.A) * t);//中间色的透明
-                                            var r = temp_csg.Color.R + ((temp_cef.Color.R - temp_csg.Color.R) * t);//中间色的红色值
-                                            var g = temp_csg.Color.G + ((temp_cef.Color.G - temp_csg.Color.G) * t);//中间色的绿色值
-                                            var b = temp_csg.Color.B + ((temp_cef.Color.B - temp_csg.Color.B) * t);//中间色的蓝色值
+                                            var t = (osg.Offset - previousColorStop.Offset) / (nextColorStop.Offset - previousColorStop.Offset);
+                                            var a = previousColorStop.Color.A + ((nextColorStop.Color.A - previousColorStop.Color.A) * t);//中间色的透明
+                                            var r = previousColorStop.Color.R + ((nextColorStop.Color.R - previousColorStop.Color.R) * t);//中间色的红色值
+                                            var g = previousColorStop.Color.G + ((nextColorStop.Color.G - previousColorStop.Color.G) * t);//中间色的绿色值
+                                            var b = previousColorStop.Color.B + ((nextColorStop.Color.B - previousColorStop.Color.B) * t);//中间色的蓝色值
                                             colors.Add(Color.FromArgb(a, r, g, b));
                                         }
                                         else
                                         {
-                                            colors.Add(temp_csg.Color);
+                                            colors.Add(previousColorStop.Color);
                                         }
                                     }
                                 }
                                 else if (gradientStops[i] is ColorGradientStop csg)
                                 {
                                     colors.Add(csg.Color);
-                                    temp_csg = csg;
-                                    if (temp_osg == null)
+                                    previousColorStop = csg;
+                                    if (previousOpacityStop == null)
                                     {
-                                        if (temp_oef == null)
+                                        if (nextOpacityStop == null)
                                         {
                                             throw new NotSupportedException("无法处理的 SklLinearGradientFill,colorGradientStop 的前后都没有 OpacityGradientStop.");
                                         }
 
-                                        opacitys.Add(temp_oef.Opacity.Value);
+                                        opacities.Add(nextOpacityStop.Opacity.Value);
                                     }
                                     else
                                     {
-                                        if (temp_oef != null)
+                                        if (nextOpacityStop != null)
                                         {
-                                            var t = (csg.Offset - temp_osg.Offset) / (temp_oef.Offset - temp_osg.Offset);
-                                            opacitys.Add((t * (temp_oef.Opacity.Value - temp_osg.Opacity.Value)) + temp_osg.Opacity.Value);
+                                            var t = (csg.Offset - previousOpacityStop.Offset) / (nextOpacityStop.Offset - previousOpacityStop.Offset);
+                                            opacities.Add((t * (nextOpacityStop.Opacity.Value - previousOpacityStop.Opacity.Value)) + previousOpacityStop.Opacity.Value);
                                         }
                                         else
                                         {
-                                            opacitys.Add(temp_osg.Opacity.Value);
+                                            opacities.Add(previousOpacityStop.Opacity.Value);
                                         }
                                     }
                                 }
                             }
 
-                            var colorsArray = colors.Zip(opacitys, (color, opacity) => (color, opacity)).Select(colorAndOpacity => Factories.ToSKColor(colorAndOpacity.color, colorAndOpacity.opacity * sklLinearGradientFill.Opacity.CurrentValue.Value * transformOpacity)).ToArray();
+                            var colorsArray = colors.Zip(opacities, (color, opacity) => (color, opacity)).Select(colorAndOpacity => Factories.ToSKColor(colorAndOpacity.color, colorAndOpacity.opacity * sklLinearGradientFill.Opacity.CurrentValue.Value * transformOpacity)).ToArray();
                             // Skia needs exactly one color per position, and the zipped lists can
                             // be shorter than the full stop list.
                             if (colorsArray.Length != positions.Length)
@@ -858,8 +858,8 @@ namespace Valteno.SKLottie.Drawer
                         {
                             // Without multiple opacity stops, only the color stops are used, and
                             // only the fill and inherited opacity affect alpha.
-                            var colorsArray = ColorGradientStops.Select(v => Factories.ToSKColor(v.Color, sklLinearGradientFill.Opacity.CurrentValue.Value * transformOpacity)).ToArray();
-                            var positions = ColorGradientStops.Select(v => (float)v.Offset).ToArray();
+                            var colorsArray = colorGradientStops.Select(v => Factories.ToSKColor(v.Color, sklLinearGradientFill.Opacity.CurrentValue.Value * transformOpacity)).ToArray();
+                            var positions = colorGradientStops.Select(v => (float)v.Offset).ToArray();
                             var paint = new SKPaint()
                             {
                                 IsAntialias = true,
