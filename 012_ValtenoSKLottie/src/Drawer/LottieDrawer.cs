@@ -516,8 +516,7 @@ namespace Valteno.SKLottie.Drawer
 
         public static double AngleToRadian(double angle)
         {
-            var result = angle / 180 * Math.PI;
-            return result;
+            return angle / 180 * Math.PI;
         }
 
         private static void DrawSklRectangle(SKCanvas canvas, SklRectangle sklRectangle, ISklShapeGroup sklShapeGroup, SklTrimPath sklTrimPath, double transformOpacity)
