@@ -184,8 +184,8 @@ namespace Valteno.SKLottie
 
 					case ShapeGroup shapeObj:
 					{
-						var sklShapeGroup2 = new SklShapeGroup(shapeObj);
-						sklShapeGroup.Contents.Add(sklShapeGroup2);
+						var sklContentShapeGroup = new SklShapeGroup(shapeObj);
+						sklShapeGroup.Contents.Add(sklContentShapeGroup);
 						break;
 					}
 
@@ -469,9 +469,9 @@ namespace Valteno.SKLottie
 		{
 			// Keyframes keep their frame, spatial bezier and easing; only the values pass through
 			// the converter.
-			var ary = from.KeyFrames.Select(v => KeyFrameConvert(v, converter)).ToArray();
+			var keyFrames = from.KeyFrames.Select(v => KeyFrameConvert(v, converter)).ToArray();
 
-			return new Animatable<TTo>(converter.Invoke(@from.InitialValue), ary);
+			return new Animatable<TTo>(converter.Invoke(@from.InitialValue), keyFrames);
 		}
 
 		public static KeyFrame<TTo> KeyFrameConvert<TFrom, TTo>(this KeyFrame<TFrom> from, Func<TFrom, TTo> converter)
