@@ -28,9 +28,9 @@ namespace Valteno.SKLottie.Content
                 Position = new SklAnimatableXYZ(vector3XYZ);
             }
 
-            if (transform.ScalePercent is Animatable<Vector3> scalePercentVecor3)
+            if (transform.ScalePercent is Animatable<Vector3> scalePercentVector3)
             {
-                ScalePercent = new SklAnimatableVector3(scalePercentVecor3);
+                ScalePercent = new SklAnimatableVector3(scalePercentVector3);
             }
             else if (transform.ScalePercent is AnimatableXYZ scalePercentVector3XYZ)
             {
