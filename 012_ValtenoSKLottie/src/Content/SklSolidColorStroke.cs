@@ -27,8 +27,8 @@ namespace Valteno.SKLottie.Content
             // on and off pair, e.g. 4 gives {4, 4}.
             if (_solidColorStroke.DashPattern.Count == 1)
             {
-                var float1 = (float)_solidColorStroke.DashPattern[0];
-                DashPattern = new[] { float1, float1 };
+                var dashLength = (float)_solidColorStroke.DashPattern[0];
+                DashPattern = new[] { dashLength, dashLength };
             }
             else if (_solidColorStroke.DashPattern.Count > 0 && (_solidColorStroke.DashPattern.Count % 2) != 0)
             {
