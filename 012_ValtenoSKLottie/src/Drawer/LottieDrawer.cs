@@ -941,11 +941,11 @@ namespace Valteno.SKLottie.Drawer
         private static void DrawPathHelpLine(SKCanvas canvas, SKPath skPath)
         {
             var paint = new SKPaint() { IsAntialias = true, IsStroke = true, StrokeWidth = 1, Color = SKColors.DarkKhaki };
-            var paint2 = new SKPaint() { IsAntialias = true, IsStroke = true, StrokeWidth = 1, Color = SKColors.Blue };
+            var firstSegmentPaint = new SKPaint() { IsAntialias = true, IsStroke = true, StrokeWidth = 1, Color = SKColors.Blue };
             canvas.DrawCircle(skPath.Points.First(), 3, paint);
             for (int i = 0; i < skPath.Points.Length - 1; i++)
             {
-                canvas.DrawLine(skPath.Points[i], skPath.Points[i + 1], i == 0 ? paint2 : paint);
+                canvas.DrawLine(skPath.Points[i], skPath.Points[i + 1], i == 0 ? firstSegmentPaint : paint);
             }
         }
 
