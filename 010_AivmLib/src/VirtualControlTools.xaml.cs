@@ -316,7 +316,7 @@ namespace AivmLib
             foreach (var item in this.virtualControl_Panel.Children)
                 dragControlsAnimate.Insert(item as FrameworkElement);
 
-            dragControlsAnimate.DragEvenTrigger += DragEvenTrigger;
+            dragControlsAnimate.DragEventTrigger += DragEventTrigger;
             dragControlsAnimate.InsertControlTrigger += DragControlsAnimate_InsertControlTrigger;
 
             List<KeyboardMap> keysConfig = null;
@@ -434,7 +434,7 @@ namespace AivmLib
         /// 拖拽创建
         /// </summary>
         /// <param name="ShowControl"></param>
-        public (FrameworkElement childElement, FrameworkElement DragShowControl, bool useSourceSize, int sizeType) DragEvenTrigger(FrameworkElement ShowControl)
+        public (FrameworkElement childElement, FrameworkElement DragShowControl, bool useSourceSize, int sizeType) DragEventTrigger(FrameworkElement ShowControl)
         {
             // The drag preview is a fixed 100x100. sizeType 1 is used for the direction pad and 2
             // for the sight bead, the only types that set useSourceSize.

@@ -10,7 +10,7 @@ namespace AivmLib.Control
 {
     /// <summary>
     /// Drag and drop of virtual controls over the VM window's canvas. Palette items registered with Insert are
-    /// dragged onto the drop canvas: DragEvenTrigger makes the control and its preview, the preview follows the
+    /// dragged onto the drop canvas: DragEventTrigger makes the control and its preview, the preview follows the
     /// mouse on the drag canvas, and the drop places the control (AddChildren raises InsertControlTrigger). A placed control
     /// is selected and moved with the left button, and a resizable one resized with the wheel. Placing, moving,
     /// resizing and removing mark the layout changed, as does a key given to a control.
@@ -43,7 +43,7 @@ namespace AivmLib.Control
         }
 
         /// <summary>Makes the control for a palette item being dragged: the control, its preview, whether the control takes the preview's size, and its size kind (0: fixed size, else resizable).</summary>
-        public event Func<FrameworkElement, (FrameworkElement childElement, FrameworkElement DragShowControl, bool useSourceSize, int sizeType)> DragEvenTrigger;
+        public event Func<FrameworkElement, (FrameworkElement childElement, FrameworkElement DragShowControl, bool useSourceSize, int sizeType)> DragEventTrigger;
 
         /// <summary>Raised when a control has been placed on the canvas, dropped or loaded.</summary>
         public event Action<FrameworkElement> InsertControlTrigger;
@@ -113,10 +113,10 @@ namespace AivmLib.Control
         {
             var source = (FrameworkElement)sender;
             Vector moved = e.GetPosition(null) - m_PressPoint;
-            if (e.LeftButton != MouseButtonState.Pressed || DragEvenTrigger == null
+            if (e.LeftButton != MouseButtonState.Pressed || DragEventTrigger == null
                 || (Math.Abs(moved.X) < SystemParameters.MinimumHorizontalDragDistance && Math.Abs(moved.Y) < SystemParameters.MinimumVerticalDragDistance))
                 return;
-            m_Drag = DragEvenTrigger(source);
+            m_Drag = DragEventTrigger(source);
             if (m_Drag.childElement == null || m_Drag.DragShowControl == null) return;
             m_Drag.DragShowControl.IsHitTestVisible = false;
             m_Drag.DragShowControl.Opacity = 0.7;
