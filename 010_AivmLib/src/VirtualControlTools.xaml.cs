@@ -578,7 +578,7 @@ namespace AivmLib
             CanSightBead = true;
         }
 
-        private void quite_setting(object sender, RoutedEventArgs e)
+        private void quit_setting(object sender, RoutedEventArgs e)
 
         {
             // Unhooked so that selection changes during closing do not reload a layout.
