@@ -44,11 +44,10 @@ namespace AivmLib
               typeof(VirtualControlTools),
               new PropertyMetadata(true));
         /// <summary>
-        /// Registered under the name "CanObserver" even though the field is CanPerspectiveProperty.
         /// The XAML binding and the CanObserver wrapper both resolve through this registered name,
         /// so renaming the string would break the Observer button's enabled state.
         /// </summary>
-        public static readonly DependencyProperty CanPerspectiveProperty =
+        public static readonly DependencyProperty CanObserverProperty =
           DependencyProperty.Register(
               "CanObserver",
               typeof(bool),
@@ -109,8 +108,8 @@ namespace AivmLib
         }
         public bool CanObserver
         {
-            get { return (bool)GetValue(CanPerspectiveProperty); }
-            set { SetValue(CanPerspectiveProperty, value); }
+            get { return (bool)GetValue(CanObserverProperty); }
+            set { SetValue(CanObserverProperty, value); }
         }
         public bool CanSightBead
         {
