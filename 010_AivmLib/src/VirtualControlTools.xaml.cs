@@ -149,8 +149,7 @@ namespace AivmLib
         private void SaveData(List<KeyboardMap> keys = null)
         {
             if (m_CurrentConfigInfo == null) return;
-            List<KeyboardMap> _keys = keys == null ? GetVirtualMapFromControl() : keys;
-            m_CurrentConfigInfo.KeyboardData = _keys;
+            m_CurrentConfigInfo.KeyboardData = keys == null ? GetVirtualMapFromControl() : keys;
             dragControlsAnimate?.ResetIsChangedState();
         }
         private void DeleteClick(object sender, RoutedEventArgs e)
@@ -360,9 +359,7 @@ namespace AivmLib
                 {
                     continue;
                 }
-                VirtualBtnBase childElement = null;
-                string strType = EnumHelper.GetDescription(map.Type);
-                childElement = ReflectionHelper.CreateInstance<VirtualBtnBase>(strType);
+                VirtualBtnBase childElement = ReflectionHelper.CreateInstance<VirtualBtnBase>(EnumHelper.GetDescription(map.Type));
                 if (childElement != null)
                 {
                     Point? resultPoint = childElement.SetObjectData(map, AivmHelper.Instance.AivmBoxWin.virtualBtnCanvas, AivmHelper.Instance.GuestWindowRotation, AivmHelper.Instance.Width, AivmHelper.Instance.Height, 1d);
@@ -437,7 +434,6 @@ namespace AivmLib
         {
             // The drag preview is a fixed 100x100. sizeType 1 is used for the direction pad and 2
             // for the sight bead, the only types that set useSourceSize.
-            FrameworkElement childElement = new FrameworkElement();
             ImageTextButton dragShowControl = new ImageTextButton
             {
                 Width = 100,
@@ -446,9 +442,8 @@ namespace AivmLib
             bool useSourceSize = false;
             int sizeType = 0;
             var type = (VirtualBtnType)ShowControl.Tag;
-            string strType = EnumHelper.GetDescription(type);
-            VirtualBtnBase virtualBtnBase = ReflectionHelper.CreateInstance<VirtualBtnBase>(strType);
-            switch ((VirtualBtnType)ShowControl.Tag)
+            VirtualBtnBase virtualBtnBase = ReflectionHelper.CreateInstance<VirtualBtnBase>(EnumHelper.GetDescription(type));
+            switch (type)
             {
                 case VirtualBtnType.Direction:
                     useSourceSize = true;
@@ -487,8 +482,7 @@ namespace AivmLib
             virtualBtnBase.IsSelected = true;
             virtualBtnBase.DescriptionData = m_CurrentDescInfo.ContainsKey(type) ? m_CurrentDescInfo[type] : new KeyBoardMouseDescriptionData(type);
             virtualBtnBase.RemoveControlEventHandler += Btn_RemoveControlEventHandler;
-            childElement = virtualBtnBase;
-            return (childElement, dragShowControl, useSourceSize, sizeType);
+            return (virtualBtnBase, dragShowControl, useSourceSize, sizeType);
         }
 
         /// <summary>
