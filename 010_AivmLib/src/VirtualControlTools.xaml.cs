@@ -214,8 +214,8 @@ namespace AivmLib
                     }
                     break;
                 case VirtualBtnType.Customize:
-                    var scustomize = AivmHelper.Instance.AivmBoxWin.virtualBtnCanvas.Children.OfType<VirtualCustomizeBtn>().ToList();
-                    foreach (VirtualCustomizeBtn item in scustomize)
+                    var customize = AivmHelper.Instance.AivmBoxWin.virtualBtnCanvas.Children.OfType<VirtualCustomizeBtn>().ToList();
+                    foreach (VirtualCustomizeBtn item in customize)
                     {
                         // Keys only match when both arrays have the same length and every key
                         // appears in the other. For example, {17,65} matches {65,17} but not {17}.
@@ -228,8 +228,8 @@ namespace AivmLib
                     }
                     break;
                 case VirtualBtnType.ContinuityClick:
-                    var scontinuityClick = AivmHelper.Instance.AivmBoxWin.virtualBtnCanvas.Children.OfType<VirtualContinuityClickBtn>().ToList();
-                    foreach (VirtualContinuityClickBtn item in scontinuityClick)
+                    var continuityClick = AivmHelper.Instance.AivmBoxWin.virtualBtnCanvas.Children.OfType<VirtualContinuityClickBtn>().ToList();
+                    foreach (VirtualContinuityClickBtn item in continuityClick)
                     {
                         if (key.Length != item.Key.Length) continue;
                         if (item.Key.Except(key).Count() == 0)
