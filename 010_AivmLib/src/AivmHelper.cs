@@ -86,7 +86,7 @@ namespace AivmLib
         }
 
         /// <summary>Stops and removes the engine's kernel driver (needs administrator rights, as the uninstaller has).</summary>
-        public void UnInstallDrive()
+        public void UnInstallDriver()
         {
             foreach (var args in new[] { $"stop {DriverServiceName}", $"delete {DriverServiceName}" })
             {

@@ -226,7 +226,7 @@ namespace custom_uninstall.MVVM
                          }
 
                          UnInstallMsg = "正在卸载虚拟机驱动...";
-                         AivmHelper.Instance.UnInstallDrive();
+                         AivmHelper.Instance.UnInstallDriver();
                      });
                  }
                  // ADB is released and feedback is sent before AivmHelper is disposed, because
