@@ -515,8 +515,7 @@ namespace AivmLib
             // Re-enables the palette button before the control leaves the canvas, so a
             // single-instance type can be placed again.
             SetSingletonBtnStatus(e.Source as FrameworkElement, true);
-            var control = sender as VirtualBtnBase;
-            dragControlsAnimate.RemoveChildren(control);
+            dragControlsAnimate.RemoveChildren(sender as VirtualBtnBase);
         }
 
         private void save_setting(object sender, RoutedEventArgs e)
@@ -646,8 +645,7 @@ namespace AivmLib
             VirtualBtnManagementHelper.Instance.CurrentUnSelectAll(AivmHelper.Instance.LastPackName);
             data.IsSelected = true;
             cbx_virtualItems.SelectedItem = m_CurrentConfigInfo;
-            List<KeyboardMap> keysConfig = VirtualBtnManagementHelper.Instance.GetVirtualBtnData(m_CurrentConfigInfo);
-            SetVirtualMapToControl(keysConfig);
+            SetVirtualMapToControl(VirtualBtnManagementHelper.Instance.GetVirtualBtnData(m_CurrentConfigInfo));
         }
         private void ComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {

@@ -44,7 +44,7 @@ namespace AivmLib.Control.Button
         /// <summary>
         /// Shadow opacity default 0.2 combines with depth 10 and blur 20 for a faint, soft shadow.
         /// </summary>
-        public static readonly DependencyProperty ButtonEffecrOpacityProperty = DependencyProperty.Register("ButtonEffecrOpacity", typeof(double), typeof(DefaultButton), new PropertyMetadata((double)0.2));
+        public static readonly DependencyProperty ButtonEffecrOpacityProperty = DependencyProperty.Register("ButtonEffecrOpacity", typeof(double), typeof(DefaultButton), new PropertyMetadata(0.2));
         public double ButtonEffecrOpacity { get => (double)GetValue(ButtonEffecrOpacityProperty); set => SetValue(ButtonEffecrOpacityProperty, value); }
 
         /// <summary>
