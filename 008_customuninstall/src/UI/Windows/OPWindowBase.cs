@@ -13,15 +13,15 @@ namespace custom_uninstall.UI.Windows
     /// </summary>
     public class OPWindowBase : DpiAwareWindow
     {
-        public Style TitileBarStyle
+        public Style TitleBarStyle
         {
-            get { return (Style)GetValue(TitileBarStyleProperty); }
-            set { SetValue(TitileBarStyleProperty, value); }
+            get { return (Style)GetValue(TitleBarStyleProperty); }
+            set { SetValue(TitleBarStyleProperty, value); }
         }
 
-        // Using a DependencyProperty as the backing store for TitileBarStyle.  This enables animation, styling, binding, etc...
-        public static readonly DependencyProperty TitileBarStyleProperty =
-            DependencyProperty.Register("TitileBarStyle", typeof(Style), typeof(OPWindowBase), new PropertyMetadata(null));
+        // Using a DependencyProperty as the backing store for TitleBarStyle.  This enables animation, styling, binding, etc...
+        public static readonly DependencyProperty TitleBarStyleProperty =
+            DependencyProperty.Register("TitleBarStyle", typeof(Style), typeof(OPWindowBase), new PropertyMetadata(null));
 
 
         public CornerRadius CornerRadius
@@ -50,15 +50,15 @@ namespace custom_uninstall.UI.Windows
         /// Shadow colour, depth (default 10), blur radius (default 20) and opacity (default 0.2)
         /// are only exposed for templates to bind. This class reads none of them itself.
         /// </summary>
-        public Color WindowEffecrColor
+        public Color WindowEffectColor
         {
-            get { return (Color)GetValue(WindowEffecrColorProperty); }
-            set { SetValue(WindowEffecrColorProperty, value); }
+            get { return (Color)GetValue(WindowEffectColorProperty); }
+            set { SetValue(WindowEffectColorProperty, value); }
         }
 
-        // Using a DependencyProperty as the backing store for WindowEffecrColor.  This enables animation, styling, binding, etc...
-        public static readonly DependencyProperty WindowEffecrColorProperty =
-            DependencyProperty.Register("WindowEffecrColor", typeof(Color), typeof(OPWindowBase), new PropertyMetadata((Color)ColorConverter.ConvertFromString("#000000")));
+        // Using a DependencyProperty as the backing store for WindowEffectColor.  This enables animation, styling, binding, etc...
+        public static readonly DependencyProperty WindowEffectColorProperty =
+            DependencyProperty.Register("WindowEffectColor", typeof(Color), typeof(OPWindowBase), new PropertyMetadata((Color)ColorConverter.ConvertFromString("#000000")));
 
 
         public double WindowShadowDepth
@@ -93,15 +93,15 @@ namespace custom_uninstall.UI.Windows
             DependencyProperty.Register("WindowMove", typeof(bool), typeof(OPWindowBase), new PropertyMetadata(true));
 
 
-        public double WindowEffecrOpacity
+        public double WindowEffectOpacity
         {
-            get { return (double)GetValue(WindowEffecrOpacityProperty); }
-            set { SetValue(WindowEffecrOpacityProperty, value); }
+            get { return (double)GetValue(WindowEffectOpacityProperty); }
+            set { SetValue(WindowEffectOpacityProperty, value); }
         }
 
-        // Using a DependencyProperty as the backing store for WindowEffecrOpacity.  This enables animation, styling, binding, etc...
-        public static readonly DependencyProperty WindowEffecrOpacityProperty =
-            DependencyProperty.Register("WindowEffecrOpacity", typeof(double), typeof(OPWindowBase), new PropertyMetadata(0.2d));
+        // Using a DependencyProperty as the backing store for WindowEffectOpacity.  This enables animation, styling, binding, etc...
+        public static readonly DependencyProperty WindowEffectOpacityProperty =
+            DependencyProperty.Register("WindowEffectOpacity", typeof(double), typeof(OPWindowBase), new PropertyMetadata(0.2d));
 
 
         /// <summary>
