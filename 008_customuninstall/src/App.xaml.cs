@@ -24,7 +24,7 @@ namespace custom_uninstall
     }
 
     // Entry point
-    class EntryPoing
+    class EntryPoint
     {
         public static Serilog.Core.LoggingLevelSwitch LogSwitch = new Serilog.Core.LoggingLevelSwitch
         {
