@@ -4,12 +4,12 @@ using System.Windows.Controls;
 namespace custom_uninstall.UI.RadioButton
 {
     /// <summary>
-    /// A list item that raises RadioBottonClick on every left press, before the item handles it.
+    /// A list item that raises RadioButtonClick on every left press, before the item handles it.
     /// </summary>
-    public class RadioBottonListItem : ListBoxItem
+    public class RadioButtonListItem : ListBoxItem
     {
         public static readonly DependencyProperty RadioButtonStyleProperty = DependencyProperty.Register(
-                                                           "RadioButtonStyle", typeof(Style), typeof(RadioBottonListItem),
+                                                           "RadioButtonStyle", typeof(Style), typeof(RadioButtonListItem),
                                                            new PropertyMetadata());
 
         public Style RadioButtonStyle
@@ -18,7 +18,7 @@ namespace custom_uninstall.UI.RadioButton
             set { SetValue(RadioButtonStyleProperty, value); }
         }
         public static readonly DependencyProperty GameTypeProperty = DependencyProperty.Register(
-                                                           "GameType", typeof(string), typeof(RadioBottonListItem),
+                                                           "GameType", typeof(string), typeof(RadioButtonListItem),
                                                            new PropertyMetadata());
 
         public string GameType
@@ -29,20 +29,20 @@ namespace custom_uninstall.UI.RadioButton
         /// <summary>
         /// 定义路由事件
         /// </summary>
-        public static readonly RoutedEvent RadioBottonClickEvent = EventManager.RegisterRoutedEvent("RadioBottonClick",
+        public static readonly RoutedEvent RadioButtonClickEvent = EventManager.RegisterRoutedEvent("RadioButtonClick",
                                                    RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TextBlock.InputValidationTextBlock));
         /// <summary>
         /// 按键事件
         /// </summary>
-        public event RoutedEventHandler RadioBottonClick
+        public event RoutedEventHandler RadioButtonClick
         {
             add
             {
-                AddHandler(RadioBottonClickEvent, value);
+                AddHandler(RadioButtonClickEvent, value);
             }
             remove
             {
-                RemoveHandler(RadioBottonClickEvent, value);
+                RemoveHandler(RadioButtonClickEvent, value);
             }
         }
 
@@ -56,16 +56,16 @@ namespace custom_uninstall.UI.RadioButton
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
-            PreviewMouseLeftButtonDown -= RadioBottonListItem_PreviewMouseLeftButtonDown;
-            PreviewMouseLeftButtonDown += RadioBottonListItem_PreviewMouseLeftButtonDown;
+            PreviewMouseLeftButtonDown -= RadioButtonListItem_PreviewMouseLeftButtonDown;
+            PreviewMouseLeftButtonDown += RadioButtonListItem_PreviewMouseLeftButtonDown;
             return;
         }
 
-        private void RadioBottonListItem_PreviewMouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        private void RadioButtonListItem_PreviewMouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             // The mouse event args are passed as the source, so the bubbled event reports them as
             // its source.
-            RaiseEvent(new RoutedEventArgs(RadioBottonClickEvent, e));
+            RaiseEvent(new RoutedEventArgs(RadioButtonClickEvent, e));
         }
     }
 }
