@@ -103,24 +103,24 @@ DependencyPropertyChangedEventArgs e)
             set { SetValue(RadioButtonBackgroundProperty, value); }
         }
 
-        public static readonly DependencyProperty IconImageVisbilityProperty = DependencyProperty.Register(
-                                                      "IconImageVisbility", typeof(Visibility), typeof(UnderlineRadioButton),
+        public static readonly DependencyProperty IconImageVisibilityProperty = DependencyProperty.Register(
+                                                      "IconImageVisibility", typeof(Visibility), typeof(UnderlineRadioButton),
                                                       new PropertyMetadata(Visibility.Collapsed));
 
-        public Visibility IconImageVisbility
+        public Visibility IconImageVisibility
         {
-            get { return (Visibility)GetValue(IconImageVisbilityProperty); }
-            set { SetValue(IconImageVisbilityProperty, value); }
+            get { return (Visibility)GetValue(IconImageVisibilityProperty); }
+            set { SetValue(IconImageVisibilityProperty, value); }
         }
 
-        public static readonly DependencyProperty BottomLineVisbilityProperty = DependencyProperty.Register(
-                                                               "BottomLineVisbility", typeof(Visibility), typeof(UnderlineRadioButton),
+        public static readonly DependencyProperty BottomLineVisibilityProperty = DependencyProperty.Register(
+                                                               "BottomLineVisibility", typeof(Visibility), typeof(UnderlineRadioButton),
                                                                new PropertyMetadata(Visibility.Visible));
 
-        public Visibility BottomLineVisbility
+        public Visibility BottomLineVisibility
         {
-            get { return (Visibility)GetValue(BottomLineVisbilityProperty); }
-            set { SetValue(BottomLineVisbilityProperty, value); }
+            get { return (Visibility)GetValue(BottomLineVisibilityProperty); }
+            set { SetValue(BottomLineVisibilityProperty, value); }
         }
 
         public static readonly DependencyProperty BottomLineThicknessProperty = DependencyProperty.Register(
