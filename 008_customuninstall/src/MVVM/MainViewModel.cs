@@ -163,7 +163,7 @@ namespace custom_uninstall.MVVM
                      // Every LocalSettingEnum member is removed from the store except those in
                      // exclude_list. The install path, download path, agreement flags, skin, updater state and
                      // kept log paths survive because later steps still read them.
-                     var needClearalue = Enum.GetValues(typeof(LocalSettingEnum)).Cast<LocalSettingEnum>().ToList();
+                     var needClearValue = Enum.GetValues(typeof(LocalSettingEnum)).Cast<LocalSettingEnum>().ToList();
                      var exclude_list = new List<LocalSettingEnum>() {
                         LocalSettingEnum.ALDownLoadPath,
                         LocalSettingEnum.AgencyState,
@@ -182,8 +182,8 @@ namespace custom_uninstall.MVVM
                      };
                      // VMROMInstalledPath has to stay in the store: the VM branch below builds its
                      // vms and apks paths from it.
-                     needClearalue.RemoveAll(x => exclude_list.Contains(x));
-                     OPNetGlobalSetting.MK.RemoveAll(needClearalue.Select(x => x.GetDescription()));
+                     needClearValue.RemoveAll(x => exclude_list.Contains(x));
+                     OPNetGlobalSetting.MK.RemoveAll(needClearValue.Select(x => x.GetDescription()));
                  }
 
 
@@ -198,11 +198,11 @@ namespace custom_uninstall.MVVM
                          string vms_cache_path = OPNetGlobalSetting.MK?.GetStringOrDefault(LocalSettingEnum.VMROMInstalledPath.GetDescription(), "") + @"\vms";
                          string apks_cache_path = OPNetGlobalSetting.MK?.GetStringOrDefault(LocalSettingEnum.VMROMInstalledPath.GetDescription(), "") + @"\apks";
 
-                         bool anxRRuning;
+                         bool running;
                          // The headless VM and its service are stopped before the folders are
                          // deleted, so their files are not held open while the ROM and cache are
                          // removed.
-                         AivmHelper.Instance.KillHeadless(out anxRRuning);
+                         AivmHelper.Instance.KillHeadless(out running);
                          AivmHelper.Instance.KillAivmSvc();
                          if (Directory.Exists(vms_cache_path) && !DirectoryHelper.IsRootPath(vms_cache_path) && !DirectoryHelper.IsNested(Directory.GetCurrentDirectory(), vms_cache_path))
                          {
