@@ -619,20 +619,20 @@ namespace custom_uninstall.MVVM
             {
                 try
                 {
-                    string fileName = "";
-                    OPNetGlobalSetting.MK?.TryGetString("op_user_user_id", out fileName);
-                    if (fileName == null)
+                    string userId = "";
+                    OPNetGlobalSetting.MK?.TryGetString("op_user_user_id", out userId);
+                    if (userId == null)
                     {
-                        fileName = "";
+                        userId = "";
                     }
                     // The zip is named userId-yyyyMMddHHmmss.zip, for example
                     // "123-20240101120000.zip". If no user id is stored, the name starts with "-".
-                    string zip_name = fileName + "-" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".zip";
+                    string zip_name = userId + "-" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".zip";
 
                     var src_file = Directory.GetCurrentDirectory() + "\\" + zip_name;
-                    NetGetQiNiuToken qnt = new NetGetQiNiuToken();
-                    qnt?.Fire();
-                    if (qnt.OPRes?.Code == 1)
+                    NetGetQiNiuToken tokenRequest = new NetGetQiNiuToken();
+                    tokenRequest?.Fire();
+                    if (tokenRequest.OPRes?.Code == 1)
                     {
                         FastZip fastZip = new FastZip
                         {
@@ -643,7 +643,7 @@ namespace custom_uninstall.MVVM
                         // the read below to work.
                         fastZip.CreateZip(zip_name, local_log_path, true, "");
 
-                        FormUploader um = new FormUploader(new Config()
+                        FormUploader uploader = new FormUploader(new Config()
                         {
                             Zone = Qiniu.Storage.Zone.ZoneCnEast,//华东
                             UseHttps = true,//https
@@ -661,13 +661,13 @@ namespace custom_uninstall.MVVM
 
 
                         //流数据上传，token为前边获取的上传token
-                        HttpResult hr = await um.UploadStream(fs, log_path + zip_name, qnt.QiNiuToken.Token, null);
+                        HttpResult hr = await uploader.UploadStream(fs, log_path + zip_name, tokenRequest.QiNiuToken.Token, null);
                         if (hr.Code == 200)
                         {
                             // The returned key is appended straight to the token's domain, so the
                             // domain must already end with a separator.
                             var key = JToken.Parse(hr.Text).GetJSONValue<string>("key");
-                            user_file_url = qnt.QiNiuToken.Domain + key;
+                            user_file_url = tokenRequest.QiNiuToken.Domain + key;
                         }
 
                     }
