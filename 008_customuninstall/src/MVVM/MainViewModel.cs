@@ -448,11 +448,11 @@ namespace custom_uninstall.MVVM
                         {
                             baseUserProfilePath = OPNetGlobalSetting.MK.GetStringOrDefault(LocalSettingEnum.KeepLogVMVBOXLogPath.GetDescription(), "");
                         }
-                        var basPath = baseUserProfilePath + "\\logs\\";
-                        if (Directory.Exists(basPath))
+                        var vboxLogsPath = baseUserProfilePath + "\\logs\\";
+                        if (Directory.Exists(vboxLogsPath))
                         {
                             OPNetGlobalSetting.MK.Set(LocalSettingEnum.KeepLogVMVBOXLogPath.GetDescription(), baseUserProfilePath);
-                            var vboxfiles = Directory.GetFiles(basPath, "*.*", SearchOption.AllDirectories);
+                            var vboxfiles = Directory.GetFiles(vboxLogsPath, "*.*", SearchOption.AllDirectories);
                             var personalvbox = local_log_path + "\\logs\\";
                             if (!Directory.Exists(personalvbox))
                             {
@@ -481,15 +481,15 @@ namespace custom_uninstall.MVVM
                         // This uses the same source as vpath above, so the same folder can be
                         // copied twice. The second copy depends on DirectoryHelper.FileCopy's
                         // overwrite behaviour.
-                        var ppath = AivmHelper.Instance?.GetCurrentVMLogPath();
-                        if (string.IsNullOrWhiteSpace(ppath))
+                        var padLogPath = AivmHelper.Instance?.GetCurrentVMLogPath();
+                        if (string.IsNullOrWhiteSpace(padLogPath))
                         {
-                            ppath = OPNetGlobalSetting.MK.GetStringOrDefault(LocalSettingEnum.KeepLogVMVBOXLogPADPath.GetDescription(), "");
+                            padLogPath = OPNetGlobalSetting.MK.GetStringOrDefault(LocalSettingEnum.KeepLogVMVBOXLogPADPath.GetDescription(), "");
                         }
-                        if (Directory.Exists(ppath))
+                        if (Directory.Exists(padLogPath))
                         {
-                            OPNetGlobalSetting.MK.Set(LocalSettingEnum.KeepLogVMVBOXLogPADPath.GetDescription(), ppath);
-                            var efiles = Directory.GetFiles(ppath, "*.*");
+                            OPNetGlobalSetting.MK.Set(LocalSettingEnum.KeepLogVMVBOXLogPADPath.GetDescription(), padLogPath);
+                            var efiles = Directory.GetFiles(padLogPath, "*.*");
                             foreach (var efile in efiles)
                             {
                                 var localFile = local_log_path + Path.GetFileName(efile);
@@ -551,11 +551,11 @@ namespace custom_uninstall.MVVM
                         sb.AppendLine($"虚拟机分辨率:{vmcx}x{vmcy} {vmdpix}dpi");
                         if (!string.IsNullOrWhiteSpace(vmPath))
                         {
-                            var lguestdisk = new DriveInfo(Path.GetPathRoot(vmPath));
+                            var guestDrive = new DriveInfo(Path.GetPathRoot(vmPath));
                             // This first call's result is discarded; only the second call is
                             // written to the file.
-                            hardwareInfo.GetHardDiskInfo(lguestdisk.Name);
-                            sb.AppendLine($"虚拟机所在硬盘信息:{hardwareInfo.GetHardDiskInfo(lguestdisk.Name)}");
+                            hardwareInfo.GetHardDiskInfo(guestDrive.Name);
+                            sb.AppendLine($"虚拟机所在硬盘信息:{hardwareInfo.GetHardDiskInfo(guestDrive.Name)}");
                         }
                     }
                     else
@@ -567,25 +567,25 @@ namespace custom_uninstall.MVVM
                     // already be done.
                     hardwareInfo.Dispose();
                     File.WriteAllText(local_log_path + "hardwareinfo.log", sb.ToString());
-                    var lslog = local_log_path + "localservices.log";
+                    var servicesLogFile = local_log_path + "localservices.log";
                     sb = new StringBuilder();
                     foreach (ServiceController service in ServiceController.GetServices())
                     {
                         sb.AppendLine($"{service.ServiceName} status->{service.Status} start type->{service.StartType}  service type->{service.ServiceType}");
                     }
-                    File.WriteAllText(lslog, sb.ToString());
+                    File.WriteAllText(servicesLogFile, sb.ToString());
 
 
                     if (needapplog)
                     {
-                        var pLogDri = Application.StartupPath + "\\logs\\";
-                        if (Directory.Exists(pLogDri))
+                        var appLogDir = Application.StartupPath + "\\logs\\";
+                        if (Directory.Exists(appLogDir))
                         {
-                            var pFiles = Directory.GetFiles(pLogDri, "*.*");
-                            foreach (var pE in pFiles)
+                            var appLogFiles = Directory.GetFiles(appLogDir, "*.*");
+                            foreach (var appLogFile in appLogFiles)
                             {
-                                var pF = local_log_path + Path.GetFileName(pE);
-                                DirectoryHelper.FileCopy(pE, pF, out var pM);
+                                var localFile = local_log_path + Path.GetFileName(appLogFile);
+                                DirectoryHelper.FileCopy(appLogFile, localFile, out var copyMsgAppLog);
                             }
                         }
                     }
