@@ -60,8 +60,7 @@ namespace custom_uninstall.UI.ProgressRing
         /// <param name="animate"></param>
         private void GotoCurrentState(bool animate)
         {
-            string s = IsActive ? StateActive : StateInactive;
-            VisualStateManager.GoToState(this, s, animate);
+            VisualStateManager.GoToState(this, IsActive ? StateActive : StateInactive, animate);
         }
         /// <summary>
         /// The state is set without animation so a ring that starts active does not play a

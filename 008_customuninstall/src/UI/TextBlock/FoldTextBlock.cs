@@ -75,12 +75,10 @@ namespace custom_uninstall.UI.TextBlock
 
             var input = (FoldTextBlock)d;
 
-            double height = 0;
             // 0 means no expand has happened yet.
             if (input.LastHeight != 0)
             {
-                height = input.LastHeight;
-                input.MaxHeight = height;
+                input.MaxHeight = input.LastHeight;
             }
 
             input.MoreButtonText = "阅读详细信息";

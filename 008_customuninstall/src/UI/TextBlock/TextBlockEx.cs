@@ -156,7 +156,7 @@ namespace custom_uninstall.UI.TextBlock
             Storyboard.SetTargetProperty(animationUsingKeyFrames, new PropertyPath(TranslateTransform.XProperty));
 
             animation = new Storyboard();
-            (animation as TimelineGroup).Children.Add(animationUsingKeyFrames);
+            animation.Children.Add(animationUsingKeyFrames);
 
             return animation;
         }

@@ -88,8 +88,7 @@ namespace custom_uninstall.UI.TextBlock
             List<Tuple<int, int, string>> listdata = new List<Tuple<int, int, string>>();
             foreach (Match m in list)
             {
-                Tuple<int, int, string> tuple = new Tuple<int, int, string>(m.Index, m.Value.Length, m.Value);
-                listdata.Add(tuple);
+                listdata.Add(new Tuple<int, int, string>(m.Index, m.Value.Length, m.Value));
             }
             if (listdata.Count > 0)
             {
