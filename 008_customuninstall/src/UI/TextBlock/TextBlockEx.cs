@@ -210,21 +210,21 @@ namespace custom_uninstall.UI.TextBlock
             if (obj == null || (!(obj is DoubleAnimationUsingKeyFrames)))
                 return;
 
-            const double a = 0.04444;
+            const double speed = 0.04444;
             var time = 0.0;
-            var obj1 = obj as DoubleAnimationUsingKeyFrames;
-            if (obj1.KeyFrames.Count <= index)
+            var keyFrameAnimation = obj as DoubleAnimationUsingKeyFrames;
+            if (keyFrameAnimation.KeyFrames.Count <= index)
                 return;
             if (index == 0)
-                time = Math.Abs(value) / a;
+                time = Math.Abs(value) / speed;
             else
             {
-                time = Math.Abs(value - obj1.KeyFrames[index - 1].Value) / a;
-                time += obj1.KeyFrames[index - 1].KeyTime.TimeSpan.TotalMilliseconds;
+                time = Math.Abs(value - keyFrameAnimation.KeyFrames[index - 1].Value) / speed;
+                time += keyFrameAnimation.KeyFrames[index - 1].KeyTime.TimeSpan.TotalMilliseconds;
             }
 
-            obj1.KeyFrames[index].Value = value;
-            obj1.KeyFrames[index].KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromMilliseconds(time));
+            keyFrameAnimation.KeyFrames[index].Value = value;
+            keyFrameAnimation.KeyFrames[index].KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromMilliseconds(time));
 
         }
     }
