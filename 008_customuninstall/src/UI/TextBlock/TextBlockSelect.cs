@@ -82,8 +82,8 @@ namespace custom_uninstall.UI.TextBlock
         {
             // The pattern runs from the scheme to the next whitespace. The A-z range also matches
             // the characters [ \ ] ^ _ and backtick.
-            const string t = @"[a-zA-z]+://[^\s]*";
-            Regex regex = new Regex(t, RegexOptions.IgnoreCase | RegexOptions.Compiled);
+            const string urlPattern = @"[a-zA-z]+://[^\s]*";
+            Regex regex = new Regex(urlPattern, RegexOptions.IgnoreCase | RegexOptions.Compiled);
             var list = regex.Matches(value);
             List<Tuple<int, int, string>> listdata = new List<Tuple<int, int, string>>();
             foreach (Match m in list)
@@ -199,27 +199,27 @@ namespace custom_uninstall.UI.TextBlock
             base.OnMouseLeftButtonUp(e);
         }
 
-        TextPointer startpoz;
+        TextPointer startPos;
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
         {
             Point point = e.GetPosition(this);
-            startpoz = GetPositionFromPoint(point, true);
+            startPos = GetPositionFromPoint(point, true);
             CaptureMouse();
             base.OnMouseLeftButtonDown(e);
         }
 
-        TextPointer endpoz;
+        TextPointer endPos;
         protected override void OnMouseMove(MouseEventArgs e)
         {
             if (IsMouseCaptured)
             {
                 Point point = e.GetPosition(this);
-                endpoz = GetPositionFromPoint(point, true);
+                endPos = GetPositionFromPoint(point, true);
                 // The whole background is reset before the new range is painted, so a shrinking
                 // drag leaves no highlight behind.
                 ClearSelection();
 
-                Selection = new TextRange(this.startpoz, this.endpoz);
+                Selection = new TextRange(this.startPos, this.endPos);
                 Selection.ApplyPropertyValue(TextElement.BackgroundProperty, this.SelectionBrush);
                 CommandManager.InvalidateRequerySuggested();
                 OnSelectionChanged(EventArgs.Empty);
