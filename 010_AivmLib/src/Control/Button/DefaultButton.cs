@@ -32,8 +32,8 @@ namespace AivmLib.Control.Button
         /// Shadow colour defaults to the parsed hex colour; the conversion runs once, when the
         /// property is registered.
         /// </summary>
-        public static readonly DependencyProperty ButtonEffecrColorProperty = DependencyProperty.Register("ButtonEffecrColor", typeof(Color), typeof(DefaultButton), new PropertyMetadata((Color)ColorConverter.ConvertFromString("#3262E6")));
-        public Color ButtonEffecrColor { get => (Color)GetValue(ButtonEffecrColorProperty); set => SetValue(ButtonEffecrColorProperty, value); }
+        public static readonly DependencyProperty ButtonEffectColorProperty = DependencyProperty.Register("ButtonEffectColor", typeof(Color), typeof(DefaultButton), new PropertyMetadata((Color)ColorConverter.ConvertFromString("#3262E6")));
+        public Color ButtonEffectColor { get => (Color)GetValue(ButtonEffectColorProperty); set => SetValue(ButtonEffectColorProperty, value); }
 
         public static readonly DependencyProperty ButtonShadowDepthProperty = DependencyProperty.Register("ButtonShadowDepth", typeof(double), typeof(DefaultButton), new PropertyMetadata((double)10));
         public double ButtonShadowDepth { get => (double)GetValue(ButtonShadowDepthProperty); set => SetValue(ButtonShadowDepthProperty, value); }
@@ -44,8 +44,8 @@ namespace AivmLib.Control.Button
         /// <summary>
         /// Shadow opacity default 0.2 combines with depth 10 and blur 20 for a faint, soft shadow.
         /// </summary>
-        public static readonly DependencyProperty ButtonEffecrOpacityProperty = DependencyProperty.Register("ButtonEffecrOpacity", typeof(double), typeof(DefaultButton), new PropertyMetadata(0.2));
-        public double ButtonEffecrOpacity { get => (double)GetValue(ButtonEffecrOpacityProperty); set => SetValue(ButtonEffecrOpacityProperty, value); }
+        public static readonly DependencyProperty ButtonEffectOpacityProperty = DependencyProperty.Register("ButtonEffectOpacity", typeof(double), typeof(DefaultButton), new PropertyMetadata(0.2));
+        public double ButtonEffectOpacity { get => (double)GetValue(ButtonEffectOpacityProperty); set => SetValue(ButtonEffectOpacityProperty, value); }
 
         /// <summary>
         /// A single double rather than a Thickness, so all four sides share one border width; 0

@@ -54,7 +54,7 @@ namespace AivmLib.Control.Button
         public Visibility IconVisibility { get => (Visibility)GetValue(IconVisibilityProperty); set => SetValue(IconVisibilityProperty, value); }
 
         /// <summary>
-        /// Separate from the inherited ButtonEffecrColor; with no default given it is the default
+        /// Separate from the inherited ButtonEffectColor; with no default given it is the default
         /// Color value until set.
         /// </summary>
         public static readonly DependencyProperty EffectColorProperty = DependencyProperty.Register("EffectColor", typeof(Color), typeof(ImageButton), new PropertyMetadata());
