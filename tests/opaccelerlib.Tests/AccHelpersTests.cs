@@ -71,9 +71,9 @@ public class AccHelpersTests : IAsyncLifetime
     [Fact]
     public void AllocationDelayIsKeptForAKnownPackageAndRefusedForAnother()
     {
-        var req = new NetAlllocationdelay("com.a", "n1", "10.0.0.1:9001", "10.0.0.1", 12, 30, "[]");
+        var req = new NetAllocationDelay("com.a", "n1", "10.0.0.1:9001", "10.0.0.1", 12, 30, "[]");
         req.Fire();
-        var refused = new NetAlllocationdelay("com.none", "n1", "10.0.0.1:9001", "10.0.0.1", 12, 30);
+        var refused = new NetAllocationDelay("com.none", "n1", "10.0.0.1:9001", "10.0.0.1", 12, 30);
         refused.Fire();
 
         Assert.Equal(1, req.OPRes.Code);

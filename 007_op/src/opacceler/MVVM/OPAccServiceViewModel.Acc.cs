@@ -754,7 +754,7 @@ public partial class OPAccServiceViewModel
                             .Where(x => x.Server == fastest_node.Server));
                     }
 
-                    new NetAlllocationdelay(CurrentAccGame.PackageName,
+                    new NetAllocationDelay(CurrentAccGame.PackageName,
                         fastest_node.GameNodeInfo.ID,
                         $"{fastest_node.GameNodeInfo.IP}:{fastest_node.GameNodeInfo.Port}",
                         fastest_node.GameNodeInfo.IP,
@@ -1386,7 +1386,7 @@ public partial class OPAccServiceViewModel
                                     if (CurrentAccGame != null)
                                     {
                                         var opnode = new OPNodeInfo(CurrentNodeInfo);
-                                        new NetAlllocationdelay(CurrentAccGame.PackageName,
+                                        new NetAllocationDelay(CurrentAccGame.PackageName,
                                             opnode?.GameNode.ID,
                                             $"{opnode?.GameNode.IP}:{opnode?.GameNode.Port}", opnode.GameNode.IP,
                                             0, opnode.Delay).Fire();
@@ -1399,7 +1399,7 @@ public partial class OPAccServiceViewModel
                                 if (CurrentAccGame != null)
                                 {
                                     var opnode = new OPNodeInfo(CurrentNodeInfo);
-                                    new NetAlllocationdelay(CurrentAccGame.PackageName,
+                                    new NetAllocationDelay(CurrentAccGame.PackageName,
                                         opnode?.GameNode.ID,
                                         $"{opnode?.GameNode.IP}:{opnode?.GameNode.Port}", opnode.GameNode.IP,
                                         pingDelay, opnode.Delay).Fire();
@@ -1446,7 +1446,7 @@ public partial class OPAccServiceViewModel
                         if (CurrentAccGame != null)
                         {
                             var opnode = new OPNodeInfo(CurrentNodeInfo);
-                            new NetAlllocationdelay(CurrentAccGame.PackageName,
+                            new NetAllocationDelay(CurrentAccGame.PackageName,
                                 opnode?.GameNode.ID,
                                 $"{opnode?.GameNode.IP}:{opnode?.GameNode.Port}", opnode.GameNode.IP,
                                 delay, opnode.Delay).Fire();

@@ -6,7 +6,7 @@ namespace opaccelerlib.NetService
   /// Reports the delay measured to the node an acceleration uses: delay and centerDelay in ms, node as
   /// "ip:port", alternatives as the JSON list of the other nodes measured with it (or "").
   /// </summary>
-  public class NetAlllocationdelay : OPNetBase
+  public class NetAllocationDelay : OPNetBase
   {
     private readonly object _body;
 
@@ -15,7 +15,7 @@ namespace opaccelerlib.NetService
       return _body;
     }
 
-    public NetAlllocationdelay(string pkg, string nodeId, string node, string ip, long delay, long centerDelay, string alternatives = "")
+    public NetAllocationDelay(string pkg, string nodeId, string node, string ip, long delay, long centerDelay, string alternatives = "")
     {
       _body = new
       {
