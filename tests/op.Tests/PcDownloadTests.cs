@@ -73,7 +73,7 @@ public class PcDownloadTests : IAsyncLifetime
         dm.AddTask(new OPGameInfo { ID = 1, DownloadAddress = Url("none.zip") }, Path.Combine(_dir, "games"), () => failed.TrySetResult());
         await failed.Task.WaitAsync(TimeSpan.FromSeconds(10));
 
-        var head = new NetHeadRequst(Url("none.zip"));
+        var head = new NetHeadRequest(Url("none.zip"));
         head.Fire();
         Assert.Equal(0, head.ContentLength);
     }
@@ -81,7 +81,7 @@ public class PcDownloadTests : IAsyncLifetime
     [Fact]
     public void TheDiskCheckComparesTheFileSizeWithTheFreeSpace()
     {
-        var head = new NetHeadRequst(Url("game.zip"));
+        var head = new NetHeadRequest(Url("game.zip"));
         head.Fire();
         Assert.Equal(_file.Length, head.ContentLength);
         Assert.True(CommonHelper.Instance.GetAvailableFreeSpaceOnDisk(Path.GetPathRoot(_dir)) > 0);

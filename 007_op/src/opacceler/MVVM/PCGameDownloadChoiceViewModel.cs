@@ -897,7 +897,7 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
 
                                     bool spaceEnough = await Task.Run(() =>
                                     {
-                                        var netHeader = new NetHeadRequst(downloadAddr);
+                                        var netHeader = new NetHeadRequest(downloadAddr);
                                         netHeader.Fire();
 
                                         if (netHeader.ContentLength > spaceSize)
@@ -1032,7 +1032,7 @@ public class PCGameDownloadChoiceViewModel : ObservableObject
 
                                         bool spaceEnough = await Task.Run(() =>
                                         {
-                                            var netHeader = new NetHeadRequst(downloadAddr);
+                                            var netHeader = new NetHeadRequest(downloadAddr);
                                             netHeader.Fire();
 
                                             if (netHeader.ContentLength > spaceSize)

@@ -5,11 +5,11 @@ namespace opaccelerlib.NetService
   /// <summary>
   /// The size of a file to download, asked with HEAD at its own address; 0 when unknown or unreachable.
   /// </summary>
-  public class NetHeadRequst : OPNetBase
+  public class NetHeadRequest : OPNetBase
   {
     public long ContentLength => CurrentRespose?.ContentLength ?? 0;
 
-    public NetHeadRequst(string url)
+    public NetHeadRequest(string url)
     {
       Path = url;
       Method = Method.Head;
