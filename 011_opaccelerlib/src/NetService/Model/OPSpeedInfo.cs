@@ -33,7 +33,7 @@ namespace opaccelerlib.NetService.Model
   }
 
   /// How a PC game is accelerated: its processes, packages, limits, hosts and modes.
-  public class PCSpeedInfo : OPGaemSpeedBase
+  public class PCSpeedInfo : OPGameSpeedBase
   {
     /// The custom setting, as the JSON text of a PCDefSetting.
     [JsonProperty(PropertyName = "defSetting")]
@@ -98,7 +98,7 @@ namespace opaccelerlib.NetService.Model
   }
 
   /// How an Android game is accelerated; Inland 2 starts no filter.
-  public class OPSpeedInfo : OPGaemSpeedBase
+  public class OPSpeedInfo : OPGameSpeedBase
   {
     [JsonProperty(PropertyName = "inland")]
     public int Inland { get; set; }

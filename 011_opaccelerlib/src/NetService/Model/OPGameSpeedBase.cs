@@ -5,7 +5,7 @@ namespace opaccelerlib.NetService.Model
   /// <summary>
   /// Acl stays null when the JSON has no "acl" key.
   /// </summary>
-  public class OPGaemSpeedBase
+  public class OPGameSpeedBase
   {
     /* 加速信息 */
     [JsonProperty(PropertyName = "acl")]
