@@ -24,7 +24,7 @@ namespace opaccelerlib.NetService
     public List<string> LocalGameShortcutParameters { get; private set; }
 
     /* Response */
-    public BIGaemListRs GamesRs { get; private set; }
+    public BIGameListRs GamesRs { get; private set; }
 
     /* Process */
     protected override void ProcessData(OPNetResposeBase res)
@@ -35,7 +35,7 @@ namespace opaccelerlib.NetService
       {
         if (res.Data != null && res.Code == 1)
         {
-          GamesRs = SerializationHelper.ScriptDeserialize<BIGaemListRs>(res.Data.ToString(), null);
+          GamesRs = SerializationHelper.ScriptDeserialize<BIGameListRs>(res.Data.ToString(), null);
         }
       }
       catch(Exception ex)

@@ -7,7 +7,7 @@ namespace opaccelerlib.NetService.OPRespose.OPLocalGameListRs
   /// <summary>
   /// The catalogue games matched by the local shortcuts.
   /// </summary>
-  public class BIGaemListRs
+  public class BIGameListRs
   {
     [JsonProperty(PropertyName = "list")]
     public List<JObject> GameList { get; set; }
