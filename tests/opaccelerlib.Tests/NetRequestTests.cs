@@ -41,7 +41,7 @@ public class NetRequestTests : IAsyncLifetime
         var req = new NetGetOPNodeList("com.a");
         req.Fire();
 
-        Assert.True(req.CurrentRespose.IsSuccessful);
+        Assert.True(req.CurrentResponse.IsSuccessful);
         var common = req.NodesRes.CommonNodes.MajorNodes.Single();
         Assert.Equal(("s-1", "10.0.0.1", 9001), (common.Server, common.GameNode.IP, common.GameNode.Port));
         Assert.Equal(9101, req.NodesRes.VipNodes.MinorNodes.Single().ProxyList.Single().Port);
@@ -152,7 +152,7 @@ public class NetRequestTests : IAsyncLifetime
         var req = new NetGetOPNodeList("com.a");
         req.Fire();
 
-        Assert.False(req.CurrentRespose.IsSuccessful);
+        Assert.False(req.CurrentResponse.IsSuccessful);
         Assert.Null(req.OPRes);
         Assert.Null(req.NodesRes);
     }

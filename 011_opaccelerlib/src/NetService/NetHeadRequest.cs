@@ -7,7 +7,7 @@ namespace opaccelerlib.NetService
   /// </summary>
   public class NetHeadRequest : OPNetBase
   {
-    public long ContentLength => CurrentRespose?.ContentLength ?? 0;
+    public long ContentLength => CurrentResponse?.ContentLength ?? 0;
 
     public NetHeadRequest(string url)
     {

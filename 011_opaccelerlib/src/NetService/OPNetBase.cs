@@ -7,7 +7,7 @@ using Serilog;
 namespace opaccelerlib.NetService
 {
   /// <summary>
-  /// One API request. Fire sends it and keeps the HTTP answer in CurrentRespose and the parsed envelope
+  /// One API request. Fire sends it and keeps the HTTP answer in CurrentResponse and the parsed envelope
   /// in OPRes, then hands the envelope to ProcessData. A JSON ContentType sends GetPostBody as JSON;
   /// otherwise its properties go as form (or query) parameters.
   /// </summary>
@@ -17,7 +17,7 @@ namespace opaccelerlib.NetService
     public Method Method { get; set; } = Method.Get;
     public string ContentType { get; set; }
 
-    public RestResponse CurrentRespose { get; private set; }
+    public RestResponse CurrentResponse { get; private set; }
     public OPNetResposeBase OPRes { get; private set; }
 
     public virtual object GetPostBody()
@@ -41,13 +41,13 @@ namespace opaccelerlib.NetService
           request.AddObject(body);
 
         using var client = OPNetGlobalSetting.CreateClient();
-        CurrentRespose = client.Execute(request);
-        if (!CurrentRespose.IsSuccessful)
+        CurrentResponse = client.Execute(request);
+        if (!CurrentResponse.IsSuccessful)
         {
-          Log.Logger.Warning($"{Method} {Path} failed: {CurrentRespose.StatusCode} {CurrentRespose.ErrorMessage}");
+          Log.Logger.Warning($"{Method} {Path} failed: {CurrentResponse.StatusCode} {CurrentResponse.ErrorMessage}");
           return;
         }
-        OPRes = SerializationHelper.ScriptDeserialize<OPNetResposeBase>(CurrentRespose.Content);
+        OPRes = SerializationHelper.ScriptDeserialize<OPNetResposeBase>(CurrentResponse.Content);
         if (OPRes != null)
           ProcessData(OPRes);
       }

@@ -100,7 +100,7 @@ namespace opacceler.MVVM
                 var netGame = new NetGameDetail(CurrentAccGame.ID);
                 netGame.Fire();
 
-                if (netGame != null && netGame.CurrentRespose?.IsSuccessful == true)
+                if (netGame != null && netGame.CurrentResponse?.IsSuccessful == true)
                 {
                     // Code 1 means success. CurrentAccGame is replaced only when the response also
                     // carries game info.
