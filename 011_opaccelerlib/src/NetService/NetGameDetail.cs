@@ -12,7 +12,7 @@ namespace opaccelerlib.NetService
     public int ID { get; private set; }
     public OPGameInfo GameInfo { get; private set; }
 
-    protected override void ProcessData(OPNetResposeBase res)
+    protected override void ProcessData(OPNetResponseBase res)
     {
       if (res.Data != null && res.Code == 1)
         GameInfo = res.Data.ToObject<OPGameInfo>();

@@ -13,7 +13,7 @@ namespace opaccelerlib.NetService
     public int? GameDevice { get; private set; }
     public List<OPGameInfo> Games { get; private set; }
 
-    protected override void ProcessData(OPNetResposeBase res)
+    protected override void ProcessData(OPNetResponseBase res)
     {
       if (res.Data != null && res.Code == 1)
         Games = res.Data["list"]?.ToObject<List<OPGameInfo>>();

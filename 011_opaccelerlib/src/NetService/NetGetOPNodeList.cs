@@ -18,7 +18,7 @@ namespace opaccelerlib.NetService
   {
     public string PackageName { get; private set; }
     public OPGetOPNodesRes NodesRes { get; private set; }
-    protected override void ProcessData(OPNetResposeBase res)
+    protected override void ProcessData(OPNetResponseBase res)
     {
       // NodesRes is set only when Code is 1 and Data is present; otherwise it keeps its previous
       // value.

@@ -27,7 +27,7 @@ namespace opaccelerlib.NetService
     private readonly object _body;
     public PcNodesRes NodesRes { get; private set; }
 
-    protected override void ProcessData(OPNetResposeBase res)
+    protected override void ProcessData(OPNetResponseBase res)
     {
       if (res.Data != null && res.Code == 1)
         NodesRes = res.Data.ToObject<PcNodesRes>();

@@ -11,7 +11,7 @@ namespace opaccelerlib.NetService
   {
     public QiNiuToken QiNiuToken { get; private set; }
 
-    protected override void ProcessData(OPNetResposeBase res)
+    protected override void ProcessData(OPNetResponseBase res)
     {
       if (res.Data != null && res.Code == 1)
         QiNiuToken = res.Data.ToObject<QiNiuToken>();

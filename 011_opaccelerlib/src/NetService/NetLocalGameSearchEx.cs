@@ -27,7 +27,7 @@ namespace opaccelerlib.NetService
     public BIGameListRs GamesRs { get; private set; }
 
     /* Process */
-    protected override void ProcessData(OPNetResposeBase res)
+    protected override void ProcessData(OPNetResponseBase res)
     {
       // A deserialization failure is logged under this method's name, and GamesRs keeps its
       // previous value.

@@ -18,14 +18,14 @@ namespace opaccelerlib.NetService
     public string ContentType { get; set; }
 
     public RestResponse CurrentResponse { get; private set; }
-    public OPNetResposeBase OPRes { get; private set; }
+    public OPNetResponseBase OPRes { get; private set; }
 
     public virtual object GetPostBody()
     {
       return null;
     }
 
-    protected virtual void ProcessData(OPNetResposeBase res)
+    protected virtual void ProcessData(OPNetResponseBase res)
     {
     }
 
@@ -47,7 +47,7 @@ namespace opaccelerlib.NetService
           Log.Logger.Warning($"{Method} {Path} failed: {CurrentResponse.StatusCode} {CurrentResponse.ErrorMessage}");
           return;
         }
-        OPRes = SerializationHelper.ScriptDeserialize<OPNetResposeBase>(CurrentResponse.Content);
+        OPRes = SerializationHelper.ScriptDeserialize<OPNetResponseBase>(CurrentResponse.Content);
         if (OPRes != null)
           ProcessData(OPRes);
       }

@@ -6,7 +6,7 @@ namespace opaccelerlib.OPRespose.Model
   /// <summary>
   /// The envelope of every API answer: Code 1 means success, Data holds the payload as JSON.
   /// </summary>
-  public class OPNetResposeBase
+  public class OPNetResponseBase
   {
     [JsonProperty(PropertyName = "code")]
     public int Code { get; set; }
