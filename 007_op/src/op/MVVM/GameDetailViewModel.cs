@@ -126,7 +126,7 @@ namespace op.MVVM
                 AreaType = BIAreaType.游戏详情页,
                 StartActionType = BIStartActionType.手动加速,
                 ExposeString = ExposeSite,
-                ContorlType = BIControlType.加速按钮,
+                ControlType = BIControlType.加速按钮,
                 CurrentAppPage = new BIPageTypeConverter().CurrentClientPageConverter(ViewModelLocator.MainWinVM.CurrentPage)
             };
             // An Android game putting its history node first, with one kept, starts on it without the node window.

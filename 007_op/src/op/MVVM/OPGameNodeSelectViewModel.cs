@@ -210,7 +210,7 @@ namespace op.MVVM
                     AreaType = BIAreaType.游戏详情页,
                     StartActionType = BIStartActionType.手动加速,
                     ExposeString = ExposeSite,
-                    ContorlType = BIControlType.加速按钮,
+                    ControlType = BIControlType.加速按钮,
                     CurrentAppPage = new op.UI.Converter.BIPageTypeConverter().CurrentClientPageConverter(ViewModelLocator.MainWinVM.CurrentPage)
                 };
                 // Off the detail pages, SetCurrentGameInfo is called with the game and exposure site before launch.

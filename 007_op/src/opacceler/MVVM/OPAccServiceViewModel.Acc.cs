@@ -61,7 +61,7 @@ public partial class OPAccServiceViewModel
             // the same page, area and expose values, even if the detail view changes while the
             // awaits below are pending.
             var currentAccBIContext = ViewModelLocator.GameDetailVM.CurrentAccBIContext;
-            var biControlType = ViewModelLocator.GameDetailVM.CurrentAccBIContext.ContorlType;
+            var biControlType = ViewModelLocator.GameDetailVM.CurrentAccBIContext.ControlType;
             // When GameDevice is 0, the page is always GameGfx and the area type is always cloud.
             // Other devices take both values from the detail view's context.
             var biAppPage = CurrentAccGame?.GameDevice == (int)AccDeviceType.PC

@@ -8,7 +8,7 @@ namespace opaccelerlib.OpLog.Model
     public string ExposeString { get; set; }
     /// Where the start was exposed, when ExposeString is blank.
     public BIExposeSite ExposeSite { get; set; }
-    public BIControlType ContorlType { get; set; }
+    public BIControlType ControlType { get; set; }
     public BIAppPage CurrentAppPage { get; set; }
   }
 }
