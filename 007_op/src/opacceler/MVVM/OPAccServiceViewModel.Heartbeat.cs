@@ -251,7 +251,7 @@ namespace opacceler.MVVM
                     // On success, the status type comes from how many ticks it took.
                     string startStatusType = isStarted
                         ? BusinessObjectConverters.GetCurrentStatus(checkGameTimes).GetDescription()
-                        : BIGameStartSatusType.Fail.GetDescription();
+                        : BIGameStartStatusType.Fail.GetDescription();
 
                     OPLogHelper.PostOpLog(new GameStartEvent(importInfo,
                             biAppPage.GetDescription(),

@@ -154,7 +154,7 @@ namespace opaccelerlib.OpLog.Model
   }
 
   /// When a started game was seen running: in which minute of the check, or not at all.
-  public enum BIGameStartSatusType
+  public enum BIGameStartStatusType
   {
     [Description("失败")] Fail = -1,
     第1分钟,

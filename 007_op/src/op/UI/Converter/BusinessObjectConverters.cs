@@ -9,9 +9,9 @@ namespace op.UI.Converter
         /// The minute of the game-start check (counted from 0) in which the game was seen started; the fifth
         /// and later ones count as the fifth.
         /// </summary>
-        public static BIGameStartSatusType GetCurrentStatus(int ticks)
+        public static BIGameStartStatusType GetCurrentStatus(int ticks)
         {
-            return (BIGameStartSatusType)Math.Clamp(ticks, 0, (int)BIGameStartSatusType.第5分钟);
+            return (BIGameStartStatusType)Math.Clamp(ticks, 0, (int)BIGameStartStatusType.第5分钟);
         }
     }
 }
