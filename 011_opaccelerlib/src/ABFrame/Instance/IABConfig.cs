@@ -10,7 +10,7 @@ namespace opaccelerlib.ABFrame.Instance
     bool Disabled { get; set; }
     bool LocalCache { get; set; }
     string CurrentABValue { get; set; }
-    bool OnlyUseLoaclCache { get; set; }
+    bool OnlyUseLocalCache { get; set; }
     string GetABKey();
     ABType GetABType();
     object GetBranch(string abValue);

@@ -30,7 +30,7 @@ namespace opaccelerlib.ABFrame.LocalAB
     public string CurrentABValue { get; set; }
 
     //仅仅使用本地计算结果
-    public bool OnlyUseLoaclCache { get; set; }
+    public bool OnlyUseLocalCache { get; set; }
 
     /// 返回对应实验的Key
     public string GetABKey()

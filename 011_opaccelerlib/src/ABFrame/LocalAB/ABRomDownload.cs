@@ -26,7 +26,7 @@ namespace opaccelerlib.ABFrame.LocalAB
     public bool Disabled { get; set; }
 
     //仅仅使用本地计算结果
-    public bool OnlyUseLoaclCache { get; set; }
+    public bool OnlyUseLocalCache { get; set; }
 
     //构造函数
     public ABRomDownload() { }
