@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using opaccelerlib.NetService.Model;
-using opaccelerlib.OPRespose.Model;
+using opaccelerlib.OPResponse.Model;
 using RestSharp;
 
 namespace opaccelerlib.NetService

@@ -5,8 +5,8 @@ using System.Collections.Generic;
 
 using Serilog;
 using System.Runtime;
-using opaccelerlib.OPRespose.Model;
-using opaccelerlib.NetService.OPRespose;
+using opaccelerlib.OPResponse.Model;
+using opaccelerlib.NetService.OPResponse;
 using RestSharp;
 
 namespace opaccelerlib.NetService

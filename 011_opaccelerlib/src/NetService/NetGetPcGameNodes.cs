@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using opaccelerlib.NetService.Model;
-using opaccelerlib.OPRespose.Model;
+using opaccelerlib.OPResponse.Model;
 using RestSharp;
 
 namespace opaccelerlib.NetService

@@ -1,5 +1,5 @@
 using opaccelerlib.NetService.Model;
-using opaccelerlib.OPRespose.Model;
+using opaccelerlib.OPResponse.Model;
 using RestSharp;
 
 namespace opaccelerlib.NetService

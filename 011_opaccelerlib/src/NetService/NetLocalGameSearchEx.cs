@@ -8,8 +8,8 @@ using System.Linq;
 using Serilog;
 using System.Runtime;
 using System.Reflection;
-using opaccelerlib.OPRespose.Model;
-using opaccelerlib.NetService.OPRespose.OPLocalGameListRs;
+using opaccelerlib.OPResponse.Model;
+using opaccelerlib.NetService.OPResponse.OPLocalGameListRs;
 using RestSharp;
 
 namespace opaccelerlib.NetService

@@ -1,6 +1,6 @@
 using System;
 using Newtonsoft.Json;
-using opaccelerlib.OPRespose.Model;
+using opaccelerlib.OPResponse.Model;
 using RestSharp;
 using Serilog;
 

@@ -3,7 +3,7 @@ using opaccelerlib.ABFrame.Instance;
 using opaccelerlib.ABFrame.Model;
 using opaccelerlib.Extension;
 using opaccelerlib.NetService;
-using opaccelerlib.NetService.OPRespose;
+using opaccelerlib.NetService.OPResponse;
 
 using Serilog;
 using System.Runtime;

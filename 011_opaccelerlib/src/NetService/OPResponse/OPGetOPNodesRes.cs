@@ -1,7 +1,7 @@
 using opaccelerlib.NetService.Model;
 using Newtonsoft.Json;
 
-namespace opaccelerlib.NetService.OPRespose
+namespace opaccelerlib.NetService.OPResponse
 {
   /// <summary>
   /// Either area is null when its JSON key is missing from the response.

@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-namespace opaccelerlib.OPRespose.Model
+namespace opaccelerlib.OPResponse.Model
 {
   /// <summary>
   /// The envelope of every API answer: Code 1 means success, Data holds the payload as JSON.

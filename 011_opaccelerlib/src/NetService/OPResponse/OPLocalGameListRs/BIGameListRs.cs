@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-namespace opaccelerlib.NetService.OPRespose.OPLocalGameListRs
+namespace opaccelerlib.NetService.OPResponse.OPLocalGameListRs
 {
   /// <summary>
   /// The catalogue games matched by the local shortcuts.
